@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class HallOptimizer : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+        
+    }
+}

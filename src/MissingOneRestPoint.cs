@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class MissingOneRestPoint : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}
