@@ -14,14 +14,14 @@ public class BurnHeartsInteraction : MonoBehaviour {
 			if (MasterManager.Scene.Player.Inventory[i].ItemData == ObjectData) {
 				MasterManager.ItemInstance item = MasterManager.Scene.Player.Inventory[i];
 				heartCount += item.Quantity;
-				MasterManager.Scene.Player.PlayerInventory.RemoveItemFromInventory(item, removeCount: true);
+				MasterManager.Scene.Player.PlayerInventory.RemoveItemFromInventory(item, _ignoreQuantity: true);
 				i--;
 			}
 		}
 
 		if (heartCount > 0) {
 			// Each heart lowers fear by 15, for example 3 hearts give -45.
-			MasterManager.Scene.Player.SetFear(-15 * heartCount, reversePenalties: true, skipFear: true, forceValue: true);
+			MasterManager.Scene.Player.SetFear(-15 * heartCount, _additive: true, _playGlitchSequence: true, _playFearAnim: true);
 			OnBurn?.Invoke();
 		}
 	}

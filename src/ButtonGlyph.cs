@@ -81,7 +81,7 @@ public class ButtonGlyph : MonoBehaviour
 			_joystick = false;
 		}
 		// An empty gamepad key blanks the label on both devices, even when a PC key is set.
-		ActionText.text = (string.IsNullOrEmpty(actionNameLocalizationKey) ? string.Empty : (_joystick ? MasterManager.LocalizationManager.GetString(actionNameLocalizationKey, forTMP: false, forNovelText: false) : MasterManager.LocalizationManager.GetString(actionNameLocalizationKeyPC, forTMP: false, forNovelText: false)));
+		ActionText.text = (string.IsNullOrEmpty(actionNameLocalizationKey) ? string.Empty : (_joystick ? MasterManager.LocalizationManager.GetString(actionNameLocalizationKey, _uppercase: false, _ignoreSpecialChars: false) : MasterManager.LocalizationManager.GetString(actionNameLocalizationKeyPC, _uppercase: false, _ignoreSpecialChars: false)));
 		ActionText.enabled = true;
 		keyCount = glyphPCSprite.keys.Length;
 		for (int i = 0; i < Glyphs.Length; i++)

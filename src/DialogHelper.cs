@@ -14,7 +14,7 @@ public class DialogHelper : MonoBehaviour
 
 	public void ShowDialog()
 	{
-		MasterManager.Scene.Player.ShowDialog(MasterManager.LocalizationManager.GetString(DialogKey, forTMP: false, forNovelText: false), TextAlignmentOptions.TopLeft);
+		MasterManager.Scene.Player.ShowDialog(MasterManager.LocalizationManager.GetString(DialogKey, _uppercase: false, _ignoreSpecialChars: false), TextAlignmentOptions.TopLeft);
 		PlayerBehaviour player = MasterManager.Scene.Player;
 		// Adds to the player's close callback without removing it here, so each ShowDialog call
 		// adds another PlayEvent.

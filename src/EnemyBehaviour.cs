@@ -46,6 +46,8 @@ public class EnemyBehaviour : MonoBehaviour, ICharacterController, ITargetable
     public enum HitEffect 
     {
         Blood = 0,
+        Armour = 1,
+        Parry = 2,
         Sparks = 3,
     }
 
@@ -471,7 +473,7 @@ public class EnemyBehaviour : MonoBehaviour, ICharacterController, ITargetable
         }
     }
 
-    public bool CheckState(EnemyState _state, int _layer)
+    public bool CheckState(EnemyState _state, int _layer = 0)
     {
         return currentState[_layer] == _state;
     }
@@ -585,6 +587,7 @@ public class EnemyBehaviour : MonoBehaviour, ICharacterController, ITargetable
     {
         nextState[_layer] = _nextState;
     }
+    public void SetNextState(EnemyState _nextState, int _layer, int _AnimationLayer, float _AnimationTransitionLength, int _AnimationID) => SetNextState(_nextState, _layer);
 
     public void RegisterAnimatorEvent(int _id, UnityAction _action)
     {
@@ -1302,7 +1305,7 @@ public class EnemyBehaviour : MonoBehaviour, ICharacterController, ITargetable
                 if (_weapon.Quantity > 0 || !_weapon.WeaponData.MeleeWeapon || _weapon.Quantity == -1)
                 {
                     _weaponDamage *= HitMultiplier;
-                    if (((int)_weapon.WeaponData.WeaponType) == ((int)GunController.RangedGunTypes.Handgun))
+                    if (((int)_weapon.WeaponData.WeaponType) == ((int)WeaponObject.RangedWeaponTypes.Pistol))
                     {
                         _weaponDamage *= MasterManager.Perks.GetEquippedPerkValue(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerksValues.EnhancedHandgunAmmo);
                     }

@@ -273,7 +273,7 @@ public class EnemyManagement : MonoBehaviour
         }
     }
 
-    public void SpawnEnemyNextFrame(EnemyInstanceData _data, bool _playerAlreadySpotted)
+    public void SpawnEnemyNextFrame(EnemyInstanceData _data, bool _playerAlreadySpotted = false)
     {
         // The spotted flag is not kept; queued enemies always spawn with it false.
         queueEnemies.Add(_data);

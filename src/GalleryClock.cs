@@ -1,4 +1,4 @@
-using RuntimeNodeEditor;
+// using RuntimeNodeEditor;
 using UnityEngine;
 
 public class GalleryClock : RoomCallbacks

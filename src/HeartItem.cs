@@ -93,8 +93,8 @@ public class HeartItem : MonoBehaviour
         heartPos2D.y = 0f;
         Vector3 dir = heartPos2D - playerPos2D;
         dir.Normalize();
-        MasterManager.Scene.Player.RotatePlayer(dir, RotateUsingMovement: false);
-        MasterManager.Scene.Player.PlayScriptedAnimation("Stomp", 1.2f, 0.2f, PlayerOnScreen: true);
+        MasterManager.Scene.Player.RotatePlayer(dir, _instant: true);
+        MasterManager.Scene.Player.PlayScriptedAnimation("Stomp", 1.2f, 0.2f, _invulnerable: true);
 
         // The fade pauses during the stomp animation; UnpauseTimer resumes it unless the heart was
         // stomped.

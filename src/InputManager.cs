@@ -1051,7 +1051,7 @@ public class InputManager : MonoBehaviour
     /// support. With both motors given a level and a duration, both run together. Otherwise one
     /// motor is driven alone.
     /// </summary>
-    public void Vibrate(float _leftMotorLevel, float _rightMotorLevel, float _leftMotorDuration, float _rightMotorDuration, bool _stopOtherMotors = true)
+    public void Vibrate(float _leftMotorLevel, float _rightMotorLevel, float _leftMotorDuration = 0.2f, float _rightMotorDuration = 0.2f, bool _stopOtherMotors = true)
     {
         if (ControllerVibration && supportsVibration)
         {

@@ -1,6 +1,7 @@
 using StackableDecorator;
 using UnityEngine;
 using UnityEngine.Events;
+using MireZo;
 
 /// <summary>
 /// Scene object that can be inspected, read as a file, or handed puzzle items. The explicit

@@ -138,6 +138,8 @@ public class InventorySlot : MonoBehaviour
     /// Each refresh type updates only its own part. The base type also resets the icon. The overlay
     /// type returns at once because overlays have their own methods.
     /// </summary>
+    public const int RECALC_ALL = 0, RECALC_BASE = 1, RECALC_QUANTITY = 2, RECALC_ICON = 3, RECALC_OVERLAY = 4;
+    public static class UpdateFlags { public const int Quantity = RECALC_QUANTITY; }
     public void RefreshInventorySlot(int _refreshType = RECALC_ALL) {
         if (_refreshType == RECALC_OVERLAY) return;
         if (!empty) {

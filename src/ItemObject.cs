@@ -5,7 +5,7 @@ public class ItemObject : SpawnableObject
 {
     public enum Categories
     {
-        NonSpawneable, Status, RangeWeapon, MeleeWeapon, Ammo, Other
+        NonSpawneable, Status, RangeWeapon, MeleeWeapon, Ammo, Other, KeyItems
     }
 
     public enum Size

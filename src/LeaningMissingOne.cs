@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using MireZo;
 
 /// <summary>
 /// Wounded companion leaning on a wall: it must be guarded until the room's enemies are gone, then

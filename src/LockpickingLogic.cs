@@ -333,9 +333,10 @@ public class LockpickingLogic : MonoBehaviour
     /// </summary>
     public void ShowVisualFeedback(bool _valid)
     {
+        Image visual;
         if(_valid)
         {
-            Image visual = MasterManager.Scene.Player.SnapGunSuccessImg;
+            visual = MasterManager.Scene.Player.SnapGunSuccessImg;
             visual.enabled = true;
 
             visual.color = Color.white;
@@ -344,7 +345,7 @@ public class LockpickingLogic : MonoBehaviour
             return;
         }
 
-        Image visual = MasterManager.Scene.Player.FailureCrossImg;
+        visual = MasterManager.Scene.Player.FailureCrossImg;
 
         float ogZPos = visual.transform.localPosition.z;
         // Local x positions for pins 1 to 5, from 406 down to -429. They have to match the

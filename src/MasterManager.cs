@@ -106,6 +106,7 @@ public static class MasterManager
     {
         PlayerVoice = 1,
         PlayerAttack = 2,
+        Step = 3,
         /// <summary>
         /// Values are channel IDs and need not be consecutive.
         /// </summary>

@@ -1,6 +1,6 @@
 using MireZo;
 using DG.Tweening;
-using MasterManager;
+using static MasterManager;
 using RogueMansion;
 using TMPro;
 using UnityEngine;
@@ -158,12 +158,12 @@ public class PianoInteraction : MonoBehaviour, IInteractable, IRetrieve
             // Without the required item, the hint dialog is shown and nothing else happens.
             if(!Scene.Player.Inventory.Exists(x => x.ItemData == RequiredItem))
 			{
-                MasterManager.Scene.Player.ShowDialog(LocalizationManager.GetString("Interaction_Piano"),TextAlignmentOptions.TopLeft);
+                MasterManager.Scene.Player.ShowDialog(MasterManager.LocalizationManager.GetString("Interaction_Piano"),TextAlignmentOptions.TopLeft);
                 return;
 			}
 
 
-			Scene.Player.ShowDialog(LocalizationManager.GetString("Interaction_Piano"), TextAlignmentOptions.TopLeft);
+			Scene.Player.ShowDialog(MasterManager.LocalizationManager.GetString("Interaction_Piano"), TextAlignmentOptions.TopLeft);
 			PlayerBehaviour player = Scene.Player;
 			// The inventory opens only after the hint dialog is closed; each interaction adds
 			// another handler to OnDialogClose.

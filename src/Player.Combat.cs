@@ -5,6 +5,7 @@ using UnityEngine.Events;
 using UnityEngine.Rendering.PostProcessing;
 using MireZo;
 using static MireZo.MLPASRunTimeExtensionMethods;
+using static MasterManager;
 
 public partial class PlayerBehaviour : MonoBehaviour, KinematicCharacterController.ICharacterController
 {

@@ -174,8 +174,6 @@ public partial class PlayerBehaviour : MonoBehaviour, KinematicCharacterControll
     float quickSlotConsumableUseTime = .35f;
     int lastSurfaceID = int.MaxValue;
     float movementInputReleaseCheckTime = .15f;
-    List<ITargetable> nearestTargetables = new List<ITargetable>();
-    bool flashlight;
 
     #region Attacks
     private float reloadWalkSpeedLerp = 1f;

@@ -4,12 +4,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using RootMotion.FinalIK;
 using TMPro;
-using Dreamteck.Splines;
+// using Dreamteck.Splines;
 using DG.Tweening;
 using KinematicCharacterController;
 using Rewired;
 using MireZo;
-using Interactables;
+// using Interactables;
 
 public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
 {

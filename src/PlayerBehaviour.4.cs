@@ -1,14 +1,14 @@
 using System;
-using Almenara.Cinematics;
+// using Almenara.Cinematics;
 using DG.Tweening;
 using DG.Tweening.Plugins.Options;
 using KinematicCharacterController;
 using Rewired;
-using Subtegral.DialogueSystem;
-using Subtegral.DialogueSystem.DataContainers;
-using Subtegral.DialogueSystem.Runtime;
+// using Subtegral.DialogueSystem;
+// using Subtegral.DialogueSystem.DataContainers;
+// using Subtegral.DialogueSystem.Runtime;
 using TMPro;
-using UI.SpeechBubble;
+// using UI.SpeechBubble;
 using UnityEngine;
 using UnityEngine.Animations;
 using UnityEngine.Events;
@@ -18,8 +18,8 @@ using MireZo;
 using Rewired.UI.ControlMapper;
 using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
-using Sprite = Almenara.Cinematics.Sprite;
-using Transform = Almenara.Cinematics.Transform;
+// using Sprite = Almenara.Cinematics.Sprite;
+// using Transform = Almenara.Cinematics.Transform;
 using Random = UnityEngine.Random;
 using RootMotion.FinalIK;
 using Vector3 = UnityEngine.Vector3;
@@ -634,8 +634,8 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController {
     private bool GetNearestInteractable(out IInteractable _result) {
         // All indicators are cleared at the start so that only the objects that qualify this frame
         // are shown.
-        foreach (var t in UIIndicators.InteractableIndicatorIcons) {
-            t.FollowPosition = false;
+        for (int i = 0; i < UIIndicators.InteractableIndicatorIcons.Length; i++) {
+            UIIndicators.InteractableIndicatorIcons[i].FollowPosition = false;
         }
 
         UIIndicators.InteractableIndicatorButtonFollowPosition = false;
@@ -848,3 +848,4 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController {
         }
     }
 }
+public enum Character { Mason = 0 }

@@ -4,10 +4,10 @@ using KinematicCharacterController;
 using RootMotion.FinalIK;
 using RewiredConsts;
 using MireZo;
-using MireZo.UI;
-using MireZo.Geometry;
-using MireZo.Enemies;
-using MireZo.Cameras;
+// using MireZo.UI;
+// using MireZo.Geometry;
+// using MireZo.Enemies;
+// using MireZo.Cameras;
 using UnityEngine.Rendering.PostProcessing;
 using DG.Tweening;
 using UnityEngine.Events;
@@ -23,7 +23,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         // when an anchored inspection was actually running on entry.
         bool playerHadCameraAnchor = inspectingObject && lastInteractableObject.CameraAnchor;
 
-        InputManager.ResetInputs();
+        MasterManager.InputManager.ResetInputs();
 
         if (showingMessage || _closeAll)
         {
@@ -44,10 +44,10 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
                     return;
                 }
 
-                InputManager.ShowInfoButtons(new InputManager.InfoButton("UI_BACK", InputManager.PlayerAction.Menu_Back_B));
+                MasterManager.InputManager.ShowInfoButtons(new InputManager.InfoButton("UI_BACK", InputManager.PlayerAction.Menu_Back_B));
             }
             else
-                InputManager.HideInfoButtons();
+                MasterManager.InputManager.HideInfoButtons();
 
 
             bool callOnStopInspection = false;
@@ -75,7 +75,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
 
         }
 
-        InputManager.HideInfoButtons();
+        MasterManager.InputManager.HideInfoButtons();
         OnStopObjectInspection();
     }
 
@@ -123,7 +123,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
 
 
 
-        InputManager.HideInfoButtons();
+        MasterManager.InputManager.HideInfoButtons();
         // The camera only returns to following when this inspection used an anchor; otherwise it
         // never stopped following.
         if (playerHadCameraAnchor)
@@ -190,7 +190,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         GameplayHUD.enabled = false;
         interactionInfoCanvasGroupAlpha = 0;
 
-        InputManager.ShowCursor = false;
+        MasterManager.InputManager.ShowCursor = false;
 
     }
 
@@ -377,7 +377,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         showingMessage = true;
         messageConfirmIcon.enabled = true;
         PlayerInventory.KillQuickSlot();
-        InputManager.HideCursor = true;
+        MasterManager.InputManager.HideCursor = true;
 
         // Outside cutscenes and inspections a dialog pauses the game on its own through the menu
         // flag.
@@ -424,8 +424,8 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
     /// </summary>
     void ShowDialogOptionsEvent()
     {
-        InputManager.HideCursor = false;
-        InputManager.CanMoveCursor = true;
+        MasterManager.InputManager.HideCursor = false;
+        MasterManager.InputManager.CanMoveCursor = true;
         optionSelected = 0;
 
         DOTween.Kill(-129, false);
@@ -448,7 +448,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         {
             optionsEvents[i] = interactionMessageOptions[i].optionEvent;
             Options[i].optionSelector.enabled = true;
-            Options[i].optionText.text = LocalizationManager.GetString(interactionMessageOptions[i].optionKey);
+            Options[i].optionText.text = MasterManager.LocalizationManager.GetString(interactionMessageOptions[i].optionKey);
             Options[i].optionText.enabled = true;
         }
 
@@ -457,7 +457,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
 
     public void ShowDialogOptions(params OptionItem[] _options)
     {
-        InputManager.HideCursor = true;
+        MasterManager.InputManager.HideCursor = true;
         PlayerInventory.PickupSnd.PlayIgnoringPause();
         interactionMessageOptions = _options;
         messageConfirmIcon.enabled = false;

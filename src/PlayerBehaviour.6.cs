@@ -1,6 +1,6 @@
 using MireZo;
-using MireZo.Admin;
-using MireZo.Check;
+// using MireZo.Admin;
+// using MireZo.Check;
 using DG.Tweening;
 using KinematicCharacterController;
 using Rewired;
@@ -354,12 +354,12 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
             GetSurfaceStepSound(floorHit.collider);
         }
 
-        MultiAudioManager.PlayAudioObject(currentSurfaceStepSound, (int)MultiAudioSources.Step, CharacterModel.Trf).MasterVolume = tackling || dodging ? 1f : movementBlending;
+        MultiAudioManager.PlayAudioObject(currentSurfaceStepSound, (int)MasterManager.AudioChannels.Step, CharacterModel.Trf).MasterVolume = tackling || dodging ? 1f : movementBlending;
 
     }
 
 
-    public void SetStopTime(float _time, bool _stopImmediately = true, bool _scriptedAnimation = false, bool _invulnerableAnimation = true)
+    public void SetStopTime(float _time = 0f, bool _stopImmediately = true, bool _scriptedAnimation = false, bool _invulnerableAnimation = true)
     {
         // Tackle, dodge and melee are cancelled first so a scripted animation never starts on top
         // of them.
@@ -685,3 +685,4 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         return (1 - (Mathf.Clamp(EquippedWeapon.WeaponData.AttackSpeed, 60, 100) * 0.01f)) * 2f;
     }
 }
+public enum InGameMenuID { Inventory = 1, Message = 4, CollectablesManager = 8, MapViewer = 9 }

@@ -354,7 +354,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
 	#endregion Critical Tools
 
 	#region Fear
-    public void TimedFear(bool _prevToggle, bool _toggle)
+    public void TimedFear(bool _prevToggle, bool _toggle = false)
     {
         // Acts only on the transition from on to off. It kills the tween with id 998 and resets
         // the timed fear.

@@ -82,7 +82,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController {
 
         // The coin total already includes this run's coins. Subtracting them and adding back the
         // clamped animated part makes the total count up along with the earned figure.
-        GOSCurrentCoinsText.text = (SaveGameManager.CurrentData.GameData.Coins - GOSCollectedCoins + Mathf.Clamp(GOSCollectedCoinsAnim, 0, GOSCollectedCoins)).ToString();
+        GOSCurrentCoinsText.text = (MasterManager.SaveGameManager.CurrentData.GameData.Coins - GOSCollectedCoins + Mathf.Clamp(GOSCollectedCoinsAnim, 0, GOSCollectedCoins)).ToString();
         GOSCoinsEarnedTxt.text = Mathf.Clamp(GOSCollectedCoinsAnim, 0, GOSCollectedCoins).ToString();
 
         // Once the clamped count stops changing between calls the tally is done, and only then is
@@ -196,12 +196,12 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController {
 
             // A restart from here always switches quick start on in the save settings and sets
             // TempQuickStart. Because of that, the check on the next line picks GeneratorScene.
-            if (!SaveGameManager.CurrentData.UsingQuickStart()) {
+            if (!MasterManager.SaveGameManager.CurrentData.UsingQuickStart()) {
                 MasterManager.SaveGameManager.CurrentData.GameConfig.GameSettings.QuickStart = true;
                 MasterManager.TempQuickStart = true;
             }
 
-            LoadingScreen.LoadScene((SaveGameManager.CurrentData.UsingQuickStart()) ? Scene.GeneratorScene : (SelectedCharacterData.IntroScene), !SaveGameManager.CurrentData.UsingQuickStart());
+            MasterManager.LoadingScreen.LoadScene((MasterManager.SaveGameManager.CurrentData.UsingQuickStart()) ? Scene.GeneratorScene : (SelectedCharacterData.IntroScene), !MasterManager.SaveGameManager.CurrentData.UsingQuickStart());
 
             return;
         }
@@ -210,7 +210,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController {
         Menu.PlayUISound(Menu.ConfirmSnd);
         DOTween.KillAll();
         // Exit loads scene build index 1.
-        LoadingScreen.LoadScene(1);
+        MasterManager.LoadingScreen.LoadScene(1);
     }
 
     public void GameOverExit() {

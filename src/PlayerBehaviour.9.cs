@@ -257,7 +257,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         ShowWeaponModel = _param.CustomParameters.BoolParameter;
     }
 
-    public void PlayScriptedAnimation(string _name, float _animationTime, float _transitionTime = 0.2f, bool _invulnerable = true)
+    public void PlayScriptedAnimation(string _name, float _animationTime = 0f, float _transitionTime = 0.2f, bool _invulnerable = true)
     {
         SetScriptedAnimation(_name, _transitionTime);
         SetStopTime(_animationTime, true, true, _invulnerable);

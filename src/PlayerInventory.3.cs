@@ -200,7 +200,7 @@ public partial class PlayerInventory : MonoBehaviour
 	/// _launchEvents is passed on as the inverse to InventoryCloseLaunchEvent once the close fade
 	/// ends.
 	/// </summary>
-	public void ShowFiles(bool _show, bool _playSfx, bool _selectFile = true, bool _launchEvents = true)
+	public void ShowFiles(bool _show, bool _playSfx = true, bool _selectFile = true, bool _launchEvents = true)
 	{
 
 		if (StopInventory)

@@ -212,7 +212,7 @@ public partial class PlayerInventory : MonoBehaviour
         lastMapScrollPosition = MapScrollTrf.position;
     }
 
-    public void ShowMap(bool _show, bool _playSfx, bool _launchEvents = true)
+    public void ShowMap(bool _show, bool _playSfx = true, bool _launchEvents = true)
     {
         if (StopInventory)
             return;

@@ -1,6 +1,6 @@
 using MireZo;
 using DG.Tweening;
-using MasterManager;
+using static MasterManager;
 using Rewired;
 using System.Collections.Generic;
 using TMPro;
@@ -9,7 +9,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static InputManager;
-using static MasterManager.MasterManager;
+// using static MasterManager.MasterManager;
 using static Utils;
 
 public partial class PlayerInventory : MonoBehaviour {
@@ -203,7 +203,7 @@ public partial class PlayerInventory : MonoBehaviour {
 
 			Scene.Player.ShowStatus = false;
 
-			InputManager.ShowInfoButtons(new InfoButton("UI_Confirm", PlayerAction.Menu_Confirm_A),
+			MasterManager.InputManager.ShowInfoButtons(new InfoButton("UI_Confirm", PlayerAction.Menu_Confirm_A),
 				new InfoButton("UI_Back", PlayerAction.Menu_Back_B));
 			pickupTaken = false;
 			waitForNextFrame = true;
@@ -247,13 +247,13 @@ public partial class PlayerInventory : MonoBehaviour {
 				PickupYesOption.enabled = false;
 				PickupNoOption.enabled = false;
 				PickupCursorImage.enabled = false;
-				PickupText.text = LocalizationManager.GetString("UI_InventoryIsFull");
+				PickupText.text = MasterManager.LocalizationManager.GetString("UI_InventoryIsFull");
 				pickupObjectCanBeTaken = false;
 			} else {
 				PickupYesOption.enabled = true;
 				PickupNoOption.enabled = true;
 				PickupCursorImage.enabled = true;
-				PickupText.text = LocalizationManager.GetString("Interaction_TakeThis");
+				PickupText.text = MasterManager.LocalizationManager.GetString("Interaction_TakeThis");
 				pickupObjectCanBeTaken = true;
 			}
 
@@ -299,8 +299,8 @@ public partial class PlayerInventory : MonoBehaviour {
 			PickupCanvas.enabled = false;
 			PickupGroupAlpha.interactable = false;
 			PickupGroupAlpha.blocksRaycasts = false;
-			InputManager.ResetInputs();
-			InputManager.HideInfoButtons();
+			MasterManager.InputManager.ResetInputs();
+			MasterManager.InputManager.HideInfoButtons();
 			ShowPickup = false;
 
 			if (!Scene.Player.Cutscene) {
@@ -328,7 +328,7 @@ public partial class PlayerInventory : MonoBehaviour {
 
 	private void ShowInventoryInfoButtons() {
 		if (!selectingPuzzleItem)
-			InputManager.ShowInfoButtons(new InfoButton("UI_Move", PlayerAction.Menu_MoveItem),
+			MasterManager.InputManager.ShowInfoButtons(new InfoButton("UI_Move", PlayerAction.Menu_MoveItem),
 				new InfoButton("UI_Confirm", PlayerAction.Menu_Confirm_A),
 				new InfoButton("UI_Back", PlayerAction.Menu_Back_B));
 		else
@@ -336,7 +336,7 @@ public partial class PlayerInventory : MonoBehaviour {
 	}
 
 	private void ShowInventoryInfoButtonsNoMove() {
-		InputManager.ShowInfoButtons(new InfoButton("UI_Confirm", PlayerAction.Menu_Confirm_A),
+		MasterManager.InputManager.ShowInfoButtons(new InfoButton("UI_Confirm", PlayerAction.Menu_Confirm_A),
 			new InfoButton("UI_Back", PlayerAction.Menu_Back_B));
 	}
 
@@ -505,7 +505,7 @@ public partial class PlayerInventory : MonoBehaviour {
 			// so tab switches do not fire them.
 			DOTween.To(() => canvasAlpha, (x) => canvasAlpha = x, 0.0f, 0.25f).SetEase(Ease.OutCirc).SetUpdate(true).SetId(120).OnComplete(() => InventoryClose(_ignoreEvents));
 			Scene.Player.GameCamera.ToggleBlurFX(false);
-			InputManager.HideInfoButtons();
+			MasterManager.InputManager.HideInfoButtons();
 		}
 
 		if (!selectingPuzzleItem)

@@ -1,4 +1,4 @@
-using MLPAS_RunTime;
+// using MLPAS_RunTime;
 using System;
 using System.Collections.Generic;
 using TMPro;

@@ -1,10 +1,11 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using MasterManager;
+using static MasterManager;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using MireZo;
 
 public partial class PlayerInventory : MonoBehaviour
 {
@@ -853,7 +854,6 @@ public partial class PlayerInventory : MonoBehaviour
 	#endregion
 
 	#region Classes And Enums
-	public delegate void OnInventoryCloseEvent();
 
 	private enum SubMenuOption
 	{

@@ -6,7 +6,7 @@ using MireZo;
 
 using DG.Tweening;
 
-using MasterManager;
+using static MasterManager;
 using UnityEngine.Events;
 using UnityEngine.Serialization;
 
@@ -382,11 +382,6 @@ public partial class PlayerInventory : MonoBehaviour
     public CanvasGroup NotificationGroupFade;
     public Image NotificacionIcon;
     public TextMeshProUGUI NotificacionText;
-    private struct Notification
-    {
-        public Sprite Icon;
-        public string Text;
-    }
 
     public Sprite[] NotificationIcons;
 

@@ -371,3 +371,4 @@ public class RemoverAI : MonoBehaviour {
         if (!MasterManager.Scene.Player.DoingScriptedAnimation) Behaviour.EnableControllerCollision(false);
     }
 }
+public static class DamageIntensity { public const int Intense = 5, Hard = 10; }

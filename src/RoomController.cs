@@ -1,16 +1,16 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Space = UnityEngine.SpaceAttribute;
+// using Space = UnityEngine.SpaceAttribute;
 using UnityEngine.Events;
 using DG.Tweening;
 using UnityEngine.Serialization;
 using System;
 using UnityEngine.AI;
 using DG.Tweening.Core;
-using static AIGraph;
+// using static AIGraph;
 using MireZo;
-using AC;
+// using AC;
 using UnityEngine.Serialization;
 
 public class RoomController : MonoBehaviour {

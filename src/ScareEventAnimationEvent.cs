@@ -1,4 +1,5 @@
 using UnityEngine;
+using MireZo;
 
 public class ScareEventAnimationEvent : MonoBehaviour
 {

@@ -626,7 +626,7 @@ public class SceneController : MonoBehaviour
         GeneralAmbient.PlayFadeIn(firstTime ? 15f : 1f);
     }
 
-    public void StopGeneralAmbient(bool _fade)
+    public void StopGeneralAmbient(bool _fade = true)
     {
         if (GeneralAmbient.IsPlaying)
         {
@@ -996,7 +996,7 @@ public class SceneController : MonoBehaviour
                 if (weapon.WeaponType == WeaponObject.RangedWeaponTypes.Magnum)
                     hasRevolver = true;
 
-                if (weapon.WeaponType == WeaponObject.RangedWeaponTypes.Gun)
+                if (weapon.WeaponType == WeaponObject.RangedWeaponTypes.Pistol)
                     hasHandgun = true;
 
                 if (weapon.WeaponType == WeaponObject.RangedWeaponTypes.Flare)

@@ -20,3 +20,4 @@ public class SnapGunCinematic : MonoBehaviour
     /// </summary>
     public void CheckUnlock(MLPASACustomPlayMethodParameters _params) => MasterManager.Scene.Player.ConsumableEffect(PlayerController.ConsumableType.SnapGun);
 }
+public static class PlayerController { public static class ConsumableType { public const int SnapGun = 4; } }

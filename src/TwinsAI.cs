@@ -366,11 +366,11 @@ public class TwinsAI : MonoBehaviour
         // back to full speed.
         if (Behaviour.PlayerOnSight && Behaviour.PlayerDistance < 1.4f || Behaviour.CheckState(WanderState))
         {
-            MathTools.ExponentialLerp(ref Behaviour.MovementSpeedMultiplier, Behaviour.CheckState(WanderState) ? 0.5f : 0.4f);
+            MathTools.ExponentialLerp(ref Behaviour.MovementSpeedMultiplier, Behaviour.CheckState(WanderState) ? 0.5f : 0.4f, 10f);
         }
         else
         {
-            MathTools.ExponentialLerp(ref Behaviour.MovementSpeedMultiplier, 1f);
+            MathTools.ExponentialLerp(ref Behaviour.MovementSpeedMultiplier, 1f, 10f);
         }
     }
 

@@ -45,7 +45,7 @@ public class TypewriterEffect : MonoBehaviour
         }
     }
 
-    public void WriteText(UnityAction _OnAnimationEnd)
+    public void WriteText(UnityAction _OnAnimationEnd = null)
     {
         textRevealed = false;
 

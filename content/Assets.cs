@@ -1,0 +1,57 @@
+// Content: the game's data assets (databases, character, tips, localization packages) in their plainest working form.
+using System.IO;
+using System.Xml.Serialization;
+using UnityEngine;
+
+public static class Sprites
+{
+    /// <summary>Missing art: a named, blank sprite.</summary>
+    public static Sprite Blank(string name) => (Sprite)Kit.Blank(typeof(Sprite), name, null);
+}
+
+public static class Assets
+{
+    static ObjectDatabase database;
+    static ItemSpawnDatabase itemSpawnDatabase;
+    static CharacterData demoCharacter;
+    static TipsManager tips;
+
+    public static ObjectDatabase Database => database ??= MakeDatabase();
+    public static ItemSpawnDatabase ItemSpawnDatabase => itemSpawnDatabase ??= Kit.Asset<ItemSpawnDatabase>("Item Spawn Database");
+    public static CharacterData DemoCharacterData => demoCharacter ??= MakeCharacter();
+    public static TipsManager Tips => tips ??= MakeTips();
+
+    static ObjectDatabase MakeDatabase()
+    {
+        var db = Kit.Asset<ObjectDatabase>("Object Database");
+        Kit.Normalize(db);
+        return db;
+    }
+
+    static CharacterData MakeCharacter()
+    {
+        var c = Kit.Asset<CharacterData>("Demo Character Data");
+        c.FullName = "$CatherineRogue";
+        Kit.Normalize(c);
+        return c;
+    }
+
+    static TipsManager MakeTips()
+    {
+        var t = Kit.Asset<TipsManager>("Tips Manager");
+        Kit.Normalize(t);
+        return t;
+    }
+
+    /// <summary>A localization package read from the project's XML export (content/Localization/*.xml).</summary>
+    public static LocalizationPackage Localization(LocalizationManager.Language language, string file)
+    {
+        var pack = Kit.Asset<LocalizationPackage>("Localization " + language);
+        pack.Language = language;
+        using var s = typeof(Assets).Assembly.GetManifestResourceStream("Localization." + file + ".xml");
+        var data = (LocalizationData)new XmlSerializer(typeof(LocalizationData)).Deserialize(s);
+        foreach (var item in data.items)
+            pack.LocalizationStrings.Add(new LocalizationPackage.LocalizationString { Key = item.key, Value = item.value ?? string.Empty });
+        return pack;
+    }
+}

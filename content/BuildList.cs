@@ -1,0 +1,24 @@
+// Content: the build list of scenes, in build-index order, handed to the engine stand-in by start/.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class BuildList
+{
+    public static List<SceneDefinition> Scenes = new List<SceneDefinition>
+    {
+        new SceneDefinition { Name = "Init", Build = InitScene.Build },
+        new SceneDefinition { Name = "MainMenu", Build = MainMenuScene.Build },
+    };
+}
+
+public static class MainMenuScene
+{
+    public static void Build()
+    {
+        var cam = Kit.Go("Main Camera");
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>();
+        Kit.Go("MainMenuLauncher").AddComponent<MainMenuLauncher>();
+    }
+}

@@ -1,0 +1,74 @@
+// Stand-in for UnityEngine.AnimationCurve and Keyframe: keyed curves evaluated with Hermite interpolation.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time, value, inTangent, outTangent;
+        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+        List<Keyframe> m_Keys = new List<Keyframe>();
+        public AnimationCurve() { }
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+
+        public Keyframe[] keys
+        {
+            get => m_Keys.ToArray();
+            set { m_Keys = new List<Keyframe>(value ?? Array.Empty<Keyframe>()); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
+        }
+        public int length => m_Keys.Count;
+        public Keyframe this[int index] => m_Keys[index];
+
+        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
+        public int AddKey(Keyframe key)
+        {
+            int i = 0;
+            while (i < m_Keys.Count && m_Keys[i].time < key.time) i++;
+            if (i < m_Keys.Count && m_Keys[i].time == key.time) return -1;
+            m_Keys.Insert(i, key);
+            return i;
+        }
+        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
+        public int MoveKey(int index, Keyframe key) { m_Keys.RemoveAt(index); return AddKey(key); }
+
+        public float Evaluate(float time)
+        {
+            int n = m_Keys.Count;
+            if (n == 0) return 0f;
+            if (n == 1 || time <= m_Keys[0].time) return m_Keys[0].value;
+            if (time >= m_Keys[n - 1].time) return m_Keys[n - 1].value;
+            int i = 0;
+            while (time >= m_Keys[i + 1].time) i++;
+            Keyframe k0 = m_Keys[i], k1 = m_Keys[i + 1];
+            float dt = k1.time - k0.time;
+            if (dt <= 0f) return k1.value;
+            if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) return k0.value;
+            float t = (time - k0.time) / dt, t2 = t * t, t3 = t2 * t;
+            return (2f * t3 - 3f * t2 + 1f) * k0.value + (t3 - 2f * t2 + t) * k0.outTangent * dt
+                 + (-2f * t3 + 3f * t2) * k1.value + (t3 - t2) * k1.inTangent * dt;
+        }
+
+        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
+            => new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
+            float s = (valueEnd - valueStart) / (timeEnd - timeStart);
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, s), new Keyframe(timeEnd, valueEnd, s, 0f));
+        }
+        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+        }
+    }
+}

@@ -1,0 +1,342 @@
+// Stand-in for UnityEngine physics components: colliders as simple shapes, Rigidbody as a plain body, layers and hits.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
+        FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+    }
+    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2, ContinuousSpeculative = 3 }
+    public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
+    public enum PhysicMaterialCombine { Average = 0, Minimum = 2, Multiply = 1, Maximum = 3 }
+    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+
+    public class PhysicMaterial : Object
+    {
+        public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
+        public PhysicMaterialCombine frictionCombine, bounceCombine;
+        public PhysicMaterial() { }
+        public PhysicMaterial(string name) { this.name = name; }
+    }
+
+    public struct LayerMask
+    {
+        int m_Mask;
+        public int value { get => m_Mask; set => m_Mask = value; }
+        public static implicit operator int(LayerMask mask) => mask.m_Mask;
+        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+
+        // Layer table: Unity's builtin layers plus the numbered layers the game's code uses.
+        static readonly string[] names = new string[32];
+        static LayerMask()
+        {
+            names[0] = "Default"; names[1] = "TransparentFX"; names[2] = "Ignore Raycast"; names[4] = "Water"; names[5] = "UI";
+            names[8] = "Player"; names[9] = "Solid"; names[10] = "Interactable"; names[12] = "Enemy"; names[15] = "Dynamic";
+            names[17] = "Obstruction"; names[18] = "Mirror"; names[20] = "Trigger"; names[22] = "Floor"; names[23] = "Hitbox";
+            names[26] = "PlayerHurtbox"; names[27] = "Walls";
+        }
+        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
+        public static int NameToLayer(string layerName)
+        {
+            for (int i = 0; i < 32; i++) if (names[i] != null && names[i] == layerName) return i;
+            return -1;
+        }
+        public static int GetMask(params string[] layerNames)
+        {
+            int m = 0;
+            if (layerNames != null) foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
+            return m;
+        }
+        public override string ToString() => m_Mask.ToString();
+    }
+
+    public struct RaycastHit
+    {
+        internal Collider m_Collider;
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Vector3 barycentricCoordinate { get; set; }
+        public int triangleIndex => -1;
+        public Vector2 textureCoord => Vector2.zero;
+        public Collider collider => m_Collider;
+        public Transform transform { get { var rb = rigidbody; return rb != null ? rb.transform : m_Collider != null ? m_Collider.transform : null; } }
+        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
+    }
+
+    public struct ContactPoint
+    {
+        internal Vector3 m_Point, m_Normal; internal Collider m_This, m_Other; internal float m_Separation;
+        public Vector3 point => m_Point;
+        public Vector3 normal => m_Normal;
+        public Collider thisCollider => m_This;
+        public Collider otherCollider => m_Other;
+        public float separation => m_Separation;
+    }
+
+    public class Collision
+    {
+        internal Collider m_Collider; internal Vector3 m_RelativeVelocity, m_Impulse; internal ContactPoint[] m_Contacts = new ContactPoint[0];
+        public Collider collider => m_Collider;
+        public GameObject gameObject => m_Collider != null ? m_Collider.gameObject : null;
+        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
+        public Transform transform => rigidbody != null ? rigidbody.transform : m_Collider != null ? m_Collider.transform : null;
+        public Vector3 relativeVelocity => m_RelativeVelocity;
+        public Vector3 impulse => m_Impulse;
+        public ContactPoint[] contacts => m_Contacts;
+        public int contactCount => m_Contacts.Length;
+        public ContactPoint GetContact(int index) => m_Contacts[index];
+        public int GetContacts(ContactPoint[] contacts) { int n = Math.Min(contacts.Length, m_Contacts.Length); Array.Copy(m_Contacts, contacts, n); return n; }
+    }
+
+    public class ControllerColliderHit
+    {
+        internal CharacterController m_Controller; internal Collider m_Collider; internal Vector3 m_Point, m_Normal, m_MoveDirection; internal float m_MoveLength;
+        public CharacterController controller => m_Controller;
+        public Collider collider => m_Collider;
+        public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
+        public GameObject gameObject => m_Collider != null ? m_Collider.gameObject : null;
+        public Transform transform => m_Collider != null ? m_Collider.transform : null;
+        public Vector3 point => m_Point;
+        public Vector3 normal => m_Normal;
+        public Vector3 moveDirection => m_MoveDirection;
+        public float moveLength => m_MoveLength;
+    }
+
+    public class Collider : Component
+    {
+        bool m_Enabled = true;
+        public Collider() { PhysicsWorld.Register(this); }
+        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
+        public bool isTrigger { get; set; }
+        public float contactOffset { get; set; } = 0.01f;
+        public PhysicMaterial sharedMaterial { get; set; }
+        public PhysicMaterial material { get => sharedMaterial; set => sharedMaterial = value; }
+        public bool providesContacts { get; set; }
+        public Rigidbody attachedRigidbody => this == null ? null : GetComponentInParent<Rigidbody>();
+
+        internal virtual PhysShape Shape() => default;
+        internal PhysShape ShapeAt(Vector3 pos, Quaternion rot)
+        {
+            // The shape as if the transform stood at pos/rot (for ComputePenetration).
+            Transform t = transform;
+            Vector3 p0 = t.position; Quaternion q0 = t.rotation;
+            PhysShape s = Shape();
+            Quaternion dq = rot * Quaternion.Inverse(q0);
+            s.center = pos + dq * (s.center - p0); s.a = pos + dq * (s.a - p0); s.b = pos + dq * (s.b - p0); s.rot = dq * s.rot;
+            return s;
+        }
+        internal bool IsLive => this != null && m_Enabled && gameObject is GameObject g && g.Live && g.activeInHierarchy;
+        internal static float MaxAbs(Vector3 v) => Math.Max(Math.Abs(v.x), Math.Max(Math.Abs(v.y), Math.Abs(v.z)));
+        internal static Vector3 Abs(Vector3 v) => new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z));
+
+        public Bounds bounds => IsLive ? Shape().Aabb() : new Bounds(Vector3.zero, Vector3.zero);
+        public Vector3 ClosestPoint(Vector3 position) => PhysMath.ClosestPoint(Shape(), position);
+        public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = default;
+            if (!IsLive || !PhysMath.Cast(Shape(), ray.origin, ray.direction, 0f, maxDistance, out float t, out Vector3 n, out Vector3 p)) return false;
+            hitInfo = new RaycastHit { m_Collider = this, point = p, normal = n, distance = t };
+            return true;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
+        internal override PhysShape Shape()
+        {
+            Transform t = transform;
+            return PhysShape.Box(t.TransformPoint(center), t.rotation, Abs(Vector3.Scale(size, t.lossyScale)) * 0.5f);
+        }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        internal override PhysShape Shape()
+        {
+            Transform t = transform;
+            return PhysShape.Sphere(t.TransformPoint(center), radius * MaxAbs(t.lossyScale));
+        }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public int direction { get; set; } = 1;
+        internal override PhysShape Shape() => CapsuleShape(transform, center, radius, height, direction);
+
+        internal static PhysShape CapsuleShape(Transform t, Vector3 center, float radius, float height, int direction)
+        {
+            Vector3 s = Abs(t.lossyScale);
+            int d = Mathf.Clamp(direction, 0, 2);
+            float axisScale = s[d], radScale = Math.Max(s[(d + 1) % 3], s[(d + 2) % 3]);
+            float r = radius * radScale, half = Math.Max(0f, height * axisScale * 0.5f - r);
+            Vector3 axis = Vector3.zero; axis[d] = 1f;
+            Vector3 w = (t.rotation * axis).normalized, c = t.TransformPoint(center);
+            return PhysShape.Capsule(c - w * half, c + w * half, r);
+        }
+    }
+
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
+        public bool convex { get; set; }
+        public MeshColliderCookingOptions cookingOptions { get; set; }
+        internal override PhysShape Shape()
+        {
+            if (sharedMesh == null) return default;
+            Transform t = transform;
+            Bounds b = sharedMesh.bounds;
+            return PhysShape.Box(t.TransformPoint(b.center), t.rotation, Abs(Vector3.Scale(b.extents, t.lossyScale)));
+        }
+    }
+
+    [Flags] public enum MeshColliderCookingOptions { None = 0, CookForFasterSimulation = 2, EnableMeshCleaning = 4, WeldColocatedVertices = 8, UseFastMidphase = 16 }
+
+    public class CharacterController : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public float slopeLimit { get; set; } = 45f;
+        public float stepOffset { get; set; } = 0.3f;
+        public float skinWidth { get; set; } = 0.08f;
+        public float minMoveDistance { get; set; } = 0.001f;
+        public bool detectCollisions { get; set; } = true;
+        public bool enableOverlapRecovery { get; set; } = true;
+        public Vector3 velocity { get; private set; }
+        public bool isGrounded { get; private set; }
+        public CollisionFlags collisionFlags { get; private set; }
+        internal override PhysShape Shape() => CapsuleCollider.CapsuleShape(transform, center, radius, height, 1);
+
+        public CollisionFlags Move(Vector3 motion)
+        {
+            float dt = Time.deltaTime;
+            transform.position += motion;
+            velocity = dt > 0f ? motion / dt : Vector3.zero;
+            isGrounded = motion.y <= 0f;
+            collisionFlags = isGrounded ? CollisionFlags.Below : CollisionFlags.None;
+            return collisionFlags;
+        }
+
+        public bool SimpleMove(Vector3 speed)
+        {
+            speed.y = 0f;
+            Move(speed * Time.deltaTime);
+            velocity = speed;
+            isGrounded = true;
+            return true;
+        }
+    }
+
+    public class Rigidbody : Component
+    {
+        public Rigidbody() { PhysicsWorld.Register(this); }
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public bool isKinematic { get; set; }
+        public bool useGravity { get; set; } = true;
+        public float mass { get; set; } = 1f;
+        public float drag { get; set; }
+        public float angularDrag { get; set; } = 0.05f;
+        public float maxAngularVelocity { get; set; } = 7f;
+        public float maxDepenetrationVelocity { get; set; } = 1e10f;
+        public float sleepThreshold { get; set; } = 0.005f;
+        public bool detectCollisions { get; set; } = true;
+        public RigidbodyConstraints constraints { get; set; }
+        public bool freezeRotation
+        {
+            get => (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation;
+            set => constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation;
+        }
+        public RigidbodyInterpolation interpolation { get; set; }
+        public CollisionDetectionMode collisionDetectionMode { get; set; }
+        public Vector3 centerOfMass { get; set; }
+        public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
+        public Vector3 inertiaTensor { get; set; } = Vector3.one;
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+
+        internal Vector3 m_Force, m_Torque, m_PreContact;
+        internal bool m_Sleeping, m_HasMoveTarget, m_HasRotTarget;
+        internal Vector3 m_MoveTarget;
+        internal Quaternion m_RotTarget;
+
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic) return;
+            m_Sleeping = false;
+            float m = mass > 0f ? mass : 1f, dt = Time.fixedDeltaTime;
+            switch (mode)
+            {
+                case ForceMode.Force: m_Force += force / m; break;
+                case ForceMode.Acceleration: m_Force += force; break;
+                case ForceMode.Impulse: velocity += force / m; break;
+                case ForceMode.VelocityChange: velocity += force; break;
+            }
+        }
+        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
+        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
+        {
+            AddForce(force, mode);
+            AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
+        }
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
+        {
+            Vector3 d = worldCenterOfMass - explosionPosition;
+            float dist = d.magnitude;
+            if (explosionRadius > 0f && dist > explosionRadius) return;
+            float k = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
+            Vector3 dir = (dist > 1e-5f ? d / dist : Vector3.up) + Vector3.up * upwardsModifier;
+            AddForce(dir.normalized * explosionForce * k, mode);
+        }
+        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic) return;
+            m_Sleeping = false;
+            float m = mass > 0f ? mass : 1f;
+            switch (mode)
+            {
+                case ForceMode.Force: m_Torque += torque / m; break;
+                case ForceMode.Acceleration: m_Torque += torque; break;
+                case ForceMode.Impulse: angularVelocity += torque / m; break;
+                case ForceMode.VelocityChange: angularVelocity += torque; break;
+            }
+        }
+        public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddTorque(new Vector3(x, y, z), mode);
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => AddTorque(transform.TransformDirection(torque), mode);
+        public void MovePosition(Vector3 position) { m_MoveTarget = position; m_HasMoveTarget = true; }
+        public void MoveRotation(Quaternion rot) { m_RotTarget = rot; m_HasRotTarget = true; }
+        public void Sleep() { m_Sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; }
+        public void WakeUp() => m_Sleeping = false;
+        public bool IsSleeping() => m_Sleeping;
+        public Vector3 GetPointVelocity(Vector3 worldPoint) => velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass);
+        public Vector3 ClosestPointOnBounds(Vector3 position)
+        {
+            Vector3 best = position; float bd = float.MaxValue;
+            foreach (var c in GetComponentsInChildren<Collider>())
+            {
+                if (c.attachedRigidbody != this) continue;
+                Vector3 p = c.ClosestPointOnBounds(position); float d = (p - position).sqrMagnitude;
+                if (d < bd) { bd = d; best = p; }
+            }
+            return best;
+        }
+        public void ResetCenterOfMass() => centerOfMass = Vector3.zero;
+        public void ResetInertiaTensor() => inertiaTensor = Vector3.one;
+    }
+}
