@@ -43,15 +43,23 @@ public static class Assets
         return t;
     }
 
-    /// <summary>A localization package read from the project's XML export (content/Localization/*.xml).</summary>
+    /// <summary>
+    /// A localization package read from the project's XML exports: every content/Localization/{file}.*.xml
+    /// (one file per area of the game) for that language.
+    /// </summary>
     public static LocalizationPackage Localization(LocalizationManager.Language language, string file)
     {
         var pack = Kit.Asset<LocalizationPackage>("Localization " + language);
         pack.Language = language;
-        using var s = typeof(Assets).Assembly.GetManifestResourceStream("Localization." + file + ".xml");
-        var data = (LocalizationData)new XmlSerializer(typeof(LocalizationData)).Deserialize(s);
-        foreach (var item in data.items)
-            pack.LocalizationStrings.Add(new LocalizationPackage.LocalizationString { Key = item.key, Value = item.value ?? string.Empty });
+        var asm = typeof(Assets).Assembly;
+        foreach (var res in asm.GetManifestResourceNames())
+        {
+            if (!res.StartsWith("Localization." + file + ".")) continue;
+            using var s = asm.GetManifestResourceStream(res);
+            var data = (LocalizationData)new XmlSerializer(typeof(LocalizationData)).Deserialize(s);
+            foreach (var item in data.items)
+                pack.LocalizationStrings.Add(new LocalizationPackage.LocalizationString { Key = item.key, Value = item.value ?? string.Empty });
+        }
         return pack;
     }
 }

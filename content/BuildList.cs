@@ -9,6 +9,10 @@ public static class BuildList
     {
         new SceneDefinition { Name = "Init", Build = InitScene.Build },
         new SceneDefinition { Name = "MainMenu", Build = MainMenuScene.Build },
+        new SceneDefinition { Name = "CharacterSelect", Build = CharacterSelectScene.Build },
+        new SceneDefinition { Name = "Intro", Build = IntroScene.Build },
+        new SceneDefinition { Name = "Generator", Build = GeneratorScene.Build },
+        new SceneDefinition { Name = "Mansion", Build = MansionScene.Build },
     };
 }
 

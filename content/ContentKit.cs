@@ -40,6 +40,7 @@ public static class Kit
     {
         var t = Text(name, parent);
         var l = t.gameObject.AddComponent<LocalizedText>();
+        l.TextComponent = t;
         Set(l, "stringKey", key);
         return l;
     }
@@ -132,14 +133,16 @@ public static class Kit
     /// named after the field holding that component, or a blank asset. Only for references that
     /// merely show something.
     /// </summary>
-    public static void Blanks(Component c, params string[] except)
+    public static void Blanks(Component c, params string[] except) => Blanks(c, c.transform, except);
+
+    public static void Blanks(Component c, Transform parent, params string[] except)
     {
         for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             foreach (var f in t.GetFields(All | BindingFlags.DeclaredOnly))
             {
                 if (!Serialized(f) || Array.IndexOf(except, f.Name) >= 0) continue;
                 if (f.GetValue(c) is UnityEngine.Object o && o != null) continue;
-                var b = Blank(f.FieldType, f.Name, c.transform);
+                var b = Blank(f.FieldType, f.Name, parent);
                 if (b != null) f.SetValue(c, b);
             }
     }

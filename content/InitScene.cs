@@ -65,7 +65,9 @@ public static class InitScene
 
         var tips = Kit.Add<UITips>("UITips", root.transform);
         tips.Manager = Assets.Tips;
-        Kit.Blanks(tips);
+        tips.AlphaGroup = Kit.Ui("AlphaGroup", tips.transform).AddComponent<CanvasGroup>();
+        tips.AlphaGroup.alpha = 0;
+        Kit.Blanks(tips, tips.AlphaGroup.transform);
 
         MenuBuilder.Build(root.transform);
         Kit.NormalizeAll(root);

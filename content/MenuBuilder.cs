@@ -15,6 +15,7 @@ public static class MenuBuilder
         o.NameKey = key;
         o.Text = Kit.Text("Text", go.transform);
         o.LocalizedTxt = o.Text.gameObject.AddComponent<LocalizedText>();
+        o.LocalizedTxt.TextComponent = o.Text;
         o.EvtTrigger = go.AddComponent<EventTrigger>();
         o.Trf = go.transform;
         o.ChangeTextColorOnSelection = true;
@@ -152,9 +153,8 @@ public static class MenuBuilder
         menu.OptionTabs = tabs;
         menu.SelectorParameters = sel;
         menu.SliderParameters = sld;
-        menu.QuickStartInfo = Kit.Text("QuickStartInfo", tabTrf[0], "");
-        menu.QuickStartInfo.gameObject.AddComponent<LocalizedText>();
-        Kit.Set(menu.QuickStartInfo.GetComponent<LocalizedText>(), "stringKey", "UI_QuickStartInfo");
+        menu.QuickStartInfo = Kit.LText("QuickStartInfo", tabTrf[0], "UI_QuickStartInfo").TextComponent;
+        menu.GamepadImg = Kit.Ui("GamepadImg", tabTrf[2]).AddComponent<Image>();
 
         // Confirmation and keybinding dialogs.
         menu.ConfirmationMsgGroup = Group("ConfirmationMsg", canvas.transform);
@@ -191,6 +191,8 @@ public static class MenuBuilder
         menu.FilesItemRef = item;
         menu.FilesMaskTopPoint = (RectTransform)Kit.Ui("MaskTop", ft).transform;
         menu.FilesMaskBottomPoint = (RectTransform)Kit.Ui("MaskBottom", ft).transform;
+        menu.PreviewImg = Kit.Ui("PreviewImg", ft).AddComponent<Image>();
+        menu.ButtonsBackImg = Kit.Ui("ButtonsBackImg", ft).AddComponent<Image>();
         menu.Title = Kit.LText("Title", ft, "");
         menu.Content = Kit.LText("Content", ft, "");
         menu.Pages = Kit.Text("Pages", ft);
@@ -210,6 +212,8 @@ public static class MenuBuilder
         menu.CreditsGO = Kit.Ui("Credits", canvas.transform, false);
         menu.CreditsText = Kit.Text("CreditsText", menu.CreditsGO.transform, "");
         menu.CreditsTextTrf = menu.CreditsText.transform;
+        menu.RuleOfThirdsImg = Kit.Ui("RuleOfThirds", canvas.transform).AddComponent<Image>();
+        menu.RuleOfThirdsImg.enabled = false;
         Kit.Blanks(menu);
         return menu;
     }

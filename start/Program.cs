@@ -1,5 +1,9 @@
 // The start: hands the content's build list of scenes to the headless player loop and runs it.
 public static class Program
 {
-    public static int Main(string[] args) => UnityEngine.HeadlessPlayer.Run(args, BuildList.Scenes);
+    public static int Main(string[] args)
+    {
+        GameCommands.Register();
+        return UnityEngine.HeadlessPlayer.Run(args, BuildList.Scenes);
+    }
 }

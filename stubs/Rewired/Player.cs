@@ -56,7 +56,7 @@ namespace Rewired
         float Evaluate(InputAction a)
         {
             float v = 0f;
-            if (controllers.maps.AnyEnabledInCategory(a.categoryId))
+            if (controllers.maps.maps.Exists(m => m.enabled && m.ContainsAction(a.id)))
                 foreach (var (n, sign) in a.commandNames) v += HeadlessInput.GetAction(n) * sign;
             if (v == 0f)
                 foreach (var m in controllers.maps.maps)
@@ -174,7 +174,6 @@ namespace Rewired
             internal readonly List<ControllerMap> maps = new List<ControllerMap>();
             internal MapHelper(Player player) { this.player = player; }
 
-            internal bool AnyEnabledInCategory(int categoryId) => maps.Exists(m => m.enabled && m.categoryId == categoryId);
 
             public int mapCount => maps.Count;
             public IEnumerable<ControllerMap> GetAllMaps() => maps.ToArray();

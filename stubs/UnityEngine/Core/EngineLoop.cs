@@ -85,7 +85,7 @@ namespace UnityEngine
             try { return build(); }
             finally { creationStack.Pop(); }
         }
-        public static bool IsPrefab(GameObject go) => go != null && go.RootScene == prefabScene;
+        public static bool IsPrefab(GameObject go) => go != null && (go.RootScene == prefabScene || (go.born != null && go.born.isPrefab));
 
         public static bool Building => creationStack.Count > 0;
         internal static SceneData CreationScene => creationStack.Count > 0 ? creationStack.Peek() : SceneManager.ActiveData ?? SceneManager.ddol;
@@ -452,6 +452,9 @@ namespace UnityEngine
             var g = target as GameObject ?? (target as Component)?.go;
             if (g is null) return;
             if (g.tr.parentT is not null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects."); return; }
+            var s = g.sceneData;
+            if (s != null && s.isPrefab) return;
+            if (s != null && s.building) { s.pendingDdol.Add(g); return; }
             g.sceneData = SceneManager.ddol;
         }
 

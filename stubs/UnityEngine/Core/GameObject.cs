@@ -13,7 +13,7 @@ namespace UnityEngine
         internal readonly List<Component> comps = new List<Component>();
         internal Transform tr;
         internal bool m_Active = true;
-        internal SceneData sceneData;
+        internal SceneData sceneData, born;
         string m_Tag = "Untagged";
         public int layer;
         public bool isStatic;
@@ -26,6 +26,7 @@ namespace UnityEngine
             tr.go = this;
             comps.Add(tr);
             sceneData = EngineLoop.CreationScene;
+            if (sceneData != null && (sceneData.building || sceneData.isPrefab)) born = sceneData;
             EngineLoop.RegisterObject(this);
         }
         public GameObject(string name, params Type[] components) : this(name)
@@ -48,7 +49,14 @@ namespace UnityEngine
         public bool CompareTag(string tag) => m_Tag == tag;
         public Scene scene => new Scene(RootScene);
         internal SceneData RootScene => tr.root.go.sceneData;
-        internal bool Live { get { var s = RootScene; return s != null && s.live && !m_Destroyed; } }
+        internal bool Live
+        {
+            get
+            {
+                var s = RootScene;
+                return s != null && s.live && !m_Destroyed && (born == null || (!born.building && !born.isPrefab));
+            }
+        }
 
         public void SetActive(bool value)
         {

@@ -137,8 +137,9 @@ namespace UnityEngine
                 case "frames": EngineLoop.RunFrames((int)Num(a, 0, 1f)); return "";
                 case "press":
                 {
-                    var act = Need(a, "ACTION");
-                    HeadlessInput.SetAction(act, 1f); EngineLoop.RunFrames(1);
+                    bool valued = a.Length >= 2 && float.TryParse(a[a.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out _);
+                    var act = Need(valued ? a[..^1] : a, "ACTION");
+                    HeadlessInput.SetAction(act, valued ? Num(a, a.Length - 1, 1f) : 1f); EngineLoop.RunFrames(1);
                     HeadlessInput.SetAction(act, 0f); EngineLoop.RunFrames(1);
                     return "";
                 }

@@ -34,6 +34,7 @@ namespace UnityEngine
         public string name;
         public int buildIndex;
         public bool loaded, valid, building, isPrefab, unloading;
+        public readonly List<GameObject> pendingDdol = new List<GameObject>();
         public bool live => loaded && !building && !isPrefab;
     }
 }
@@ -255,9 +256,12 @@ namespace UnityEngine.SceneManagement
             catch (Exception e) { EngineLoop.LogException(e); }
             finally { EngineLoop.PopCreation(); data.building = false; }
             loaded.Add(data);
+            foreach (var g in data.pendingDdol) if (!g.m_Destroyed && g.sceneData == data && g.transform.parent is null) g.sceneData = ddol;
+            data.pendingDdol.Clear();
             if (mode == LoadSceneMode.Single || active == null) SetActive(data);
             var list = new List<Behaviour>();
-            foreach (var r in new List<GameObject>(EngineLoop.Roots(data))) list.AddRange(EngineLoop.Collect(r, false));
+            foreach (var g in EngineLoop.objects.ToArray())
+                if (g.born == data && !g.m_Destroyed) foreach (var c in g.comps) if (c is Behaviour b) list.Add(b);
             EngineLoop.AwakePass(list);
             try { sceneLoaded?.Invoke(new Scene(data), mode); } catch (Exception e) { EngineLoop.LogException(e); }
         }

@@ -6,10 +6,7 @@ namespace UnityEngine
 {
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
     public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
     public enum AnimatorConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
-    public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, LeftHand = 2, RightHand = 3 }
-    public enum AvatarIKHint { LeftKnee = 0, RightKnee = 1, LeftElbow = 2, RightElbow = 3 }
 
     public class AnimationEvent
     {
@@ -124,17 +121,6 @@ namespace UnityEngine
         }
     }
 
-    public class AnimatorOverrideController : RuntimeAnimatorController
-    {
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller)
-        {
-            runtimeAnimatorController = controller;
-            if (controller != null) { states = controller.states; transitions = controller.transitions; layerNames = controller.layerNames; layerWeights = controller.layerWeights; }
-        }
-    }
-
     public struct AnimatorStateInfo
     {
         internal int m_Full, m_Short, m_Tag; internal float m_Norm, m_Length, m_Speed, m_SpeedMul; internal bool m_Loop;
@@ -158,28 +144,6 @@ namespace UnityEngine
         public float weight => m_Weight;
     }
 
-    public struct AnimatorTransitionInfo
-    {
-        public int fullPathHash => 0;
-        public int nameHash => 0;
-        public int userNameHash => 0;
-        public float normalizedTime => 0f;
-        public float duration => 0f;
-        public bool anyState => false;
-        public bool IsName(string name) => false;
-        public bool IsUserName(string name) => false;
-    }
-
-    public class AnimatorControllerParameter
-    {
-        public string name { get; set; }
-        public int nameHash => Animator.StringToHash(name);
-        public AnimatorControllerParameterType type { get; set; }
-        public float defaultFloat { get; set; }
-        public int defaultInt { get; set; }
-        public bool defaultBool { get; set; }
-    }
-
     public class Animator : Behaviour
     {
         public static event Action<Animator, AnimationEvent> AnimatorEventFired;
@@ -193,25 +157,7 @@ namespace UnityEngine
         public bool keepAnimatorStateOnDisable { get; set; }
         public bool fireEvents { get; set; } = true;
         public bool logWarnings { get; set; } = true;
-        public bool stabilizeFeet { get; set; }
-        public bool layersAffectMassCenter { get; set; }
-        public bool isHuman => false;
-        public bool hasRootMotion => false;
-        public bool hasBoundPlayables => false;
         public bool isInitialized => m_Controller != null;
-        public bool isOptimizable => false;
-        public float humanScale => 1f;
-        public Vector3 deltaPosition => Vector3.zero;
-        public Quaternion deltaRotation => Quaternion.identity;
-        public Vector3 velocity => Vector3.zero;
-        public Vector3 angularVelocity => Vector3.zero;
-        public Vector3 rootPosition { get => transform.position; set => transform.position = value; }
-        public Quaternion rootRotation { get => transform.rotation; set => transform.rotation = value; }
-        public Vector3 bodyPosition { get => transform.position; set { } }
-        public Quaternion bodyRotation { get => transform.rotation; set { } }
-        public float playbackTime { get; set; }
-        public float recorderStartTime { get; set; }
-        public float recorderStopTime { get; set; }
 
         public static int StringToHash(string name)
         {
@@ -369,24 +315,6 @@ namespace UnityEngine
         public void SetTrigger(int id) => R.triggers.Add(id);
         public void ResetTrigger(string name) => R.triggers.Remove(StringToHash(name));
         public void ResetTrigger(int id) => R.triggers.Remove(id);
-        public bool IsParameterControlledByCurve(string name) => false;
-        public bool IsParameterControlledByCurve(int id) => false;
-        public int parameterCount => parameters.Length;
-        public AnimatorControllerParameter[] parameters
-        {
-            get
-            {
-                var r = R; var l = new List<AnimatorControllerParameter>();
-                if (m_Controller != null)
-                    foreach (var t in m_Controller.transitions)
-                        foreach (var c in t.conditions)
-                            if (c?.parameter != null && !l.Exists(p => p.name == c.parameter))
-                                l.Add(new AnimatorControllerParameter { name = c.parameter, type = c.mode == AnimatorConditionMode.If || c.mode == AnimatorConditionMode.IfNot ? AnimatorControllerParameterType.Bool : AnimatorControllerParameterType.Float });
-                return l.ToArray();
-            }
-        }
-        public AnimatorControllerParameter GetParameter(int index) => parameters[index];
-
         // Layers and state info
         public int layerCount => R.layers.Length;
         public string GetLayerName(int layerIndex) => m_Controller != null ? m_Controller.LayerName(layerIndex) : layerIndex == 0 ? "Base Layer" : "Layer " + layerIndex;
@@ -412,52 +340,37 @@ namespace UnityEngine
             };
         }
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
-        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) => default;
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
             var lr = Layer(layerIndex);
             return lr.state == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { m_Clip = lr.state.Clip(), m_Weight = 1f } };
         }
-        public int GetCurrentAnimatorClipInfoCount(int layerIndex) => GetCurrentAnimatorClipInfo(layerIndex).Length;
-        public AnimatorClipInfo[] GetNextAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
-        public int GetNextAnimatorClipInfoCount(int layerIndex) => 0;
 
         public void Rebind() { m_Run = null; }
-        public void WriteDefaultValues() { }
-        public void StopPlayback() { }
-        public void StartPlayback() { }
-        public void StartRecording(int frameCount) { }
-        public void StopRecording() { }
         public Transform GetBoneTransform(HumanBodyBones humanBoneId) => null;
         public void SetLookAtPosition(Vector3 lookAtPosition) { }
         public void SetLookAtWeight(float weight, float bodyWeight = 0f, float headWeight = 1f, float eyesWeight = 0f, float clampWeight = 0.5f) { }
-        public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { }
-        public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }
-        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { }
-        public void SetIKRotationWeight(AvatarIKGoal goal, float value) { }
-        public void SetIKHintPosition(AvatarIKHint hint, Vector3 hintPosition) { }
-        public void SetIKHintPositionWeight(AvatarIKHint hint, float value) { }
-        public Vector3 GetIKPosition(AvatarIKGoal goal) => transform.position;
-        public Quaternion GetIKRotation(AvatarIKGoal goal) => transform.rotation;
-        public void MatchTarget(Vector3 matchPosition, Quaternion matchRotation, AvatarTarget targetBodyPart, MatchTargetWeightMask weightMask, float startNormalizedTime, float targetNormalizedTime = 1f) { }
-        public void InterruptMatchTarget(bool completeMatch = true) { }
-        public bool isMatchingTarget => false;
-        public T GetBehaviour<T>() where T : StateMachineBehaviour => null;
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour => new T[0];
-
         // Loop
         void OnDisable() { if (!keepAnimatorStateOnDisable) m_NeedsReset = true; }
         void OnEnable() { if (m_NeedsReset) { m_NeedsReset = false; m_Run = null; } }
 
-        void Update()
+        // Animators advance after all Update calls (and, in AnimatePhysics mode, after each fixed step), as in Unity.
+        static readonly List<Animator> all = new List<Animator>();
+        static bool hooked;
+        public Animator()
         {
-            if (updateMode == AnimatorUpdateMode.AnimatePhysics) return;
-            Advance(updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
+            if (!hooked) { hooked = true; EngineLoop.PostUpdate += () => Tick(false); EngineLoop.PostFixedUpdate += () => Tick(true); }
+            all.Add(this);
         }
 
-        void FixedUpdate()
+        static void Tick(bool fixedStep)
         {
-            if (updateMode == AnimatorUpdateMode.AnimatePhysics) Advance(Time.fixedDeltaTime);
+            all.RemoveAll(a => a.m_Destroyed);
+            foreach (var a in all.ToArray())
+            {
+                if (!a.isActiveAndEnabled || (a.updateMode == AnimatorUpdateMode.AnimatePhysics) != fixedStep) continue;
+                a.Advance(fixedStep ? Time.fixedDeltaTime : a.updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
+            }
         }
 
         float SpeedMul(AnimatorStateData st) => string.IsNullOrEmpty(st.speedParameter) ? 1f : GetFloat(st.speedParameter);
@@ -579,21 +492,6 @@ namespace UnityEngine
         Hips = 0, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head,
         LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand,
         LeftToes, RightToes, LeftEye, RightEye, Jaw, UpperChest = 54, LastBone = 55
-    }
-
-    public enum AvatarTarget { Root = 0, Body = 1, LeftFoot = 2, RightFoot = 3, LeftHand = 4, RightHand = 5 }
-    public struct MatchTargetWeightMask
-    {
-        public MatchTargetWeightMask(Vector3 positionXYZWeight, float rotationWeight) { this.positionXYZWeight = positionXYZWeight; this.rotationWeight = rotationWeight; }
-        public Vector3 positionXYZWeight { get; set; }
-        public float rotationWeight { get; set; }
-    }
-
-    public abstract class StateMachineBehaviour : ScriptableObject
-    {
-        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     // Calls an animation event's function on every MonoBehaviour of a GameObject with the matching parameter.

@@ -33,8 +33,6 @@ namespace UnityEngine
         public bool UnloadAudioData() => true;
         public bool GetData(float[] data, int offsetSamples) => true;
         public bool SetData(float[] data, int offsetSamples) => true;
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, length = frequency > 0 ? lengthSamples / (float)frequency : 0f };
     }
 
     // Silent: "playing" lasts the clip's length (times pitch) of game time, or forever when looping.
@@ -97,41 +95,18 @@ namespace UnityEngine
         public void UnPause() { if (m_Paused) { m_Start += Now - m_PausedAt; m_Paused = false; } }
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f) { }
-        public void GetOutputData(float[] samples, int channel) { if (samples != null) Array.Clear(samples, 0, samples.Length); }
-        public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { if (samples != null) Array.Clear(samples, 0, samples.Length); }
 
         void OnEnable() { if (playOnAwake && clip != null && !m_Started) Play(); m_Started = true; }
         void OnDisable() { m_Playing = false; m_Paused = false; m_Started = false; }
     }
-
-    public enum FFTWindow { Rectangular = 0, Triangle = 1, Hamming = 2, Hanning = 3, Blackman = 4, BlackmanHarris = 5 }
 
     public class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
         public static bool pause { get; set; }
         public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
-        public static void GetOutputData(float[] samples, int channel) { if (samples != null) Array.Clear(samples, 0, samples.Length); }
-        public static void GetSpectrumData(float[] samples, int channel, FFTWindow window) { if (samples != null) Array.Clear(samples, 0, samples.Length); }
     }
 
-    public class AudioReverbZone : Behaviour
-    {
-        public float minDistance { get; set; } = 10f;
-        public float maxDistance { get; set; } = 15f;
-        public AudioReverbPreset reverbPreset { get; set; } = AudioReverbPreset.Generic;
-    }
-
-    public class AudioReverbFilter : Behaviour
-    {
-        public AudioReverbPreset reverbPreset { get; set; } = AudioReverbPreset.User;
-    }
-
-    public class AudioLowPassFilter : Behaviour
-    {
-        public float cutoffFrequency { get; set; } = 5000f;
-        public float lowpassResonanceQ { get; set; } = 1f;
-    }
 }
 
 namespace UnityEngine.Audio

@@ -75,7 +75,6 @@ namespace UnityEngine
             }
         }
         public static int allCamerasCount => allCameras.Length;
-        public static int GetAllCameras(Camera[] cameras) { var a = allCameras; int n = Math.Min(a.Length, cameras.Length); Array.Copy(a, cameras, n); return n; }
 
         public void Render() { }
         public void RenderWithShader(Shader shader, string replacementTag) { }
@@ -88,9 +87,6 @@ namespace UnityEngine
             depth = other.depth; orthographic = other.orthographic; orthographicSize = other.orthographicSize; backgroundColor = other.backgroundColor;
             clearFlags = other.clearFlags; rect = other.rect; targetTexture = other.targetTexture;
         }
-        public void AddCommandBuffer(Rendering.CameraEvent evt, Rendering.CommandBuffer buffer) { }
-        public void RemoveCommandBuffer(Rendering.CameraEvent evt, Rendering.CommandBuffer buffer) { }
-        public void RemoveAllCommandBuffers() { }
 
         float TanHalf => (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 

@@ -14,16 +14,7 @@ namespace UnityEngine
     }
     public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2, ContinuousSpeculative = 3 }
     public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
-    public enum PhysicMaterialCombine { Average = 0, Minimum = 2, Multiply = 1, Maximum = 3 }
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-
-    public class PhysicMaterial : Object
-    {
-        public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
-        public PhysicMaterialCombine frictionCombine, bounceCombine;
-        public PhysicMaterial() { }
-        public PhysicMaterial(string name) { this.name = name; }
-    }
 
     public struct LayerMask
     {
@@ -116,33 +107,59 @@ namespace UnityEngine
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get; set; }
         public float contactOffset { get; set; } = 0.01f;
-        public PhysicMaterial sharedMaterial { get; set; }
-        public PhysicMaterial material { get => sharedMaterial; set => sharedMaterial = value; }
-        public bool providesContacts { get; set; }
         public Rigidbody attachedRigidbody => this == null ? null : GetComponentInParent<Rigidbody>();
 
-        internal virtual PhysShape Shape() => default;
+        [ThreadStatic] static Transform[] chain;
+
+        // One walk up the hierarchy: false when the object is not active in a live scene; else its world pose.
+        internal bool World(out Vector3 pos, out Quaternion rot, out Vector3 scale, bool requireLive = true)
+        {
+            pos = Vector3.zero; rot = Quaternion.identity; scale = Vector3.one;
+            var g = gameObject;
+            if (g is null || g.m_Destroyed || m_Destroyed) return false;
+            if (chain == null) chain = new Transform[32];
+            int n = 0;
+            for (var t = g.tr; t is not null; t = t.parentT)
+            {
+                if (!t.go.m_Active) return false;
+                if (n == chain.Length) Array.Resize(ref chain, n * 2);
+                chain[n++] = t;
+            }
+            var sd = chain[n - 1].go.sceneData;
+            if (requireLive && (sd == null || !sd.live)) return false;
+            for (int i = n - 1; i >= 0; i--)
+            {
+                var t = chain[i];
+                pos = pos + rot * Vector3.Scale(scale, t.lp);
+                rot = rot * t.lr;
+                scale = Vector3.Scale(scale, t.ls);
+            }
+            return true;
+        }
+
+        internal virtual PhysShape Build(Vector3 pos, Quaternion rot, Vector3 scale) => default;
+        internal static Vector3 Point(Vector3 pos, Quaternion rot, Vector3 scale, Vector3 local) => pos + rot * Vector3.Scale(scale, local);
+
+        // The world shape, or kind None when the collider is disabled or not live.
+        internal PhysShape Shape() => m_Enabled && World(out var p, out var r, out var sc) ? Build(p, r, sc) : default;
+        internal PhysShape AnyShape() => gameObject is null ? default : Build(transform.position, transform.rotation, transform.lossyScale);
+
         internal PhysShape ShapeAt(Vector3 pos, Quaternion rot)
         {
             // The shape as if the transform stood at pos/rot (for ComputePenetration).
-            Transform t = transform;
-            Vector3 p0 = t.position; Quaternion q0 = t.rotation;
-            PhysShape s = Shape();
-            Quaternion dq = rot * Quaternion.Inverse(q0);
-            s.center = pos + dq * (s.center - p0); s.a = pos + dq * (s.a - p0); s.b = pos + dq * (s.b - p0); s.rot = dq * s.rot;
-            return s;
+            return Build(pos, rot, transform.lossyScale);
         }
-        internal bool IsLive => this != null && m_Enabled && gameObject is GameObject g && g.Live && g.activeInHierarchy;
+        internal bool IsLive => m_Enabled && World(out _, out _, out _);
         internal static float MaxAbs(Vector3 v) => Math.Max(Math.Abs(v.x), Math.Max(Math.Abs(v.y), Math.Abs(v.z)));
         internal static Vector3 Abs(Vector3 v) => new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z));
 
-        public Bounds bounds => IsLive ? Shape().Aabb() : new Bounds(Vector3.zero, Vector3.zero);
-        public Vector3 ClosestPoint(Vector3 position) => PhysMath.ClosestPoint(Shape(), position);
+        public Bounds bounds { get { var sh = m_Enabled && World(out var p, out var r, out var sc, false) ? Build(p, r, sc) : default; return sh.kind == ShapeKind.None ? new Bounds(Vector3.zero, Vector3.zero) : sh.Aabb(); } }
+        public Vector3 ClosestPoint(Vector3 position) => PhysMath.ClosestPoint(AnyShape(), position);
         public Vector3 ClosestPointOnBounds(Vector3 position) => bounds.ClosestPoint(position);
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default;
-            if (!IsLive || !PhysMath.Cast(Shape(), ray.origin, ray.direction, 0f, maxDistance, out float t, out Vector3 n, out Vector3 p)) return false;
+            if (!PhysMath.Cast(Shape(), ray.origin, ray.direction, 0f, maxDistance, out float t, out Vector3 n, out Vector3 p)) return false;
             hitInfo = new RaycastHit { m_Collider = this, point = p, normal = n, distance = t };
             return true;
         }
@@ -152,22 +169,16 @@ namespace UnityEngine
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        internal override PhysShape Shape()
-        {
-            Transform t = transform;
-            return PhysShape.Box(t.TransformPoint(center), t.rotation, Abs(Vector3.Scale(size, t.lossyScale)) * 0.5f);
-        }
+        internal override PhysShape Build(Vector3 pos, Quaternion rot, Vector3 scale)
+            => PhysShape.Box(Point(pos, rot, scale, center), rot, Abs(Vector3.Scale(size, scale)) * 0.5f);
     }
 
     public class SphereCollider : Collider
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
-        internal override PhysShape Shape()
-        {
-            Transform t = transform;
-            return PhysShape.Sphere(t.TransformPoint(center), radius * MaxAbs(t.lossyScale));
-        }
+        internal override PhysShape Build(Vector3 pos, Quaternion rot, Vector3 scale)
+            => PhysShape.Sphere(Point(pos, rot, scale, center), radius * MaxAbs(scale));
     }
 
     public class CapsuleCollider : Collider
@@ -176,16 +187,16 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
         public int direction { get; set; } = 1;
-        internal override PhysShape Shape() => CapsuleShape(transform, center, radius, height, direction);
+        internal override PhysShape Build(Vector3 pos, Quaternion rot, Vector3 scale) => CapsuleShape(pos, rot, scale, center, radius, height, direction);
 
-        internal static PhysShape CapsuleShape(Transform t, Vector3 center, float radius, float height, int direction)
+        internal static PhysShape CapsuleShape(Vector3 pos, Quaternion rot, Vector3 scale, Vector3 center, float radius, float height, int direction)
         {
-            Vector3 s = Abs(t.lossyScale);
+            Vector3 s = Abs(scale);
             int d = Mathf.Clamp(direction, 0, 2);
             float axisScale = s[d], radScale = Math.Max(s[(d + 1) % 3], s[(d + 2) % 3]);
             float r = radius * radScale, half = Math.Max(0f, height * axisScale * 0.5f - r);
             Vector3 axis = Vector3.zero; axis[d] = 1f;
-            Vector3 w = (t.rotation * axis).normalized, c = t.TransformPoint(center);
+            Vector3 w = (rot * axis).normalized, c = Point(pos, rot, scale, center);
             return PhysShape.Capsule(c - w * half, c + w * half, r);
         }
     }
@@ -195,12 +206,11 @@ namespace UnityEngine
         public Mesh sharedMesh { get; set; }
         public bool convex { get; set; }
         public MeshColliderCookingOptions cookingOptions { get; set; }
-        internal override PhysShape Shape()
+        internal override PhysShape Build(Vector3 pos, Quaternion rot, Vector3 scale)
         {
             if (sharedMesh == null) return default;
-            Transform t = transform;
             Bounds b = sharedMesh.bounds;
-            return PhysShape.Box(t.TransformPoint(b.center), t.rotation, Abs(Vector3.Scale(b.extents, t.lossyScale)));
+            return PhysShape.Box(Point(pos, rot, scale, b.center), rot, Abs(Vector3.Scale(b.extents, scale)));
         }
     }
 
@@ -220,7 +230,7 @@ namespace UnityEngine
         public Vector3 velocity { get; private set; }
         public bool isGrounded { get; private set; }
         public CollisionFlags collisionFlags { get; private set; }
-        internal override PhysShape Shape() => CapsuleCollider.CapsuleShape(transform, center, radius, height, 1);
+        internal override PhysShape Build(Vector3 pos, Quaternion rot, Vector3 scale) => CapsuleCollider.CapsuleShape(pos, rot, scale, center, radius, height, 1);
 
         public CollisionFlags Move(Vector3 motion)
         {
@@ -294,15 +304,6 @@ namespace UnityEngine
         {
             AddForce(force, mode);
             AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
-        }
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
-        {
-            Vector3 d = worldCenterOfMass - explosionPosition;
-            float dist = d.magnitude;
-            if (explosionRadius > 0f && dist > explosionRadius) return;
-            float k = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
-            Vector3 dir = (dist > 1e-5f ? d / dist : Vector3.up) + Vector3.up * upwardsModifier;
-            AddForce(dir.normalized * explosionForce * k, mode);
         }
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {

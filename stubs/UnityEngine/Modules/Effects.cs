@@ -8,7 +8,6 @@ namespace UnityEngine
     public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3, Rectangle = 3, Disc = 4 }
     public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
     public enum LightRenderMode { Auto = 0, ForcePixel = 1, ForceVertex = 2 }
-    public enum LightmapBakeType { Realtime = 4, Baked = 2, Mixed = 1 }
     public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
     public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
     public enum ParticleSystemSimulationSpace { Local = 0, World = 1, Custom = 2 }
@@ -40,14 +39,10 @@ namespace UnityEngine
         public int cullingMask { get; set; } = -1;
         public int renderingLayerMask { get; set; } = 1;
         public LightRenderMode renderMode { get; set; }
-        public LightmapBakeType lightmapBakeType { get; set; } = LightmapBakeType.Realtime;
         public Texture cookie { get; set; }
         public float cookieSize { get; set; } = 10f;
-        public Flare flare { get; set; }
         public Vector2 areaSize { get; set; } = Vector2.one;
     }
-
-    public class Flare : Object { }
 
     public class Projector : Behaviour
     {

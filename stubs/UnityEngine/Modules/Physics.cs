@@ -26,11 +26,15 @@ namespace UnityEngine
         public static void SyncTransforms() { }
         public static void Simulate(float step) => PhysicsWorld.Step(step);
 
-        static bool Accept(Collider c, int mask, QueryTriggerInteraction q)
+        // Layer and trigger filters first (cheap), then the live world shape.
+        static bool Accept(Collider c, int mask, QueryTriggerInteraction q, out PhysShape s)
         {
-            if (!c.IsLive || (mask & (1 << c.gameObject.layer)) == 0) return false;
+            s = default;
+            var g = c.gameObject;
+            if (g is null || !c.enabled || (mask & (1 << g.layer)) == 0) return false;
             if (c.isTrigger && !(q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers))) return false;
-            return true;
+            s = c.Shape();
+            return s.kind != ShapeKind.None;
         }
 
         static List<RaycastHit> CastAll(Vector3 origin, Vector3 dir, float radius, float maxDistance, int mask, QueryTriggerInteraction q)
@@ -41,8 +45,8 @@ namespace UnityEngine
             dir /= len;
             foreach (var c in PhysicsWorld.Colliders())
             {
-                if (!Accept(c, mask, q)) continue;
-                if (PhysMath.Cast(c.Shape(), origin, dir, radius, maxDistance, out float t, out Vector3 n, out Vector3 p))
+                if (!Accept(c, mask, q, out var s)) continue;
+                if (PhysMath.Cast(s, origin, dir, radius, maxDistance, out float t, out Vector3 n, out Vector3 p))
                     hits.Add(new RaycastHit { m_Collider = c, point = p, normal = n, distance = t });
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
@@ -100,41 +104,12 @@ namespace UnityEngine
         public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Fill(CastAll(origin, direction, radius, maxDistance, layerMask, queryTriggerInteraction), results);
 
-        // CapsuleCast: the capsule swept as spheres sampled along its segment.
-        static List<RaycastHit> CapsuleHits(Vector3 p1, Vector3 p2, float radius, Vector3 direction, float maxDistance, int mask, QueryTriggerInteraction q)
-        {
-            var best = new Dictionary<Collider, RaycastHit>();
-            int samples = Math.Max(2, Math.Min(8, (int)((p2 - p1).magnitude / Math.Max(radius, 0.05f)) + 2));
-            for (int i = 0; i < samples; i++)
-                foreach (var h in CastAll(Vector3.Lerp(p1, p2, i / (float)(samples - 1)), direction, radius, maxDistance, mask, q))
-                    if (!best.TryGetValue(h.collider, out var b) || h.distance < b.distance) best[h.collider] = h;
-            var list = new List<RaycastHit>(best.Values);
-            list.Sort((a, b) => a.distance.CompareTo(b.distance));
-            return list;
-        }
-        public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => CapsuleHits(point1, point2, radius, direction, maxDistance, layerMask, queryTriggerInteraction).Count > 0;
-        public static bool CapsuleCast(Vector3 point1, Vector3 point2, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
-            var l = CapsuleHits(point1, point2, radius, direction, maxDistance, layerMask, queryTriggerInteraction);
-            hitInfo = l.Count > 0 ? l[0] : default;
-            return l.Count > 0;
-        }
-        public static RaycastHit[] CapsuleCastAll(Vector3 point1, Vector3 point2, float radius, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => CapsuleHits(point1, point2, radius, direction, maxDistance, layerMask, queryTriggerInteraction).ToArray();
-        public static int CapsuleCastNonAlloc(Vector3 point1, Vector3 point2, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Fill(CapsuleHits(point1, point2, radius, direction, maxDistance, layerMask, queryTriggerInteraction), results);
-
-        // BoxCast: the box swept as its bounding sphere.
-        public static bool BoxCast(Vector3 center, Vector3 halfExtents, Vector3 direction, out RaycastHit hitInfo, Quaternion orientation = default, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => CastFirst(center, direction, halfExtents.magnitude, maxDistance, layerMask, queryTriggerInteraction, out hitInfo);
-
         // Overlaps
         static List<Collider> OverlapShape(PhysShape s, int mask, QueryTriggerInteraction q)
         {
             var list = new List<Collider>();
             foreach (var c in PhysicsWorld.Colliders())
-                if (Accept(c, mask, q) && PhysMath.Overlap(s, c.Shape())) list.Add(c);
+                if (Accept(c, mask, q, out var cs) && PhysMath.Overlap(s, cs)) list.Add(c);
             return list;
         }
         static Quaternion Q(Quaternion q) => q.x == 0f && q.y == 0f && q.z == 0f && q.w == 0f ? Quaternion.identity : q;

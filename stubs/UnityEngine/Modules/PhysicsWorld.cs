@@ -30,6 +30,12 @@ namespace UnityEngine
             EngineLoop.PostFixedUpdate += FixedStep;
         }
 
+        public static void Reset()
+        {
+            ignored.Clear(); Array.Clear(layerIgnore, 0, layerIgnore.Length);
+            triggerPairs = new Dictionary<(Collider, Collider), bool>(); collisionPairs = new Dictionary<(Collider, Collider), bool>();
+        }
+
         public static void Register(Collider c) { Hook(); if (colliderSet.Add(c)) colliders.Add(c); }
         public static void Register(Rigidbody r) { Hook(); if (bodySet.Add(r)) bodies.Add(r); }
 
@@ -42,13 +48,9 @@ namespace UnityEngine
             for (int i = bodies.Count - 1; i >= 0; i--) if ((Object)bodies[i] == null) { bodySet.Remove(bodies[i]); bodies.RemoveAt(i); }
         }
 
-        public static List<Collider> Colliders()
-        {
-            Rescan();
-            var live = new List<Collider>(colliders.Count);
-            foreach (var c in colliders) if (c.IsLive) live.Add(c);
-            return live;
-        }
+        // The registry (destroyed ones pruned once a frame); callers filter live ones.
+        public static List<Collider> Colliders() { Rescan(); return colliders; }
+
 
         static (Collider, Collider) Key(Collider a, Collider b) => a.GetInstanceID() <= b.GetInstanceID() ? (a, b) : (b, a);
         public static void SetIgnore(Collider a, Collider b, bool ignore)
@@ -64,14 +66,23 @@ namespace UnityEngine
         }
         public static bool LayerIgnored(int l1, int l2) => l1 >= 0 && l1 < 32 && l2 >= 0 && l2 < 32 && layerIgnore[l1, l2];
 
-        static bool CanInteract(Collider a, Collider b)
+        // One step's view of the live colliders: shape, bounds and body.
+        sealed class Entry { public Collider c; public PhysShape s; public Bounds box; public Rigidbody rb; public bool rbKnown; }
+
+        static Rigidbody BodyOf(Entry e)
         {
-            if (ReferenceEquals(a, b) || a.gameObject == b.gameObject) return false;
-            Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+            if (!e.rbKnown) { e.rb = e.c.attachedRigidbody; e.rbKnown = true; }
+            return e.rb;
+        }
+
+        static bool CanInteract(Entry a, Entry b)
+        {
+            if (ReferenceEquals(a.c, b.c) || a.c.gameObject == b.c.gameObject) return false;
+            Rigidbody ra = BodyOf(a), rb = BodyOf(b);
             if (ra != null && ReferenceEquals(ra, rb)) return false;
             if ((ra != null && !ra.detectCollisions) || (rb != null && !rb.detectCollisions)) return false;
-            if (LayerIgnored(a.gameObject.layer, b.gameObject.layer)) return false;
-            return !ignored.Contains(Key(a, b));
+            if (LayerIgnored(a.c.gameObject.layer, b.c.gameObject.layer)) return false;
+            return !ignored.Contains(Key(a.c, b.c));
         }
 
         static void FixedStep() => Step(Time.fixedDeltaTime);
@@ -80,13 +91,22 @@ namespace UnityEngine
         {
             if (dt <= 0f) return;
             Rescan();
-            var live = Colliders();
-            StepBodies(dt, live);
-            Contacts(live);
+            var entries = new List<Entry>();
+            var index = new Dictionary<Collider, Entry>(ReferenceEqualityComparer.Instance);
+            foreach (var c in colliders)
+            {
+                var sh = c.Shape();
+                if (sh.kind == ShapeKind.None) continue;
+                var e = new Entry { c = c, s = sh, box = sh.Aabb() };
+                entries.Add(e); index[c] = e;
+            }
+            var moving = StepBodies(dt, entries, index);
+            Contacts(entries, moving);
         }
 
-        static void StepBodies(float dt, List<Collider> live)
+        static HashSet<Collider> StepBodies(float dt, List<Entry> entries, Dictionary<Collider, Entry> index)
         {
+            var moving = new HashSet<Collider>(ReferenceEqualityComparer.Instance);
             foreach (var rb in bodies.ToArray())
             {
                 if ((Object)rb == null || rb.gameObject is null || !rb.gameObject.Live || !rb.gameObject.activeInHierarchy) continue;
@@ -100,94 +120,96 @@ namespace UnityEngine
                     rb.m_Force = rb.m_Torque = Vector3.zero;
                     continue;
                 }
+                var own = new List<Entry>();
+                foreach (var c in rb.GetComponentsInChildren<Collider>())
+                    if (index.TryGetValue(c, out var e) && ReferenceEquals(BodyOf(e), rb)) { own.Add(e); moving.Add(c); }
                 if (rb.m_HasMoveTarget) { t.position = rb.m_MoveTarget; rb.m_HasMoveTarget = false; }
                 if (rb.m_HasRotTarget) { t.rotation = rb.m_RotTarget; rb.m_HasRotTarget = false; }
-                if (rb.m_Sleeping) { rb.m_Force = rb.m_Torque = Vector3.zero; continue; }
-                Vector3 v = rb.velocity + (rb.m_Force + (rb.useGravity ? Physics.gravity : Vector3.zero)) * dt;
-                v *= Mathf.Clamp01(1f - rb.drag * dt);
-                Vector3 w = (rb.angularVelocity + rb.m_Torque * dt) * Mathf.Clamp01(1f - rb.angularDrag * dt);
-                if (w.magnitude > rb.maxAngularVelocity) w = w.normalized * rb.maxAngularVelocity;
-                var c = rb.constraints;
-                if ((c & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
-                if ((c & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
-                if ((c & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
-                if ((c & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0f;
-                if ((c & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
-                if ((c & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
+                if (!rb.m_Sleeping)
+                {
+                    Vector3 v = rb.velocity + (rb.m_Force + (rb.useGravity ? Physics.gravity : Vector3.zero)) * dt;
+                    v *= Mathf.Clamp01(1f - rb.drag * dt);
+                    Vector3 w = (rb.angularVelocity + rb.m_Torque * dt) * Mathf.Clamp01(1f - rb.angularDrag * dt);
+                    if (w.magnitude > rb.maxAngularVelocity) w = w.normalized * rb.maxAngularVelocity;
+                    var k = rb.constraints;
+                    if ((k & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
+                    if ((k & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
+                    if ((k & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
+                    if ((k & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0f;
+                    if ((k & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
+                    if ((k & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
+                    t.position += v * dt;
+                    float wm = w.magnitude;
+                    if (wm > 1e-6f) t.rotation = Quaternion.AngleAxis(wm * dt * Mathf.Rad2Deg, w / wm) * t.rotation;
+                    rb.velocity = v; rb.angularVelocity = w; rb.m_PreContact = v;
+                    Resolve(rb, own, entries);
+                    if (!rb.useGravity && rb.velocity.sqrMagnitude < rb.sleepThreshold * 0.01f && rb.angularVelocity.sqrMagnitude < rb.sleepThreshold * 0.01f) rb.m_Sleeping = true;
+                }
                 rb.m_Force = rb.m_Torque = Vector3.zero;
-                t.position += v * dt;
-                float wm = w.magnitude;
-                if (wm > 1e-6f) t.rotation = Quaternion.AngleAxis(wm * dt * Mathf.Rad2Deg, w / wm) * t.rotation;
-                rb.velocity = v; rb.angularVelocity = w; rb.m_PreContact = v;
-                Resolve(rb, live);
-                if (rb.velocity.sqrMagnitude < rb.sleepThreshold * 0.01f && rb.angularVelocity.sqrMagnitude < rb.sleepThreshold * 0.01f && !rb.useGravity) rb.m_Sleeping = true;
+                foreach (var e in own) { e.s = e.c.Shape(); e.box = e.s.Aabb(); }
             }
+            return moving;
         }
 
-        // Pushes a moving body out of solid colliders and removes the velocity into them.
-        static void Resolve(Rigidbody rb, List<Collider> live)
+        // Pushes a moving body out of solid colliders (static or kinematic) and removes the velocity into them.
+        static void Resolve(Rigidbody rb, List<Entry> own, List<Entry> entries)
         {
             if (!rb.detectCollisions) return;
-            foreach (var own in rb.GetComponentsInChildren<Collider>())
+            foreach (var o in own)
             {
-                if (!own.IsLive || own.isTrigger || !ReferenceEquals(own.attachedRigidbody, rb)) continue;
-                Bounds box = own.Shape().Aabb();
-                foreach (var other in live)
+                if (o.c.isTrigger) continue;
+                o.s = o.c.Shape(); o.box = o.s.Aabb();
+                foreach (var other in entries)
                 {
-                    if (other.isTrigger || !box.Intersects(other.Shape().Aabb()) || !CanInteract(own, other)) continue;
-                    var ob = other.attachedRigidbody;
+                    if (other.c.isTrigger || !o.box.Intersects(other.box) || !CanInteract(o, other)) continue;
+                    var ob = BodyOf(other);
                     if (ob != null && !ob.isKinematic) continue;
-                    if (!PhysMath.Penetration(own.Shape(), other.Shape(), out Vector3 n, out float d)) continue;
+                    if (!PhysMath.Penetration(o.s, other.s, out Vector3 n, out float d)) continue;
                     rb.transform.position += n * d;
+                    o.s = o.c.Shape(); o.box = o.s.Aabb();
                     float vn = Vector3.Dot(rb.velocity, n);
                     if (vn < 0f)
                     {
-                        Vector3 tangential = rb.velocity - n * vn;
-                        rb.velocity = tangential * 0.9f;
+                        rb.velocity = (rb.velocity - n * vn) * 0.9f;
                         rb.angularVelocity *= 0.9f;
                     }
                 }
             }
         }
 
-        static void Contacts(List<Collider> live)
+        static void Contacts(List<Entry> live, HashSet<Collider> moving)
         {
             var newTriggers = new Dictionary<(Collider, Collider), bool>();
             var newCollisions = new Dictionary<(Collider, Collider), bool>();
             int n = live.Count;
-            var shapes = new PhysShape[n]; var boxes = new Bounds[n]; var dyn = new bool[n]; var rbs = new Rigidbody[n];
             for (int i = 0; i < n; i++)
             {
-                shapes[i] = live[i].Shape(); boxes[i] = shapes[i].Aabb();
-                rbs[i] = live[i].attachedRigidbody; dyn[i] = rbs[i] != null && !rbs[i].isKinematic;
-            }
-            for (int i = 0; i < n; i++)
-            {
-                Collider a = live[i];
-                if (!a.isTrigger && !dyn[i]) continue;
-                Bounds ea = boxes[i]; ea.Expand(0.02f);
+                Entry ea = live[i];
+                Collider a = ea.c;
+                bool aDyn = moving.Contains(a);
+                if (!a.isTrigger && !aDyn) continue;
+                Bounds grown = ea.box; grown.Expand(0.02f);
                 for (int j = 0; j < n; j++)
                 {
-                    if (i == j || !ea.Intersects(boxes[j])) continue;
-                    Collider b = live[j];
+                    if (i == j) continue;
+                    Entry eb = live[j];
+                    if (!grown.Intersects(eb.box)) continue;
+                    Collider b = eb.c;
                     bool trig = a.isTrigger || b.isTrigger;
                     if (trig && b.isTrigger && !a.isTrigger) continue;
                     if (trig && a.isTrigger && b.isTrigger && j < i) continue;
-                    if (!trig && dyn[j] && j < i) continue;
-                    if (ReferenceEquals(a, b) || a.gameObject == b.gameObject || (rbs[i] != null && ReferenceEquals(rbs[i], rbs[j]))) continue;
-                    if ((rbs[i] != null && !rbs[i].detectCollisions) || (rbs[j] != null && !rbs[j].detectCollisions)) continue;
-                    if (LayerIgnored(a.gameObject.layer, b.gameObject.layer)) continue;
+                    if (!trig && moving.Contains(b) && j < i) continue;
+                    if (!CanInteract(ea, eb)) continue;
                     var key = Key(a, b);
-                    if (ignored.Contains(key)) continue;
                     if (trig)
                     {
-                        if (PhysMath.Overlap(shapes[i], shapes[j])) newTriggers[key] = true;
+                        if (PhysMath.Overlap(ea.s, eb.s)) newTriggers[key] = true;
                     }
                     else
                     {
-                        var sa = shapes[i];
+                        var sa = ea.s;
                         if (sa.kind == ShapeKind.Box) sa.half += Vector3.one * 0.01f; else sa.radius += 0.01f;
-                        if (PhysMath.Overlap(sa, shapes[j])) newCollisions[key] = true;
+                        if (PhysMath.Overlap(sa, eb.s)) newCollisions[key] = true;
                     }
                 }
             }

@@ -6,8 +6,6 @@ using UnityEngine.Rendering;
 namespace UnityEngine.Rendering
 {
     public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
-    public enum LightProbeUsage { Off = 0, BlendProbes = 1, UseProxyVolume = 2, CustomProvided = 4 }
-    public enum ReflectionProbeUsage { Off = 0, BlendProbes = 1, BlendProbesAndSkybox = 2, Simple = 3 }
     public enum ReflectionProbeMode { Baked = 0, Realtime = 1, Custom = 2 }
     public enum ReflectionProbeRefreshMode { OnAwake = 0, EveryFrame = 1, ViaScripting = 2 }
     public enum ReflectionProbeTimeSlicingMode { AllFacesAtOnce = 0, IndividualFaces = 1, NoTimeSlicing = 2 }
@@ -15,25 +13,7 @@ namespace UnityEngine.Rendering
     public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
     public enum DefaultReflectionMode { Skybox = 0, Custom = 1 }
     public enum LightShadowResolution { FromQualitySettings = -1, Low = 0, Medium = 1, High = 2, VeryHigh = 3 }
-    public enum CompareFunction { Disabled = 0, Never = 1, Less = 2, Equal = 3, LessEqual = 4, Greater = 5, NotEqual = 6, GreaterEqual = 7, Always = 8 }
-    public enum BlendMode { Zero = 0, One = 1, DstColor = 2, SrcColor = 3, OneMinusDstColor = 4, SrcAlpha = 5, OneMinusSrcColor = 6, DstAlpha = 7, OneMinusDstAlpha = 8, SrcAlphaSaturate = 9, OneMinusSrcAlpha = 10 }
-    public enum CameraEvent { BeforeDepthTexture = 0, AfterDepthTexture = 1, BeforeForwardOpaque = 4, AfterForwardOpaque = 5, BeforeImageEffects = 18, AfterImageEffects = 19, AfterEverything = 20 }
 
-    public class CommandBuffer : IDisposable
-    {
-        public string name { get; set; }
-        public int sizeInBytes => 0;
-        public void Clear() { }
-        public void Release() { }
-        public void Dispose() { }
-    }
-
-    public static class GraphicsSettings
-    {
-        public static object renderPipelineAsset { get; set; }
-        public static object currentRenderPipeline => null;
-        public static bool lightsUseLinearIntensity { get; set; }
-    }
 }
 
 namespace UnityEngine
@@ -46,10 +26,7 @@ namespace UnityEngine
     public enum SpriteMeshType { FullRect = 0, Tight = 1 }
     public enum SpriteDrawMode { Simple = 0, Sliced = 1, Tiled = 2 }
     public enum SpriteMaskInteraction { None = 0, VisibleInsideMask = 1, VisibleOutsideMask = 2 }
-    public enum MotionVectorGenerationMode { Camera = 0, Object = 1, ForceNoMotion = 2 }
     public enum SkinQuality { Auto = 0, Bone1 = 1, Bone2 = 2, Bone4 = 4 }
-    public enum LineTextureMode { Stretch = 0, Tile = 1, DistributePerSegment = 2, RepeatPerSegment = 3 }
-    public enum LineAlignment { View = 0, TransformZ = 1 }
     public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
 
     public class Renderer : Component
@@ -69,10 +46,6 @@ namespace UnityEngine
         public string sortingLayerName { get; set; } = "Default";
         public int lightmapIndex { get; set; } = -1;
         public Vector4 lightmapScaleOffset { get; set; }
-        public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
-        public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
-        public MotionVectorGenerationMode motionVectorGenerationMode { get; set; }
-        public Transform probeAnchor { get; set; }
         public bool isPartOfStaticBatch => false;
         public bool isVisible => m_Enabled && this != null && gameObject.activeInHierarchy;
 
@@ -218,26 +191,6 @@ namespace UnityEngine
         public void Clear() { m_Vertices = new Vector3[0]; m_Normals = new Vector3[0]; m_Uv = new Vector2[0]; m_Triangles = new int[0]; m_Bounds = new Bounds(Vector3.zero, Vector3.zero); }
     }
 
-    public class LineRenderer : Renderer
-    {
-        Vector3[] m_Positions = new Vector3[0];
-        public bool useWorldSpace { get; set; } = true;
-        public bool loop { get; set; }
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-        public AnimationCurve widthCurve { get; set; }
-        public LineTextureMode textureMode { get; set; }
-        public LineAlignment alignment { get; set; }
-        public int positionCount { get => m_Positions.Length; set { var p = (Vector3[])m_Positions.Clone(); Array.Resize(ref p, Math.Max(0, value)); m_Positions = p; } }
-        public void SetPosition(int index, Vector3 position) { var p = (Vector3[])m_Positions.Clone(); if (index >= 0 && index < p.Length) { p[index] = position; m_Positions = p; } }
-        public Vector3 GetPosition(int index) => index >= 0 && index < m_Positions.Length ? m_Positions[index] : Vector3.zero;
-        public void SetPositions(Vector3[] positions) { m_Positions = positions != null ? (Vector3[])positions.Clone() : new Vector3[0]; }
-        public int GetPositions(Vector3[] positions) { int n = Math.Min(positions.Length, m_Positions.Length); Array.Copy(m_Positions, positions, n); return n; }
-    }
-
     public class TrailRenderer : Renderer
     {
         public float time { get; set; } = 5f;
@@ -277,6 +230,8 @@ namespace UnityEngine
         public int maximumLOD { get; set; } = int.MaxValue;
         public bool isSupported => true;
         public int renderQueue { get; set; } = 2000;
+
+        internal static void ResetGlobals() { gFloats.Clear(); gVectors.Clear(); gTextures.Clear(); keywords.Clear(); }
 
         public static int PropertyToID(string name)
         {
@@ -454,8 +409,6 @@ namespace UnityEngine
         Color[] m_Pixels;
         public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
         public bool isReadable => true;
-        public static Texture2D whiteTexture => new Texture2D(4, 4) { name = "white" };
-        public static Texture2D blackTexture => new Texture2D(4, 4) { name = "black" };
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { format = textureFormat; }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain) { }
@@ -495,8 +448,6 @@ namespace UnityEngine
         public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
-    public class Cubemap : Texture { }
-
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
@@ -520,16 +471,6 @@ namespace UnityEngine
         public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer) { }
         public static void CopyTexture(Texture src, Texture dst) { }
         public static void SetRenderTarget(RenderTexture rt) { RenderTexture.active = rt; }
-    }
-
-    public static class GL
-    {
-        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth = 1f) { }
-        public static void PushMatrix() { }
-        public static void PopMatrix() { }
-        public static void LoadOrtho() { }
-        public static bool sRGBWrite { get; set; }
-        public static bool invertCulling { get; set; }
     }
 
     public static class Gizmos

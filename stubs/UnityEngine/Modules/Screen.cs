@@ -3,6 +3,18 @@ using System;
 
 namespace UnityEngine
 {
+    // Each boot (tests boot several times in one process) starts these engine-wide settings afresh.
+    internal static class ModulesReset
+    {
+        [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+        static void Reset()
+        {
+            Screen.Reset(); Cursor.Reset(); QualitySettings.Reset(); PhysicsWorld.Reset(); Shader.ResetGlobals();
+            AudioListener.volume = 1f; AudioListener.pause = false;
+            Physics.gravity = new Vector3(0f, -9.81f, 0f); Physics.queriesHitTriggers = true;
+        }
+    }
+
     public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
     public enum CursorMode { Auto = 0, ForceSoftware = 1 }
@@ -30,6 +42,7 @@ namespace UnityEngine
         };
         static Resolution current = all[2];
         static FullScreenMode mode = FullScreenMode.FullScreenWindow;
+        internal static void Reset() { current = all[2]; mode = FullScreenMode.FullScreenWindow; }
 
         public static int width => current.width;
         public static int height => current.height;
@@ -54,6 +67,7 @@ namespace UnityEngine
 
     public static class Cursor
     {
+        internal static void Reset() { visible = true; lockState = CursorLockMode.None; }
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
@@ -62,6 +76,7 @@ namespace UnityEngine
     public static class QualitySettings
     {
         static int level = 1;
+        internal static void Reset() { level = 1; vSyncCount = 1; }
         public static string[] names => new[] { "Low", "High" };
         public static int GetQualityLevel() => level;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = Mathf.Clamp(index, 0, names.Length - 1);
