@@ -17,13 +17,16 @@ public static class Assets
     static TipsManager tips;
 
     public static ObjectDatabase Database => database ??= MakeDatabase();
-    public static ItemSpawnDatabase ItemSpawnDatabase => itemSpawnDatabase ??= Kit.Asset<ItemSpawnDatabase>("Item Spawn Database");
+    public static ItemSpawnDatabase ItemSpawnDatabase => itemSpawnDatabase ??= ItemAssets.Spawns(Kit.Asset<ItemSpawnDatabase>("Item Spawn Database"));
     public static CharacterData DemoCharacterData => demoCharacter ??= MakeCharacter();
     public static TipsManager Tips => tips ??= MakeTips();
 
     static ObjectDatabase MakeDatabase()
     {
         var db = Kit.Asset<ObjectDatabase>("Object Database");
+        db.Perks = PerkAssets.All;
+        db.Enemies = EnemyAssets.All;
+        (db.Items, db.Consumables, db.Weapons, db.Files) = (ItemAssets.Items, ItemAssets.Consumables, ItemAssets.Weapons, ItemAssets.Files);
         Kit.Normalize(db);
         return db;
     }
@@ -32,6 +35,7 @@ public static class Assets
     {
         var c = Kit.Asset<CharacterData>("Demo Character Data");
         c.FullName = "$CatherineRogue";
+        RunItems.SetupCharacter(c);
         Kit.Normalize(c);
         return c;
     }
@@ -39,6 +43,7 @@ public static class Assets
     static TipsManager MakeTips()
     {
         var t = Kit.Asset<TipsManager>("Tips Manager");
+        t.Tips = TipAssets.All;
         Kit.Normalize(t);
         return t;
     }

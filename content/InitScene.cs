@@ -1,5 +1,9 @@
 // Content: build index 0 "Init" - InitializationManager and the persistent managers, as the scene held them.
+using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
+using Rewired;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -7,7 +11,7 @@ using UnityEngine.UI;
 
 public static class InitScene
 {
-    /// <summary>The project's script execution order for the managers that others read in Awake.</summary>
+    // The project's script execution order for the managers that others read in Awake.
     public static void ExecutionOrder()
     {
         EngineLoop.SetExecutionOrder(typeof(InitializationManager), -1000);
@@ -22,11 +26,30 @@ public static class InitScene
         EngineLoop.SetExecutionOrder(typeof(GameMenu), -500);
     }
 
+    // The keyboard and mouse glyph table of the InputManager: one (blank, named) sprite per key and mouse element.
+    static void KeyGlyphs(InputManager input)
+    {
+        var type = typeof(InputManager).GetNestedType("GlyphSpriteData", BindingFlags.NonPublic);
+        var list = (IList)Kit.Get(input, "GlyphSprites");
+        void Add(InputManager.GlyphType glyphType, string field, object element)
+        {
+            var d = Activator.CreateInstance(type);
+            Kit.Set(d, "glyphType", glyphType);
+            Kit.Set(d, field, element);
+            Kit.Set(d, "glyphSprite", Sprites.Blank((glyphType == InputManager.GlyphType.Keyboard ? "Key_" : "Mouse_") + element));
+            list.Add(d);
+        }
+        foreach (KeyboardKeyCode k in Enum.GetValues(typeof(KeyboardKeyCode)))
+            if (k != KeyboardKeyCode.None) Add(InputManager.GlyphType.Keyboard, "keyboardKey", k);
+        foreach (MouseInputElement m in Enum.GetValues(typeof(MouseInputElement)))
+            Add(InputManager.GlyphType.Mouse, "mouseButton", m);
+    }
+
     public static void Build()
     {
         ExecutionOrder();
         var root = Kit.Go("Managers");
-        Object.DontDestroyOnLoad(root);
+        UnityEngine.Object.DontDestroyOnLoad(root);
 
         var init = root.AddComponent<InitializationManager>();
         init.Database = Assets.Database;
@@ -53,6 +76,7 @@ public static class InitScene
         }
         Kit.Set(input, "ButtonGlyphs", buttonGlyphs);
         Kit.Set(input, "UnknownGlyph", new[] { Sprites.Blank("UnknownGlyph") });
+        KeyGlyphs(input);
         Kit.Blanks(input);
 
         Kit.Add<PoolingSystem>("PoolingSystem", root.transform);
@@ -67,6 +91,7 @@ public static class InitScene
         tips.Manager = Assets.Tips;
         tips.AlphaGroup = Kit.Ui("AlphaGroup", tips.transform).AddComponent<CanvasGroup>();
         tips.AlphaGroup.alpha = 0;
+        TipsUI.Build(tips);
         Kit.Blanks(tips, tips.AlphaGroup.transform);
 
         MenuBuilder.Build(root.transform);

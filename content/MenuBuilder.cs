@@ -4,6 +4,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using P = InputManager.PlayerAction;
 
 public static class MenuBuilder
 {
@@ -44,11 +45,18 @@ public static class MenuBuilder
         return s;
     }
 
-    static MenuKeybindingParameter Key(Transform tab, string key, int action, int axis, float y)
+    // A keybinding row shows the key bound to its action through a keyboard-only glyph.
+    static MenuKeybindingParameter Key(Transform tab, string key, int action, int axis, InputManager.PlayerAction glyph, float y)
     {
         var k = (MenuKeybindingParameter)Option<MenuKeybindingParameter>("Key_" + key, tab, key, y);
         k.ActionID = action;
         k.Axis = axis;
+        var g = Kit.Ui("Key", k.transform);
+        var bg = g.AddComponent<ButtonGlyph>();
+        bg.OnlyKeyboard = true;
+        bg.Glyphs = new[] { Kit.Ui("Glyph", g.transform).AddComponent<Image>() };
+        bg.ActionText = Kit.Text("ActionText", g.transform);
+        Kit.Set(g.AddComponent<InfoGlyph>(), "infoButton", new InputManager.InfoButton { actionGlyph = glyph });
         return k;
     }
 
@@ -120,7 +128,7 @@ public static class MenuBuilder
         var sel = new MenuSelectorParameter[15];
         var sld = new MenuSliderParameter[2];
         sld[0] = Slider(tabTrf[0], 0, "UI_Volume", 200, 0, 1);
-        sel[9] = Selector(tabTrf[0], 9, "UI_Language", 150, "UI_English", "UI_Spanish");
+        sel[9] = Selector(tabTrf[0], 9, "UI_Language", 150, "%English", "%Español");
         sel[10] = Selector(tabTrf[0], 10, "UI_ShowTips", 100, "UI_TipsOnce", "UI_TipsSession", "UI_TipsNever");
         sel[12] = Selector(tabTrf[0], 12, "UI_ShowDodgeButton", 50, onOff);
         sel[14] = Selector(tabTrf[0], 14, "UI_ShowTackleCooldown", 0, onOff);
@@ -137,19 +145,22 @@ public static class MenuBuilder
         sel[6] = Selector(tabTrf[2], 6, "UI_HoldToAim", 100, onOff);
         sel[7] = Selector(tabTrf[2], 7, "UI_Vibration", 50, onOff);
         sel[8] = Selector(tabTrf[2], 8, "UI_Glyphs", 0, "UI_GlyphsXbox", "UI_GlyphsPS");
-        sld[1] = Slider(tabTrf[2], 1, "UI_CameraSensitivity", -50, 0.1f, 2f);
+        sld[1] = Slider(tabTrf[2], 1, "UI_CameraSensitivity", -50, 0.2f, 1.8f);
         sel[13] = Selector(tabTrf[2], 13, "UI_AutoReload", -100, onOff);
         tabs[2].Parameters = new MenuOptionParameter[] { sel[4], sel[5], sel[6], sel[7], sel[8], sld[1], sel[13] };
-        (string key, int action, int axis)[] keys =
+        (string key, int action, int axis, InputManager.PlayerAction glyph)[] keys =
         {
-            ("UI_Forward", 1, 1), ("UI_Back_Key", 1, -1), ("UI_Left", 0, -1), ("UI_Right", 0, 1), ("UI_Run", 3, 0),
-            ("UI_Interact", 2, 0), ("UI_Dodge", 35, 0), ("UI_Aim", 8, 0), ("UI_Attack", 9, 0), ("UI_ChangeTarget", 10, 0),
-            ("UI_Reload", 11, 0), ("UI_Inventory", 13, 0), ("UI_Map", 14, 0), ("UI_Pause", 15, 0), ("UI_ResetCamera", 34, 0),
-            ("UI_QuickSlot1", 36, 0), ("UI_QuickSlot2", 37, 0), ("UI_QuickSlot3", 38, 0), ("UI_QuickSlot4", 39, 0),
+            ("UI_Forward", 1, 1, P.MovementUp_LeftStickY), ("UI_Back_Key", 1, -1, P.MovementDown_LeftStickY),
+            ("UI_Left", 0, -1, P.MovementLeft_LeftStickX), ("UI_Right", 0, 1, P.MovementRight_LeftStickX), ("UI_Run", 3, 0, P.Run_RB),
+            ("UI_Interact", 2, 0, P.Interact_A), ("UI_Dodge", 35, 0, P.Dodge_B), ("UI_Aim", 8, 0, P.Aim_LT), ("UI_Attack", 9, 0, P.Attack_RT),
+            ("UI_ChangeTarget", 10, 0, P.ChangeTarget_RB), ("UI_Reload", 11, 0, P.Reload_X), ("UI_Inventory", 13, 0, P.Inventory_Y),
+            ("UI_Map", 14, 0, P.Map_LB), ("UI_Pause", 15, 0, P.Pause_Start), ("UI_ResetCamera", 34, 0, P.ResetCamera_LS),
+            ("UI_QuickSlot1", 36, 0, P.QuickSlot1_DPadLeft), ("UI_QuickSlot2", 37, 0, P.QuickSlot2_DPadUp),
+            ("UI_QuickSlot3", 38, 0, P.QuickSlot3_DPadRight), ("UI_QuickSlot4", 39, 0, P.QuickSlot4_DPadDown),
         };
         tabs[3].Parameters = new MenuOptionParameter[keys.Length];
         for (int i = 0; i < keys.Length; i++)
-            tabs[3].Parameters[i] = Key(tabTrf[3], keys[i].key, keys[i].action, keys[i].axis, 200 - 25 * i);
+            tabs[3].Parameters[i] = Key(tabTrf[3], keys[i].key, keys[i].action, keys[i].axis, keys[i].glyph, 200 - 25 * i);
         menu.OptionTabs = tabs;
         menu.SelectorParameters = sel;
         menu.SliderParameters = sld;
@@ -164,11 +175,11 @@ public static class MenuBuilder
         menu.ConfirmationMsgYesTrf = Kit.Ui("Yes", cm).transform;
         menu.ConfirmationMsgYesTrf.localPosition = new Vector3(-100, -100, 0);
         menu.ConfirmationMsgYesBtn = menu.ConfirmationMsgYesTrf.gameObject.AddComponent<EventTrigger>();
-        menu.ConfirmationMsgYesTxt = Kit.Text("Text", menu.ConfirmationMsgYesTrf);
+        menu.ConfirmationMsgYesTxt = Kit.LText("Text", menu.ConfirmationMsgYesTrf, "UI_Yes").TextComponent;
         menu.ConfirmationMsgNoTrf = Kit.Ui("No", cm).transform;
         menu.ConfirmationMsgNoTrf.localPosition = new Vector3(100, -100, 0);
         menu.ConfirmationMsgNoBtn = menu.ConfirmationMsgNoTrf.gameObject.AddComponent<EventTrigger>();
-        menu.ConfirmationMsgNoTxt = Kit.Text("Text", menu.ConfirmationMsgNoTrf);
+        menu.ConfirmationMsgNoTxt = Kit.LText("Text", menu.ConfirmationMsgNoTrf, "UI_No").TextComponent;
         menu.ConfirmationMsgCursorImg = Kit.Ui("ConfirmationCursor", cm).AddComponent<Image>();
         menu.ConfirmationMsgCursorTrf = menu.ConfirmationMsgCursorImg.transform;
         menu.KeybindingMsgGroup = Group("KeybindingMsg", canvas.transform);

@@ -666,6 +666,7 @@ public class GameMenu : MonoBehaviour
     void CreditsEnd()
     {
         showingCredits = false;
+        canSkipCredits = false;
 
         CreditsGO.SetActive(false);
         // The callback is cleared after it is invoked, so handlers added for one roll never fire
@@ -1989,7 +1990,7 @@ public class GameMenu : MonoBehaviour
             return;
         }
 
-        if(Input.GetKey(KeyCode.H) && Input.GetKeyDown(KeyCode.Alpha8))
+        if(MasterManager.PhotoArgument && Input.GetKey(KeyCode.H) && Input.GetKeyDown(KeyCode.Alpha8))
         {
             RuleOfThirdsImg.enabled = !RuleOfThirdsImg.enabled;
         }

@@ -12,8 +12,8 @@ public class MenuSliderParameter : MenuOptionParameter
 	public Vector2 SliderValues;
 	public void SetFakeValue (float _value)
 	{
-		// Maps a real value back to steps against y alone, e.g. 50 with y=100 gives 10.
-		float val = Mathf.Lerp(0, 20, _value / SliderValues.y);
+		// Maps a real value back to steps, the inverse of the x..y map in UpdateSlidersValue.
+		float val = Mathf.Lerp(0, 20, Mathf.InverseLerp(SliderValues.x, SliderValues.y, _value));
 		Slider.SetValueWithoutNotify(val);
 		UpdateSlidersValue(val);
 	}

@@ -143,15 +143,12 @@ public class PerkShopItem : MonoBehaviour
 		Name.enabled = true;
 		Tier.enabled = PerkObject.Level2Cost > 0 || PerkObject.Level3Cost > 0;
 
-		// The tier text uses PerkLevel before it is refreshed from the save on the next lines, so
-		// it reflects the previous value.
-		TierTxt.text = Tier.enabled ? MasterManager.LocalizationManager.GetString("UI_Tier") + " " + Mathf.Clamp(PerkLevel, 1, 4).ToString() : MasterManager.LocalizationManager.GetString("UI_Unique");
-
 		// Same reflected lookup as in ShowUpgrade; TierSprites is indexed unclamped, so the array
 		// must cover every saved level.
 		int level = (int)((float[])MasterManager.SaveGameManager.CurrentData.GameData.UnlockedPerks.GetType().GetField(PerkObject.name.Replace(" ", "")).GetValue(MasterManager.SaveGameManager.CurrentData.GameData.UnlockedPerks))[0];
 
 		PerkLevel = level;
+		TierTxt.text = Tier.enabled ? MasterManager.LocalizationManager.GetString("UI_Tier") + " " + Mathf.Clamp(PerkLevel, 1, 4).ToString() : MasterManager.LocalizationManager.GetString("UI_Unique");
 
 		Tier.overrideSprite = TierSprites[level];
 

@@ -180,7 +180,7 @@ public class PianoInteraction : MonoBehaviour, IInteractable, IRetrieve
             return;
         }
 
-        Scene.Player.ShowDialog("¿Quieres tocar el piano?");
+        Scene.Player.ShowDialog(MasterManager.LocalizationManager.GetString("Interaction_PlayPiano"));
 
         MasterManager.Scene.Player.ShowDialogOptions(new PlayerBehaviour.OptionItem("UI_Yes", Interaction),
 

@@ -696,19 +696,13 @@ public partial class PlayerBehaviour : MonoBehaviour, KinematicCharacterControll
         lastConsumableObjectData = _consumable;
         lastConsumableInstance = _slot.ItemInstance;
 
-        // A lockpick acts at once: it unlocks, shows a dialog and removes the item, without
-        // waiting for an animation event.
+        // A lockpick opens the lockpicking minigame on the interactable; solving it unlocks, and
+        // BreakLockpick removes the pick after too many wrong pins.
         if (_consumable.ConsumableType == ConsumableObject.ConsumableTypes.Lockpick && !_snapGunItem)
         {
             UsingConsumable = false;
             lockpicking.interaction = lockpickedInteractable;
-
-            lockpicking.FinishSnd.PlayIgnoringPause();
-            MasterManager.InputManager.Vibrate(MasterManager.InputManager.MID_LEVEL_VIBRATION.x, MasterManager.InputManager.MID_LEVEL_VIBRATION.y, .2f, .2f);
-            lockpickedInteractable.NeedLockpick = false;
-
-            MasterManager.Scene.Player.ShowDialog(MasterManager.LocalizationManager.GetString("Interaction_YouUsed") + " <color=#D4D36B>" + MasterManager.LocalizationManager.GetString(_consumable.ItemNameKey) + "</color>.");
-            PlayerInventory.RemoveItemFromInventory(_slot.ItemInstance);
+            ToggleLockpicking();
         }
 
         if (!string.IsNullOrEmpty(_consumable.AnimationName))

@@ -248,7 +248,10 @@ public class SafeboxBehaviour : Puzzle
 
         //Change the combination random
         if(solved && !isOwned)
+        {
             SetRandomAnswer();
+            solved = false;
+        }
 
         //Exit and open
         if (isOwned && solved)

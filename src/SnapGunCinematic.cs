@@ -13,6 +13,8 @@ public class SnapGunCinematic : MonoBehaviour
 {
     public Animator Anim;
 
+    void Awake() => Anim.GetComponent<MLPASAnimatorSFXController>().RegisterCustomMethod(CheckUnlock);
+
     public void StartAnimation() => Anim.Play("Snap Gun");
 
     /// <summary>

@@ -46,14 +46,14 @@ public class StatueHeadMovement : MonoBehaviour
         {
             LookAtIK.solver.target = MasterManager.Scene.Player.HitPointTransform;
             DOTween.Kill(lookAtWeightTweenID + statueID);
-            DOTween.To(() => lookAtWeight, x => lookAtWeight = x, 1, 1).SetEase(Ease.OutCubic).SetId(lookAtWeightTweenID);
+            DOTween.To(() => lookAtWeight, x => lookAtWeight = x, 1, 1).SetEase(Ease.OutCubic).SetId(lookAtWeightTweenID + statueID);
             lookAtPlayer = true;
         }
         else
         {
             lookAtPlayer = false;
             DOTween.Kill(lookAtWeightTweenID + statueID);
-            DOTween.To(() => lookAtWeight, x => lookAtWeight = x, 0, 1).SetEase(Ease.OutCubic).SetId(lookAtWeightTweenID);
+            DOTween.To(() => lookAtWeight, x => lookAtWeight = x, 0, 1).SetEase(Ease.OutCubic).SetId(lookAtWeightTweenID + statueID);
         }
     }
 

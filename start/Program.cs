@@ -4,6 +4,7 @@ public static class Program
     public static int Main(string[] args)
     {
         GameCommands.Register();
+        Where.Register();
         return UnityEngine.HeadlessPlayer.Run(args, BuildList.Scenes);
     }
 }

@@ -130,7 +130,6 @@ namespace UnityEngine
         public void Rewind(string name) { var s = this[name]; if (s != null) s.time = 0f; }
         public void Sample() { }
 
-
         void OnEnable()
         {
             if (playAutomatically && clip != null && !isPlaying) Play();

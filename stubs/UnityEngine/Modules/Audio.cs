@@ -106,7 +106,6 @@ namespace UnityEngine
         public static bool pause { get; set; }
         public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
     }
-
 }
 
 namespace UnityEngine.Audio

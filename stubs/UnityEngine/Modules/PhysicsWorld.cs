@@ -51,7 +51,6 @@ namespace UnityEngine
         // The registry (destroyed ones pruned once a frame); callers filter live ones.
         public static List<Collider> Colliders() { Rescan(); return colliders; }
 
-
         static (Collider, Collider) Key(Collider a, Collider b) => a.GetInstanceID() <= b.GetInstanceID() ? (a, b) : (b, a);
         public static void SetIgnore(Collider a, Collider b, bool ignore)
         {

@@ -1,0 +1,137 @@
+// Content: the player prefab's combat data: tackle, melee and dodge motion, and the game over screen.
+using MireZo;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class CombatPlayer
+{
+    static WeaponObject tackle;
+
+    /// <summary>The tackle as a weapon: aiming index 850 makes OnHit stun instead of damaging.</summary>
+    public static WeaponObject Tackle
+    {
+        get
+        {
+            if (tackle != null) return tackle;
+            tackle = Kit.Asset<WeaponObject>("Tackle");
+            Kit.Normalize(tackle);
+            tackle.MeleeWeapon = true;
+            tackle.AimingAnimationIndex = 850;
+            tackle.AttackSpeed = 60;
+            tackle.Durability = 0;
+            tackle.ItemNameKey = "Item_Tackle";
+            tackle.VibrationData = new InputManager.VibrationData { leftMotorLevel = 0.5f, rightMotorLevel = 0.5f, leftMotorDuration = 0.15f, rightMotorDuration = 0.15f };
+            return tackle;
+        }
+    }
+
+    static AnimationCurve Fall(float duration) => new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(duration * 0.6f, 0.7f), new Keyframe(duration, 0f));
+
+    /// <summary>
+    /// Fills the player prefab's combat fields, as the inspector held them: tackle, melee and dodge motion, the game over
+    /// screen on the HUD (replacing any placeholders); and adds the combat states to the player's animator data.
+    /// </summary>
+    public static void Configure(PlayerBehaviour p)
+    {
+        Kit.Set(p, "tackleData", Tackle);
+        Kit.Set(p, "meleeImpulseCurve", Fall(0.3f));
+        Kit.Set(p, "meleeDurationTime", 0.3f);
+        Kit.Set(p, "meleeHeavyImpulseCurve", Fall(0.4f));
+        Kit.Set(p, "meleeHeavyDurationTime", 0.4f);
+        Kit.Set(p, "meleeDistance", 2f);
+        Kit.Set(p, "tackleImpulseCurve", Fall(0.5f));
+        Kit.Set(p, "tackleDurationTime", 0.5f);
+        Kit.Set(p, "tackleDistance", 5f);
+        Kit.Set(p, "dodgeImpulseCurve", Fall(0.45f));
+        Kit.Set(p, "dodgeDurationTime", 0.45f);
+        Kit.Set(p, "dodgeDistance", 5f);
+        Kit.Set(p, "dodgeFrontImpulseCurve", Fall(0.5f));
+        Kit.Set(p, "dodgeFrontDurationTime", 0.5f);
+        Kit.Set(p, "dodgeFrontDistance", 5f);
+        p.SmallHit = new PlayerBehaviour.FlinchMovement { animationCurve = Fall(0.3f), animationDuration = 0.3f, animationName = "Flinch" };
+        PlayerAnimations.AddCombatStates(PlayerPrefab.Controller);
+        GameOverScreen(p, p.GameplayHUD != null ? p.GameplayHUD.transform : p.transform);
+    }
+
+    static CanvasGroup Group(string name, Transform parent, float alpha = 0f)
+    {
+        var g = Kit.Ui(name, parent).AddComponent<CanvasGroup>();
+        g.alpha = alpha;
+        return g;
+    }
+
+    /// <summary>"You are dead", then the run's stats (time, progress, coins earned, coin total) and the restart / exit options.</summary>
+    public static void GameOverScreen(PlayerBehaviour p, Transform parent)
+    {
+        var canvas = Kit.Ui("Game Over Canvas", parent).AddComponent<Canvas>();
+        canvas.sortingOrder = 50;
+        canvas.gameObject.AddComponent<GraphicRaycaster>();
+        var root = canvas.transform;
+
+        p.GameOverTextGroup = Group("Game Over Text Group", root);
+        p.GameOverText = Kit.Text("Game Over Text", p.GameOverTextGroup.transform);
+        p.GameOverTextAnim = p.GameOverText.gameObject.AddComponent<Animator>();
+
+        p.GameOverStatsGO = Kit.Ui("Game Over Stats", root, false);
+        p.GOSParentGroup = p.GameOverStatsGO.AddComponent<CanvasGroup>();
+        p.GOSParentGroup.alpha = 0f;
+        var stats = p.GameOverStatsGO.transform;
+        Kit.LText("Title", stats, "UI_GOSTitle");
+
+        p.GOSTimeGroup = Group("Time", stats);
+        Kit.LText("Label", p.GOSTimeGroup.transform, "UI_GOSTime");
+        p.GOSTimeTxt = Kit.Text("Value", p.GOSTimeGroup.transform);
+
+        p.GOSProgressGroup = Group("Progress", stats);
+        Kit.LText("Label", p.GOSProgressGroup.transform, "UI_GOSProgress");
+        p.GOSProgressTxt = Kit.Text("Value", p.GOSProgressGroup.transform);
+        p.GOSProgressFill = Kit.Ui("Bar", p.GOSProgressGroup.transform).AddComponent<Image>();
+        p.GOSProgressFill.sprite = Sprites.Blank("Progress");
+        p.GOSProgressFill.type = Image.Type.Filled;
+        p.GOSProgressFill.fillAmount = 0f;
+
+        p.GOSCoinsEarnedGroup = Group("Coins Earned", stats);
+        Kit.LText("Label", p.GOSCoinsEarnedGroup.transform, "UI_GOSCoinsEarned");
+        p.GOSCoinsEarnedTxt = Kit.Text("Value", p.GOSCoinsEarnedGroup.transform);
+
+        p.GOSCurrentCoinsGroup = Group("Coins", stats);
+        Kit.LText("Label", p.GOSCurrentCoinsGroup.transform, "UI_GOSCoins");
+        p.GOSCurrentCoinsText = Kit.Text("Value", p.GOSCurrentCoinsGroup.transform);
+
+        p.GOSBoldFont = Kit.Asset<TMP_FontAsset>("Bold Font");
+        p.GOSRegularFont = Kit.Asset<TMP_FontAsset>("Regular Font");
+        p.GOSCursorDefaultColor = new Color(1f, 1f, 1f, 0f);
+        p.GOSCursorSelectedColor = Color.white;
+        p.GOSCursorSelectedAnimColor = new Color(1f, 1f, 1f, 0.6f);
+
+        (p.GOSQuickRestartCanvasGroup, p.GOSQuickRestartCursor, p.GOSQuickRestartText) = Option("GOS Quick Restart", stats, "UI_GOSQuickRestart", new Vector3(0f, -200f, 0f));
+        (p.GOSExitCanvasGroup, p.GOSExitCursor, p.GOSExitText) = Option("GOS Exit", stats, "UI_GOSExit", new Vector3(0f, -260f, 0f));
+        Wire(p.GOSQuickRestartCanvasGroup.gameObject, () => p.SelectGOSOptionMouse(false), () => p.ChooseGOSOption(false));
+        Wire(p.GOSExitCanvasGroup.gameObject, () => p.SelectGOSOptionMouse(true), p.GameOverExit);
+    }
+
+    static (CanvasGroup, Image, TextMeshProUGUI) Option(string name, Transform parent, string key, Vector3 pos)
+    {
+        var g = Group(name, parent, 1f);
+        g.interactable = false;
+        g.blocksRaycasts = false;
+        g.transform.localPosition = pos;
+        var cursor = Kit.Ui(name + " Cursor", g.transform).AddComponent<Image>();
+        cursor.sprite = Sprites.Blank("Option Cursor");
+        cursor.color = new Color(1f, 1f, 1f, 0f);
+        var text = Kit.LText("Text", g.transform, key).TextComponent;
+        return (g, cursor, text);
+    }
+
+    static void Wire(GameObject go, UnityEngine.Events.UnityAction hover, UnityEngine.Events.UnityAction click)
+    {
+        go.AddComponent<Image>().color = new Color(1f, 1f, 1f, 0f);
+        go.AddComponent<Button>().onClick.AddListener(click);
+        var t = go.AddComponent<EventTrigger>();
+        var e = new EventTrigger.Entry { eventID = EventTriggerType.PointerEnter };
+        e.callback.AddListener(_ => hover());
+        t.triggers.Add(e);
+    }
+}
