@@ -145,7 +145,7 @@ public static class MenuBuilder
         sel[6] = Selector(tabTrf[2], 6, "UI_HoldToAim", 100, onOff);
         sel[7] = Selector(tabTrf[2], 7, "UI_Vibration", 50, onOff);
         sel[8] = Selector(tabTrf[2], 8, "UI_Glyphs", 0, "UI_GlyphsXbox", "UI_GlyphsPS");
-        sld[1] = Slider(tabTrf[2], 1, "UI_CameraSensitivity", -50, 0.2f, 1.8f);
+        sld[1] = Slider(tabTrf[2], 1, "UI_CameraSensitivity", -50, 0.25f, 1.75f);
         sel[13] = Selector(tabTrf[2], 13, "UI_AutoReload", -100, onOff);
         tabs[2].Parameters = new MenuOptionParameter[] { sel[4], sel[5], sel[6], sel[7], sel[8], sld[1], sel[13] };
         (string key, int action, int axis, InputManager.PlayerAction glyph)[] keys =

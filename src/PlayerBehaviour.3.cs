@@ -107,7 +107,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
                     {
                         if (CheckForNearestDodgeableAttack())
                         {
-                            if (MathTools.RandomChance(MasterManager.Perks.GetEquippedPerkValue(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerksValues.SixthSense, 0)))
+                            if (MathTools.RandomChance(MasterManager.Perks.GetEquippedPerkValue(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerksValues.SixthSense, 0, true)))
                             {
                                 Dodge();
                             }
@@ -432,13 +432,13 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         //Run stamina drain timer.
         if(!walking && moving && !wallInFront)
         {
-            // While running freely the drain timer counts up and wraps to 0 at
-            // runningStaminaDrainTime. Stamina itself is not reduced in this method.
+            // While running freely the drain timer counts up and, each time it wraps to 0 at
+            // runningStaminaDrainTime, takes runningStaminaCost from stamina.
             if (runningStaminaDrainTimer < runningStaminaDrainTime)
             {
                 runningStaminaDrainTimer += Time.deltaTime;
             }
-            else runningStaminaDrainTimer = 0;
+            else { runningStaminaDrainTimer = 0; DrainStamina(runningStaminaCost); }
         }else
         {
             if(runningStaminaDrainTimer > 0)

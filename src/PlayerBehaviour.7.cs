@@ -560,7 +560,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
                 // The ThickSkin perk value is the fraction of damage removed. With 0.2, a
                 // 10-damage hit becomes 8, and with exactly three enemies in the room it is
                 // multiplied by 0.75, so 8 becomes 6 after rounding.
-                float _regen = MasterManager.Perks.GetEquippedPerkValue(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerksValues.ThickSkin);
+                float _regen = MasterManager.Perks.GetEquippedPerkValue(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerksValues.ThickSkin, 0, true);
                 float _realReduction = 1f - _regen;
 
                 float _realDmg = (float)_damage;
@@ -578,7 +578,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
                 // Second Chance needs the perk equipped and a 50% coin flip, and applies only when
                 // the hit would be lethal and the chance is not marked as used. It then sets
                 // health to 0 directly and applies ConsumableEffect(70) instead of the damage.
-                bool _willSecondChance = MasterManager.Perks.GetEquippedPerkValue(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerksValues.SecondChance) > 0.0f && MathTools.RandomBool;
+                bool _willSecondChance = MasterManager.Perks.GetEquippedPerkValue(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerksValues.SecondChance, 0, true) > 0.0f && MathTools.RandomBool;
 
                 if (_remainingHealth > 0 || secondChancedUsed || (_remainingHealth <= 0 && !_willSecondChance))
                 {

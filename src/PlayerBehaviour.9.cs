@@ -101,9 +101,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
 
     List<ITargetable> GetNearestTargetsFromPoint(ITargetable _enemy)
     {
-        // TargetableObjects is the room's own list, not a copy, so the Remove and Sort below
-        // change the room's list in place and the caller gets that same list back.
-        List<ITargetable> resultObjects = MasterManager.Scene.CurrentRoom.TargetableObjects;
+        List<ITargetable> resultObjects = new List<ITargetable>(MasterManager.Scene.CurrentRoom.TargetableObjects);
 
         // The given target is taken out so it never comes back as its own nearest neighbour.
         resultObjects.Remove(_enemy);

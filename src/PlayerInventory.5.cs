@@ -130,6 +130,7 @@ public partial class PlayerInventory : MonoBehaviour
 
 	public void OnExitMenu()
 	{
+		MasterManager.Menu.ExitToMainMenu();
 	}
 
 	public void MovePickupCursor(bool _yes)

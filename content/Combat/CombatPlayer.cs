@@ -1,4 +1,4 @@
-// Content: the player prefab's combat data: tackle, melee and dodge motion, and the game over screen.
+// Content: the player prefab's combat data: tackle, melee and dodge motion, weapon models, flares, health/fear bars and the game over screen.
 using MireZo;
 using TMPro;
 using UnityEngine;
@@ -29,11 +29,27 @@ public static class CombatPlayer
 
     static AnimationCurve Fall(float duration) => new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(duration * 0.6f, 0.7f), new Keyframe(duration, 0f));
 
+    static AttachedFlare flare;
+
+    /// <summary>The flare gun's burning flare (pooled five times by PlayerBehaviour.Init).</summary>
+    public static AttachedFlare Flare => flare ??= EngineLoop.BuildPrefab(() =>
+    {
+        var f = Kit.Go("Attached Flare").AddComponent<AttachedFlare>();
+        var e = Kit.Go("Flare Effect", f.transform).AddComponent<FlareEffect>();
+        e.FlarePar = Kit.Go("Flare Particles", e.transform).AddComponent<ParticleSystem>();
+        e.FlareLight = Kit.Go("Flare Light", e.transform).AddComponent<Light>();
+        e.FlareLight.enabled = false;
+        e.BurnAS = Kit.Go("Burn Source", e.transform).AddComponent<MultiAudioSource>();
+        f.Effect = e;
+        Kit.Normalize(f);
+        return f;
+    });
+
     /// <summary>
-    /// Fills the player prefab's combat fields, as the inspector held them: tackle, melee and dodge motion, the game over
-    /// screen on the HUD (replacing any placeholders); and adds the combat states to the player's animator data.
+    /// Fills the player prefab's combat fields, as the inspector held them: tackle, melee and dodge motion, weapon
+    /// models, flares and the combat sounds; the health and fear bars under the status HUD, and the game over screen.
     /// </summary>
-    public static void Configure(PlayerBehaviour p)
+    public static void Configure(PlayerBehaviour p, Transform statusHud)
     {
         Kit.Set(p, "tackleData", Tackle);
         Kit.Set(p, "meleeImpulseCurve", Fall(0.3f));
@@ -51,8 +67,67 @@ public static class CombatPlayer
         Kit.Set(p, "dodgeFrontDurationTime", 0.5f);
         Kit.Set(p, "dodgeFrontDistance", 5f);
         p.SmallHit = new PlayerBehaviour.FlinchMovement { animationCurve = Fall(0.3f), animationDuration = 0.3f, animationName = "Flinch" };
-        PlayerAnimations.AddCombatStates(PlayerPrefab.Controller);
+        p.FlareProjectile = Flare;
+
+        var models = Kit.Go("Weapon Models", p.transform).transform;
+        p.weaponsModels = new WeaponModel[PlayerPrefab.WeaponModels];
+        for (int i = 0; i < p.weaponsModels.Length; i++) p.weaponsModels[i] = WeaponModel(i, models);
+
+        foreach (var (field, name) in new[] { ("dodgeSound", "Dodge"), ("SwitchWeaponSound", "Switch Weapon"), ("WeaponBreakSound", "Weapon Break"), ("GameOverSnd", "Game Over"), ("GOSProgressSnd", "Progress Tick"), ("GOS1ooSnd", "Full Progress") })
+            Kit.Set(p, field, Kit.Asset<AudioObject>(name));
+
+        if (p.healthbar == null) p.healthbar = Bar("Healthbar", statusHud, "Health", true);
+        if (p.fearBar == null) p.fearBar = Bar("Fear Bar", statusHud, "Fear", false);
         GameOverScreen(p, p.GameplayHUD != null ? p.GameplayHUD.transform : p.transform);
+    }
+
+    static WeaponModel WeaponModel(int index, Transform parent)
+    {
+        var m = Kit.Go("Weapon Model " + index, parent).AddComponent<WeaponModel>();
+        m.WeaponGO = Kit.Go("Weapon", m.transform, false);
+        m.WeaponGO.AddComponent<MeshRenderer>();
+        m.HasMuzzleFlash = true;
+        m.MuzzleFlash = Kit.Go("Muzzle Flash", m.WeaponGO.transform).AddComponent<ParticleSystem>();
+        var shot = new WeaponModel.WeaponEvent { EventName = "Shoot", Action = new UnityEngine.Events.UnityEvent(), Anim = new WeaponModel.WeaponAnimation() };
+        var muzzle = m.MuzzleFlash;
+        shot.Action.AddListener(() => muzzle.Play());
+        m.Events = new[] { shot };
+        return m;
+    }
+
+    /// <summary>A HUD bar: the filled image shows the value, the edge follows it; the healthbar also beats and shows the hurt overlays.</summary>
+    public static HealthbarController Bar(string name, Transform parent, string sprite, bool health)
+    {
+        var root = Kit.Ui(name, parent).transform;
+        Image Img(string n, string s, float alpha)
+        {
+            var i = Kit.Ui(n, root).AddComponent<Image>();
+            i.sprite = Sprites.Blank(s);
+            i.color = new Color(1f, 1f, 1f, alpha);
+            return i;
+        }
+        var back = Img("Fill Back", sprite + " Back", 1f);
+        back.type = Image.Type.Filled;
+        var fill = Img("Fill", sprite, 1f);
+        fill.type = Image.Type.Filled;
+        var edge = Img("Edge", sprite + " Edge", 1f);
+        edge.enabled = false;
+        var h = edge.gameObject.AddComponent<HealthbarController>();
+        Kit.Normalize(h);
+        h.Active = true;
+        h.UseBackFill = health;
+        h.FillImage = fill;
+        h.FillBackImage = back;
+        h.StartEdgePos = new Vector2(-100f, 0f);
+        h.EndEdgePos = new Vector2(100f, 0f);
+        h.PulseTrf = root;
+        h.HitScaleTrf = root;
+        h.DamageOverlay = Img("Damage Overlay", "Damage Overlay", 0f);
+        h.HurtOverlay = Img("Hurt Overlay", "Hurt Overlay", 0f);
+        h.CanBeHurt = health;
+        h.doPulseAnimation = health;
+        h.BeatSfxs = new[] { Kit.Asset<AudioObject>("Beat Slow"), Kit.Asset<AudioObject>("Beat Fast"), Kit.Asset<AudioObject>("Beat Faster") };
+        return h;
     }
 
     static CanvasGroup Group(string name, Transform parent, float alpha = 0f)

@@ -213,7 +213,8 @@ public class Mansion
 }
 
 /// <summary>
-/// The mansion of the layout scene: the hall (the run's first room) and two rooms, one door each way.
+/// The mansion of the layout scene: the hall (the run's first room) and two rooms, one door each way; after the extra
+/// rooms, a kitchen and a bedroom attached where there is a free wall.
 /// To add a room, add a builder to Extra (before the layout scene loads): it gets the mansion, makes its room with
 /// mansion.Room(name, ...) and joins it with mansion.Attach(room) or mansion.Join(a, side, b, side), then adds its own
 /// objects under room.Root.
@@ -233,5 +234,9 @@ public static class MansionRooms
         m.Join(hall, Side.North, library, Side.South);
         m.Join(hall, Side.East, dining, Side.West);
         foreach (var extra in Extra) extra(m);
+        // The run places each spawnable item in a room that has no item of its category yet (SceneController.SpawnItems
+        // waits until all are placed): two more plain rooms keep enough rooms with item spots for the run's items.
+        m.Attach(m.Room("Kitchen", 8f, 6f));
+        m.Attach(m.Room("Bedroom", 6f, 6f));
     }
 }

@@ -42,6 +42,7 @@ public static class MansionScene
             return v.gameObject;
         });
 
+        Kit.Normalize(scene);
         var start = mansion.Hall.Root.transform.Find("Player Start");
         var player = PlayerPrefab.Build(start.position, start.rotation);
         scene.OnRunStart.AddListener(player.HallIntro);

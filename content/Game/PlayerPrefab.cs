@@ -27,8 +27,8 @@ public static class PlayerPrefab
         var c = new RuntimeAnimatorController { name = "Player Animator" };
         c.AddState("Idle", 1f, true, 0).isDefault = true;
         c.AddState("Idle Hurt", 1f, true, 0);
+        c.AddState("Getting Up", 14f, false, 11);
         PlayerAnimations.AddCombatStates(c);
-        c.AddState("Getting Up", 14f, false, PlayerAnimations.Scripted);
         return c;
     }
 
@@ -101,7 +101,7 @@ public static class PlayerPrefab
             new PlayerBehaviour.SurfaceStepSound { tag = "fsGore", audioObject = Sound("Step Gore") },
         };
         p.MovementSpeed = 3f;
-        Kit.Set(p, "runningStaminaDrainTime", 1.5f);
+        Kit.Set(p, "runningStaminaDrainTime", 0.5f);
         Kit.Set(p, "runningStaminaCost", 1);
 
         var camera = BuildCamera(p, go.transform);
@@ -115,7 +115,6 @@ public static class PlayerPrefab
         p.PlayerInventory = InventoryUI.Build(p);
         p.IntroCinematic = IntroCinematic(p, go.transform);
 
-        CombatPlayer.Configure(p);
         foreach (var extra in Extras) extra(p);
         RunKit.Fill(p, 2, "CharacterModel", "LastHeart", "FirstEnemy", "CombusterData");
         // The placeholders made under the player object for what the HUD shows belong on the HUD.
@@ -173,6 +172,9 @@ public static class PlayerPrefab
         bar.FillImage.sprite = Sprites.Blank(name + " Fill");
         bar.FillImage.type = Image.Type.Filled;
         bar.HideWhenNotFilled = false;
+        bar.FillBackImage = Kit.Ui("Fill Back", edge.transform).AddComponent<Image>();
+        bar.FillBackImage.type = Image.Type.Filled;
+        bar.FillBackImage.color = Color.clear;
         RunKit.Fill(bar, 3);
         return bar;
     }
@@ -219,6 +221,12 @@ public static class PlayerPrefab
         RunKit.Fill(ui, 2);
         p.UIIndicators = ui;
 
+        var scare = Kit.Ui("Scare Event", hud.transform);
+        p.ScareEvent = scare.AddComponent<ScareEventSystem>();
+        p.ScareEvent.Group = scare.AddComponent<CanvasGroup>();
+        p.ScareEvent.Group.alpha = 0f;
+        RunKit.Fill(p.ScareEvent);
+
         p.BlackScreen = Kit.Ui("Black Screen", hud.transform).AddComponent<Image>();
         p.BlackScreen.sprite = Sprites.Blank("Black Screen");
         p.BlackScreen.color = Color.black;
@@ -242,16 +250,28 @@ public static class PlayerPrefab
         for (int i = 0; i < t.childCount; i++) yield return t.GetChild(i);
     }
 
-    /// <summary>The intro cinematic of a full start: the getting-up shot, whose end hands control to the player.</summary>
+    /// <summary>
+    /// The intro cinematic of a full start: the shot of the character getting up (in real time, 14 s); its last shot
+    /// hands control back (FadeInStartCinematic: fade in, default weapon, run timer). A skip ends it before that shot.
+    /// </summary>
     static Cinematic IntroCinematic(PlayerBehaviour p, Transform player)
     {
         var c = Kit.Go("Intro Cinematic", player).AddComponent<Cinematic>();
-        var point = Point("Shot", c.transform, 0, 2.2f, -2.5f);
-        c.CameraStates = new[] { new Cinematic.CameraState { Point = point, StateTime = 0f, FOV = 55f, AnimationDistance = 0.05f, AnimationTime = 0.5f } };
+        var shot = Point("Shot", c.transform, 0, 2.2f, 2.5f);
+        shot.localRotation = Quaternion.Euler(25f, 180f, 0f);
+        var end = Point("End Shot", c.transform, 0, 2.6f, -3f);
+        end.localRotation = Quaternion.Euler(30f, 0f, 0f);
+        var handOver = new UnityEngine.Events.UnityEvent();
+        handOver.AddListener(() => p.FadeInStartCinematic(false));
+        c.CameraStates = new[]
+        {
+            new Cinematic.CameraState { Point = shot, FOV = 55f, AnimationDistance = 0.05f, AnimationTime = 0.5f },
+            new Cinematic.CameraState { Point = end, StartTime = 0.93f, FOV = 55f, AnimationDistance = 0.05f, AnimationTime = 0.5f, OnStateStart = handOver },
+        };
+        c.Realtime = true;
         c.CinematicLength = 14f;
         c.CinematicBars = true;
         Kit.Normalize(c);
-        c.OnEnd.AddListener(() => p.FadeInStartCinematic(false));
         return c;
     }
 }

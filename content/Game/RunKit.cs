@@ -15,7 +15,7 @@ public static class RunKit
     {
         typeof(PlayerBehaviour), typeof(SceneController), typeof(RoomController), typeof(DoorEntity), typeof(CameraController),
         typeof(PlayerInventory), typeof(EnemyBehaviour), typeof(PickableObject), typeof(HeartItem), typeof(InteractableObject),
-        typeof(MonoBehaviour), typeof(Behaviour), typeof(Component), typeof(Collider), typeof(Renderer),
+        typeof(MonoBehaviour), typeof(Behaviour), typeof(Component),
     };
 
     static bool Serialized(FieldInfo f) =>
@@ -82,6 +82,8 @@ public static class RunKit
 
     public static object Placeholder(Type ft, string name, Transform parent, int n = 2, int depth = 0)
     {
+        if (ft == typeof(Renderer)) ft = typeof(MeshRenderer);
+        if (ft == typeof(Collider)) ft = typeof(BoxCollider);
         if (ft.IsAbstract || Never.Contains(ft)) return null;
         if (ft == typeof(GameObject)) return Kit.Ui(name, parent);
         if (ft == typeof(Transform) || ft == typeof(RectTransform)) return Kit.Ui(name, parent).transform;
@@ -96,6 +98,7 @@ public static class RunKit
             foreach (var rt in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
                 if (rt != null && go.GetComponent(rt) == null) go.AddComponent(rt);
         if (ft == typeof(InfoGlyph)) Partner<ButtonGlyph>(go, n, depth);
+        if (ft == typeof(HealthbarController)) go.AddComponent<Image>().enabled = false;
         var c = go.AddComponent(ft);
         switch (c)
         {
@@ -104,6 +107,7 @@ public static class RunKit
             case Canvas cv: cv.enabled = false; break;
             case Light l: l.enabled = false; break;
             case Renderer r: r.enabled = false; break;
+            case Collider col: col.enabled = false; col.isTrigger = true; break;
         }
         if (c is MonoBehaviour mb && !(c is Graphic) && !(c is CanvasGroup)) FillObject(mb, go.transform, n, new string[0], depth + 1);
         return c;

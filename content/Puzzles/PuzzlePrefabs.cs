@@ -93,9 +93,9 @@ public static class PuzzlePrefabs
     }
 
     // ---- the card wheel stand and its cards (clue: the cards, photographed into the cards file) ----
-    public static PuzzleStand CardsStand(Transform room, Vector3 cardsAt, Vector3 standAt, FileObject cardsFile, GameObject reward)
+    public static PuzzleStand CardsStand(Transform room, Vector3 cardsAt, Vector3 standAt, float yaw, FileObject cardsFile, GameObject reward)
     {
-        var cards = Interactable("Cards", room, cardsAt, 0f, true, "Puzzle_CardsInspect");
+        var cards = Interactable("Cards", room, cardsAt, yaw, true, "Puzzle_CardsInspect");
         cards.AddToFiles = cardsFile != null;
         cards.FileData = cardsFile;
         var rnd = cards.gameObject.AddComponent<PuzzleCardsRandomizer>();
@@ -108,7 +108,7 @@ public static class PuzzlePrefabs
         PuzzleView.Add(cards.transform, () => string.Join(", ", rnd.Cards.Select(c => c.sharedMaterials.Length > 1 ? c.sharedMaterials[1].name : "face down")),
             photo: cardsFile != null && cardsFile.Pages.Length > 0 ? cardsFile.Pages[0].RuntimeTextureID : null);
 
-        var go = At("Card Stand", room, standAt);
+        var go = At("Card Stand", room, standAt, yaw);
         Touch(go, new Vector3(0.6f, 1f, 0.6f));
         var stand = go.AddComponent<PuzzleStand>();
         stand.PuzzleIdentifier = go.AddComponent<PuzzleIdentifier>();
@@ -186,10 +186,10 @@ public static class PuzzlePrefabs
         g.Buttons = new PuzzleGallery.PaintingButton[12];
         for (int i = 0; i < 12; i++)
         {
-            // Two rows of six along the walls, 1.6 apart, facing into the room.
-            bool north = i < 6;
-            var pos = new Vector3(-4f + 1.6f * (i % 6), 0f, north ? 2.4f : -2.4f);
-            var io = Interactable("Painting " + (i + 1), g.transform, pos, north ? 180f : 0f, false);
+            // Round the room's middle like the numbers of a clock face (12 to the north), each facing the middle.
+            float angle = (i + 1) * 30f;
+            var pos = Quaternion.Euler(0f, angle, 0f) * new Vector3(0f, 0f, 1.4f);
+            var io = Interactable("Painting " + (i + 1), g.transform, pos, angle + 180f, false);
             var frame = Rend("Frame", io.transform, new Vector3(0f, -0.00055835f, 0f), g.ButtonMat);
             var b = new PuzzleGallery.PaintingButton { Interaction = io, Rndr = frame, Mover = frame.gameObject.AddComponent<ObjectMover>(), AS = frame.gameObject.AddComponent<MultiAudioSource>() };
             int index = i;

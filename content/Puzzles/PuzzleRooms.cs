@@ -18,17 +18,23 @@ public static class PuzzleRooms
         p.lockpicking = PuzzlePrefabs.Lockpicking(null);
         p.SnapGunCinematic = PuzzlePrefabs.SnapGun(p.transform);
         p.SnapGunAlreadyUsedKey = "Interaction_SnapGunAlreadyUsed";
-        var hud = p.GameplayHUD.transform;
-        p.FailureCrossImg = Img("Wrong Pin", hud);
-        p.SnapGunSuccessImg = Img("Lock Opened", hud);
-        p.SnapGunFailureImg = Img("Snap Gun Failed", hud);
+        p.FailureCrossImg = Img(p.FailureCrossImg, "Wrong Pin", p);
+        p.SnapGunSuccessImg = Img(p.SnapGunSuccessImg, "Lock Opened", p);
+        p.SnapGunFailureImg = Img(p.SnapGunFailureImg, "Snap Gun Failed", p);
     }
 
-    static UnityEngine.UI.Image Img(string sprite, Transform hud)
+    static UnityEngine.UI.Image Img(UnityEngine.UI.Image i, string sprite, PlayerBehaviour p)
     {
-        var i = RunKit.Img(sprite, hud);
+        if (i == null) i = RunKit.Img(sprite, p.GameplayHUD.transform);
         i.sprite = Sprites.Blank(sprite);
         return i;
+    }
+
+    /// <summary>A puzzle solved in the room counts toward the run's puzzle progress.</summary>
+    static void Progress(RoomController room)
+    {
+        room.OnPuzzleSolve ??= new UnityEngine.Events.UnityEvent();
+        room.OnPuzzleSolve.AddListener(() => MasterManager.Scene.SetPuzzleProgress());
     }
 
     /// <summary>A room-local point on the line in from a door: `ahead` metres in from the door, `side` metres to its right.</summary>
@@ -65,9 +71,57 @@ public static class PuzzleRooms
         // The card stand: the cards (photographed: the clue) and the wheel stand, whose compartment holds the sheet music.
         var cards = m.Room("Card Room", 8f, 8f, 0);
         m.Join(m.Hall, Side.South, cards, Side.North);
-        var sheet = ItemAssets.Place(PuzzleItems.SheetMusic, null, Vector3.zero).gameObject;
-        var stand = PuzzlePrefabs.CardsStand(cards.Root.transform, In(cards, Side.North, 2f), In(cards, Side.North, 3.6f), PuzzleItems.CardsPhoto, sheet);
-        stand.transform.localEulerAngles = new Vector3(0f, Facing(cards, Side.North), 0f);
-        stand.GetComponent<PuzzleStand>().OnSolve.AddListener(MasterManager.Scene.SetPuzzleProgress);
+        var sheet = ItemAssets.Place(PuzzleItems.SheetMusic, cards.Root.transform, Vector3.zero).gameObject;
+        var stand = PuzzlePrefabs.CardsStand(cards.Root.transform, In(cards, Side.North, 2f), In(cards, Side.North, 3.6f), Facing(cards, Side.North), PuzzleItems.CardsPhoto, sheet);
+        Progress(cards);
+
+        // The piano (played with the sheet music): the performance moves the armor from the door to the trap room.
+        var music = m.Room("Music Room", 8f, 8f, 0);
+        m.Join(cards, Side.South, music, Side.North);
+        var trap = m.Room("Trap Room", 6f, 10f, 0);
+        m.Join(m.Rooms.Find(r => r.name == "Library"), Side.North, trap, Side.South);
+        m.Join(music, Side.East, trap, Side.West);
+        var secretDoor = Mansion.DoorOf(music, Side.East);
+        secretDoor.Locked = true;
+        var armor = PuzzlePrefabs.ArmorPath(music.Root.transform, In(music, Side.East, 0.5f), Facing(music, Side.East), new Vector3(1.2f, 0f, 0f));
+        var pianoPuzzle = music.Root.gameObject.AddComponent<PropPuzzle>();
+        var piano = PuzzlePrefabs.Piano(music.Root.transform, In(music, Side.North, 2f), Facing(music, Side.North), PuzzleItems.SheetMusic,
+            armor.UnlockPath, () => secretDoor.Unlock(true), pianoPuzzle.LaunchOnPuzzleSolveEvent);
+        var look = piano.UnlockDoorCameraPosition;
+        look.position = armor.transform.position + armor.transform.forward * 3f + Vector3.up * 1.6f;
+        look.rotation = Quaternion.LookRotation(armor.transform.position + Vector3.up - look.position);
+        Progress(music);
+
+        // Traps: spikes on a timer across the way in from the library, a pendulum beyond them.
+        var spikes = PuzzlePrefabs.Spikes(trap.Root.transform, In(trap, Side.South, 3f));
+        PuzzlePrefabs.Pendulum(trap.Root.transform, In(trap, Side.South, 6.5f), 0f);
+        PuzzlePrefabs.TrapSequence(trap.Root.transform, 1f, new TrapEntity[] { spikes }, new TrapEntity[] { spikes });
+        trap.TrapRoom = true;
+
+        // The safe, in the study off the dining room, and its clue: the safe note.
+        var dining = m.Rooms.Find(r => r.name == "Dining Room");
+        var study = m.Room("Study", 8f, 8f, 0);
+        m.Join(dining, Side.East, study, Side.West);
+        var bandage = ItemAssets.Place(ItemAssets.Medkit, study.Root.transform, Vector3.zero).gameObject;
+        PuzzlePrefabs.Safe(study.Root.transform, In(study, Side.West, 2f), Facing(study, Side.West), ItemAssets.SafeNote, bandage);
+        var note = PuzzlePrefabs.Interactable("Safe Note", study.Root.transform, In(study, Side.West, 1.6f, -1.2f), Facing(study, Side.West), false);
+        note.AddToFiles = true;
+        note.FileData = ItemAssets.SafeNote;
+        Progress(study);
+
+        // The gallery: twelve numbered paintings round the room like a clock face, the clock that tells which two by the door.
+        var gallery = m.Room("Gallery", 10f, 10f, 0);
+        m.Join(dining, Side.South, gallery, Side.North);
+        var vault = PuzzlePrefabs.At("Vault", gallery.Root.transform, new Vector3(0f, 0f, -4.5f));
+        var coins = ItemAssets.Place(ItemAssets.Coins, vault.transform, new Vector3(0f, 0.8f, 0f), 50).gameObject;
+        coins.SetActive(false);
+        var g = PuzzlePrefabs.Gallery(gallery.Root.transform, Vector3.zero, PuzzleItems.ClockPhoto, () => coins.SetActive(true));
+        var clock = g.transform.Find("Gallery Clock");
+        clock.localPosition = In(gallery, Side.North, 1.2f, -1.2f);
+        clock.localEulerAngles = new Vector3(0f, Facing(gallery, Side.North) - 90f, 0f);
+        PuzzlePrefabs.Statue(gallery.Root.transform, new Vector3(4f, 0f, 4f), 225f);
+        Progress(gallery);
+
+        PuzzlePrefabs.HallClock(m.Hall.Root.transform, new Vector3(4.5f, 0f, 4.5f), 225f, new Vector3Int(9, 30, 0));
     }
 }

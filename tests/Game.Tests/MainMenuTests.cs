@@ -1,3 +1,4 @@
+// Tests of J1: boot and the main menu, through typed commands.
 using Xunit;
 
 namespace Game.Tests

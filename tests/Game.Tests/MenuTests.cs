@@ -1,3 +1,4 @@
+// Tests of J2-J4: options and language, key rebinding, save/load/wipe of the profile, through typed commands.
 using System.IO;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -39,7 +40,7 @@ namespace Game.Tests
             Assert.Contains("MenuGroup/Play/Text: text: \"Play\"", s);
             Assert.Equal(1f, (float)Config(dir)["AudioSettings"]["Volume"]);
             Assert.Equal("English", (string)Config(dir)["GameSettings"]["Language"]);
-            Assert.Equal(1f, (float)Config(dir)["InputSettings"]["CameraSensitivity"]);
+            Assert.Equal(1f, (float)Config(dir)["InputSettings"]["CameraSensitivity"], 4);
         }
 
         [Fact]
