@@ -27,6 +27,7 @@ public static class Assets
         db.Perks = PerkAssets.All;
         db.Enemies = EnemyAssets.All;
         (db.Items, db.Consumables, db.Weapons, db.Files) = (ItemAssets.Items, ItemAssets.Consumables, ItemAssets.Weapons, ItemAssets.Files);
+        FearAssets.AddTo(db);
         Kit.Normalize(db);
         return db;
     }

@@ -13,6 +13,9 @@ public static class BuildList
         new SceneDefinition { Name = "Intro", Build = IntroScene.Build },
         new SceneDefinition { Name = "Generator", Build = GeneratorScene.Build },
         new SceneDefinition { Name = "Mansion", Build = MansionScene.Build },
+        new SceneDefinition { Name = "Mansion B", Build = () => MansionScene.Build(1) },
+        new SceneDefinition { Name = "Mansion C", Build = () => MansionScene.Build(2) },
+        new SceneDefinition { Name = "Mansion D", Build = () => MansionScene.Build(3) },
     };
 }
 

@@ -82,12 +82,12 @@ public class ScareEvent : MonoBehaviour
     }
 
     /// <summary>
-    /// Only script-launched events run; a trigger-launched one reaches here through
-    /// RandomScareEventOnEnter with LaunchFromScript false, so nothing plays.
+    /// Script-launched events always run; a trigger-launched one reaches here through
+    /// RandomScareEventOnEnter and runs while it is still Active.
     /// </summary>
     public void InitEvent()
     {
-        if(LaunchFromScript) {
+        if(LaunchFromScript || Active) {
             Intro.OnStateStart?.Invoke();
             MasterManager.Scene.Player.ScareEvent.InitEvent(this);
             // Outside debug the event becomes one-shot: clearing Active also disables the trigger

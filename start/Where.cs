@@ -28,6 +28,14 @@ public static class Where
         var pos = p.transform.position;
         sb.Append("player ").Append(V(pos)).Append(" facing ").Append(Facing(p.transform.forward))
           .Append(" in ").Append(room != null ? room.name : "(no room)").Append('\n');
+        if (p.GameCamera != null)
+        {
+            var c = p.GameCamera.transform;
+            var flat = pos - c.position;
+            flat.y = 0f;
+            sb.Append("camera ").Append(V(c.position)).Append(" looking ").Append(Facing(c.forward))
+              .Append(string.Format(CultureInfo.InvariantCulture, ", {0:0.0} m from the player", flat.magnitude)).Append('\n');
+        }
         sb.Append("health ").Append(p.Health).Append(", fear ").Append(p.NumericFear).Append(", stamina ").Append(p.Stamina).Append("/6");
         if (MasterManager.GameTimer != null) sb.Append(", run time ").Append(MasterManager.GameTimer.GetTimeString());
         sb.Append('\n');

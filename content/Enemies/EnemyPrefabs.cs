@@ -93,10 +93,12 @@ public static class EnemyPrefabs
         var aic = ai.AddComponent<CapsuleCollider>();
         aic.radius = 0.35f; aic.height = 1.7f; aic.center = new Vector3(0, 0.9f, 0);
         Kit.Set(b, "aiCollision", aic);
+        // The body's hitbox sits on the chest, where the player's blows and shots aim.
         var hb = Kit.Go("Hitbox", root.transform);
         hb.layer = HitboxLayer;
+        hb.transform.localPosition = new Vector3(0, 1f, 0);
         var hbc = hb.AddComponent<CapsuleCollider>();
-        hbc.isTrigger = true; hbc.radius = 0.45f; hbc.height = 1.9f; hbc.center = new Vector3(0, 0.95f, 0);
+        hbc.isTrigger = true; hbc.radius = 0.3f; hbc.height = 1.8f; hbc.center = new Vector3(0, -0.1f, 0);
         b.Hitboxes = new Collider[] { hbc };
 
         r.Model = Kit.Go("Model", root.transform).transform;

@@ -4,15 +4,10 @@ using UnityEngine;
 public static class GeneratorScene
 {
     /// <summary>
-    /// The layouts RandomScene picks from. RandomScene rerolls until the pick differs from the last three runs' picks,
-    /// so it needs more than three entries; the one layout scene stands in each of them.
+    /// The layout scenes RandomScene picks from. It rerolls until the pick differs from the last three runs' picks, so it
+    /// needs more than three: the four layout scenes.
     /// </summary>
-    public static SceneReference[] Layouts()
-    {
-        var l = new SceneReference[5];
-        for (int i = 0; i < l.Length; i++) l[i] = new SceneReference { ScenePath = "Mansion" };
-        return l;
-    }
+    public static SceneReference[] Layouts() => System.Array.ConvertAll(MansionScene.Layouts, n => new SceneReference { ScenePath = n });
 
     public static void Build()
     {

@@ -1,6 +1,7 @@
 // Content: the mansion's rooms and doors, joined by the layout's MansionGenerator through DemoConnections.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using MireZo;
 using UnityEngine;
 
@@ -27,6 +28,7 @@ public class Mansion
         var go = Kit.Go(name);
         go.transform.position = origin;
         var room = go.AddComponent<RoomController>();
+        room.NameKey = "Room_" + name.Replace(" ", "");
         room.Data = Kit.Asset<RoomData>(name);
         room.Data.Tags = new List<int>();
         room.Data.ValidAreas = new List<int>();
@@ -176,9 +178,25 @@ public class Mansion
         _ => DemoConnection.Direction.Left,
     };
 
-    /// <summary>Doors in wall `sa` of `a` and `sb` of `b`, joined by the generator (door a takes the master-key lock, if any).</summary>
+    /// <summary>
+    /// Doors in wall `sa` of `a` and `sb` of `b`, joined by the generator (door a takes the master-key lock, if any).
+    /// When another room already took wall `sa` of `a`, the first free wall of `a` (or, if none, of the first room with
+    /// one) is used instead, and logged.
+    /// </summary>
     public DemoConnection Join(RoomController a, Side sa, RoomController b, Side sb, DemoConnection.MasterKeyLock masterLock = DemoConnection.MasterKeyLock.None)
     {
+        if (HasDoor(a, sa) && !HasDoor(b, sb))
+        {
+            var was = a.name + " " + sa;
+            foreach (var r in Rooms.FindAll(r => r == a).Concat(Rooms.FindAll(r => r != a && r != b)))
+            {
+                var free = Array.Find((Side[])Enum.GetValues(typeof(Side)), s => !HasDoor(r, s));
+                if (HasDoor(r, free)) continue;
+                (a, sa) = (r, free);
+                break;
+            }
+            Debug.LogWarning("Mansion: " + was + " is taken; " + b.name + " joins " + a.name + " " + sa);
+        }
         Door(a, sa);
         Door(b, sb);
         var c = Kit.Go(a.name + " " + sa + " - " + b.name + " " + sb, Generator.transform).AddComponent<DemoConnection>();
@@ -188,7 +206,15 @@ public class Mansion
         return c;
     }
 
-    static Side Opposite(Side s) => s switch { Side.North => Side.South, Side.South => Side.North, Side.East => Side.West, _ => Side.East };
+    /// <summary>Joins b to a through the first wall of a (North, South, East, West) whose opposite wall of b is free too.</summary>
+    public DemoConnection Join(RoomController a, RoomController b)
+    {
+        foreach (Side s in Enum.GetValues(typeof(Side)))
+            if (!HasDoor(a, s) && !HasDoor(b, Opposite(s))) return Join(a, s, b, Opposite(s));
+        throw new InvalidOperationException("no free wall between " + a.name + " and " + b.name);
+    }
+
+    public static Side Opposite(Side s) => s switch { Side.North => Side.South, Side.South => Side.North, Side.East => Side.West, _ => Side.East };
 
     /// <summary>
     /// Joins a new room to the mansion: to the first room (in the order they were made, the hall first) that still has a
@@ -213,17 +239,18 @@ public class Mansion
 }
 
 /// <summary>
-/// The mansion of the layout scene: the hall (the run's first room) and two rooms, one door each way; after the extra
-/// rooms, a kitchen and a bedroom attached where there is a free wall.
-/// To add a room, add a builder to Extra (before the layout scene loads): it gets the mansion, makes its room with
-/// mansion.Room(name, ...) and joins it with mansion.Attach(room) or mansion.Join(a, side, b, side), then adds its own
-/// objects under room.Root.
+/// The mansion of the layout scenes: the hall (the run's first room, whose West and South walls are left to the extra
+/// rooms), the library, the dining room, the kitchen and the bedroom, joined one of four ways (one per layout scene).
+/// In every layout these walls stay free for the extra rooms: Hall West and South, Library North, Dining Room East and
+/// South. To add a room, add a builder to Extra (before the layout scene loads): it gets the mansion, makes its room
+/// with mansion.Room(name, ...) and joins it with mansion.Attach(room) (first free wall) or mansion.Join(a, side, b,
+/// side) on a wall listed above, then adds its own objects under room.Root.
 /// </summary>
 public static class MansionRooms
 {
     public static readonly List<Action<Mansion>> Extra = new List<Action<Mansion>>();
 
-    public static void Build(Mansion m)
+    public static void Build(Mansion m, int layout = 0)
     {
         var hall = m.Room("Hall", 10f, 10f);
         m.Hall = hall;
@@ -231,12 +258,40 @@ public static class MansionRooms
         start.transform.localPosition = new Vector3(0, 0, -2f);
         var library = m.Room("Library");
         var dining = m.Room("Dining Room", 8f, 6f);
-        m.Join(hall, Side.North, library, Side.South);
-        m.Join(hall, Side.East, dining, Side.West);
-        foreach (var extra in Extra) extra(m);
-        // The run places each spawnable item in a room that has no item of its category yet (SceneController.SpawnItems
-        // waits until all are placed): two more plain rooms keep enough rooms with item spots for the run's items.
-        m.Attach(m.Room("Kitchen", 8f, 6f));
-        m.Attach(m.Room("Bedroom", 6f, 6f));
+        var kitchen = m.Room("Kitchen", 8f, 6f);
+        var bedroom = m.Room("Bedroom", 6f, 6f);
+        switch (layout % 4)
+        {
+            case 0:
+                m.Join(hall, Side.North, library, Side.South);
+                m.Join(hall, Side.East, dining, Side.West);
+                m.Join(library, Side.East, kitchen, Side.West);
+                m.Join(library, Side.West, bedroom, Side.East);
+                break;
+            case 1:
+                m.Join(hall, Side.North, dining, Side.North);
+                m.Join(hall, Side.East, library, Side.West);
+                m.Join(library, Side.East, kitchen, Side.West);
+                m.Join(dining, Side.West, bedroom, Side.East);
+                break;
+            case 2:
+                m.Join(hall, Side.North, library, Side.South);
+                m.Join(hall, Side.East, kitchen, Side.West);
+                m.Join(kitchen, Side.North, dining, Side.West);
+                m.Join(library, Side.West, bedroom, Side.East);
+                break;
+            default:
+                m.Join(hall, Side.North, bedroom, Side.South);
+                m.Join(bedroom, Side.North, library, Side.South);
+                m.Join(hall, Side.East, dining, Side.West);
+                m.Join(dining, Side.North, kitchen, Side.South);
+                break;
+        }
+        // A builder that fails (e.g. a wall already taken) is reported and skipped; the rest of the mansion still loads.
+        foreach (var extra in Extra)
+        {
+            try { extra(m); }
+            catch (Exception e) { Debug.LogError("Mansion: room builder " + extra.Method.DeclaringType?.Name + "." + extra.Method.Name + " failed: " + e.Message); }
+        }
     }
 }

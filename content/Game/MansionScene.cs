@@ -1,4 +1,4 @@
-// Content: build index 5 "Mansion" - a layout scene: SceneController, the player and the mansion's rooms.
+// Content: build indices 5-8 "Mansion", "Mansion B/C/D" - the layout scenes: SceneController, the player and the mansion's rooms.
 using MireZo;
 using UnityEngine;
 
@@ -11,7 +11,12 @@ public static class MansionScene
         EngineLoop.SetExecutionOrder(typeof(MansionGenerator), -390);
     }
 
-    public static void Build()
+    /// <summary>The layout scenes (build indices 5 to 8), one mansion joined four ways.</summary>
+    public static readonly string[] Layouts = { "Mansion", "Mansion B", "Mansion C", "Mansion D" };
+
+    public static void Build() => Build(0);
+
+    public static void Build(int layout)
     {
         ExecutionOrder();
         var go = Kit.Go("Scene Controller");
@@ -21,7 +26,7 @@ public static class MansionScene
         var generator = Kit.Go("Mansion Generator", go.transform).AddComponent<MansionGenerator>();
 
         var mansion = new Mansion(generator);
-        MansionRooms.Build(mansion);
+        MansionRooms.Build(mansion, layout);
         scene.InitRoom = mansion.Hall;
         scene.Rooms = mansion.Rooms;
         scene.GeneralAmbient = Kit.Add<MultiAudioSource>("General Ambient", go.transform);
