@@ -223,6 +223,10 @@ public static class MenuBuilder
         menu.CreditsGO = Kit.Ui("Credits", canvas.transform, false);
         menu.CreditsText = Kit.Text("CreditsText", menu.CreditsGO.transform, "");
         menu.CreditsTextTrf = menu.CreditsText.transform;
+        menu.ToBeContinuedText = Kit.LText("ToBeContinued", canvas.transform, "UI_ToBeContinued").TextComponent;
+        menu.ToBeContinuedText.color = new Color(1, 1, 1, 0);
+        menu.ThanksForPlayingText = Kit.LText("ThanksForPlaying", canvas.transform, "UI_ThanksForPlaying").TextComponent;
+        menu.ThanksForPlayingText.color = new Color(1, 1, 1, 0);
         menu.RuleOfThirdsImg = Kit.Ui("RuleOfThirds", canvas.transform).AddComponent<Image>();
         menu.RuleOfThirdsImg.enabled = false;
         Kit.Blanks(menu);
@@ -234,6 +238,9 @@ public static class MenuBuilder
         var go = Kit.Ui(name, parent, false);
         var b = new GameMenu.BtnGlyph { GO = go };
         b.ButtonName = Kit.LText("Name", go.transform, "");
+        var bg = go.AddComponent<ButtonGlyph>();
+        bg.Glyphs = new[] { Kit.Ui("Glyph", go.transform).AddComponent<Image>() };
+        bg.ActionText = Kit.Text("ActionText", go.transform);
         b.Glyphs = go.AddComponent<InfoGlyph>();
         Kit.Blanks(b.Glyphs);
         return b;

@@ -1425,7 +1425,7 @@ public class EnemyBehaviour : MonoBehaviour, ICharacterController, ITargetable
         // to that point is clear and the start point has no overlap. Otherwise it is placed one
         // unit below the enemy.
         if (Physics.Raycast(_startPoint, Vector3.down, out _hit, 2, 512) &&
-                !Physics.Linecast(_position + Vector3.up * 0.5f, _hit.point + Vector3.up * 0.5f, 512) &&
+                !Physics.Linecast(_startPoint + Vector3.up * 0.5f, _hit.point + Vector3.up * 0.5f, 512) &&
                 !Physics.CheckSphere(_startPoint + Vector3.up * 0.5f, 0.5f, 512))
         {
             _position = _hit.point;

@@ -1990,7 +1990,7 @@ public class GameMenu : MonoBehaviour
             return;
         }
 
-        if(MasterManager.PhotoArgument && Input.GetKey(KeyCode.H) && Input.GetKeyDown(KeyCode.Alpha8))
+        if(Input.GetKey(KeyCode.H) && Input.GetKeyDown(KeyCode.Alpha8))
         {
             RuleOfThirdsImg.enabled = !RuleOfThirdsImg.enabled;
         }

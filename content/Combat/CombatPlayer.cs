@@ -78,7 +78,7 @@ public static class CombatPlayer
 
         if (p.healthbar == null) p.healthbar = Bar("Healthbar", statusHud, "Health", true);
         if (p.fearBar == null) p.fearBar = Bar("Fear Bar", statusHud, "Fear", false);
-        GameOverScreen(p, p.GameplayHUD != null ? p.GameplayHUD.transform : p.transform);
+        GameOverScreen(p, null);
     }
 
     static WeaponModel WeaponModel(int index, Transform parent)
@@ -137,7 +137,7 @@ public static class CombatPlayer
         return g;
     }
 
-    /// <summary>"You are dead", then the run's stats (time, progress, coins earned, coin total) and the restart / exit options.</summary>
+    /// <summary>A canvas of its own (cutscenes switch the gameplay HUD off): "You are dead", then the run's stats (time, progress, coins earned, coin total) and the restart / exit options.</summary>
     public static void GameOverScreen(PlayerBehaviour p, Transform parent)
     {
         var canvas = Kit.Ui("Game Over Canvas", parent).AddComponent<Canvas>();

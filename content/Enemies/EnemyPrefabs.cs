@@ -296,6 +296,7 @@ public static class EnemyPrefabs
         r.B.ShowInvulnerableTip = true;
         var ai = r.Root.AddComponent<KardoAI>();
         ai.Behaviour = r.B;
+        ai.AttackIntervalTime = new Vector2(1.2f, 2f);
         ai.Aiming = r.T("Aiming", 0, 1.2f, 0);
         ai.FrontTarget = r.Aim;
         ai.BackTarget = r.T("Back Target", 0, 1.2f, -0.25f);
@@ -365,7 +366,7 @@ public static class EnemyPrefabs
     // ---- Armor boss: block and counter, stab, swings, energy slash; explodes on death ----
     public static GameObject ArmorBoss() => EngineLoop.BuildPrefab(() =>
     {
-        var r = Body("Armor Boss", 700, 1.4f, "Armor Body", "Armor Helmet");
+        var r = Body("Armor Boss", 120, 1.4f, "Armor Body", "Armor Helmet");
         var b = r.B;
         b.Boss = true; b.StunFactor = 5; b.CanBeFearEnhanced = false; b.DropHeart = false; b.NerfEnemyOnGroup = false;
         b.WaitForAttackTurn = false; b.HitFX = EnemyBehaviour.HitEffect.Sparks;
@@ -373,14 +374,15 @@ public static class EnemyPrefabs
         Kit.Set(b, "maxSightDistance", 30f);
         var ai = r.Root.AddComponent<ArmorBossAI>();
         ai.Behaviour = b;
+        ai.AttackIntervalTime = new Vector2(2.5f, 4f);
         ai.IdleState = r.Idle; ai.WanderState = r.Wander; ai.ChaseState = r.Chase; ai.FlinchState = r.Flinch;
         ai.StunState = r.Stun; ai.DeathState = r.Death;
-        ai.NormalAttackState = Melee(r, "Attack", 0, 20, 2.4f);
-        ai.DoubleAttackState = Melee(r, "Double Attack", 0, 15, 2.4f);
-        var stab = Melee(r, "Stab", 0, 25, 4.5f);
+        ai.NormalAttackState = Melee(r, "Attack", 0, 12, 2.4f);
+        ai.DoubleAttackState = Melee(r, "Double Attack", 0, 8, 2.4f);
+        var stab = Melee(r, "Stab", 0, 18, 4.5f);
         stab.ImpulseForce = 9f; stab.ImpulseDuration = 0.5f;
         ai.StabState = stab;
-        ai.EnergySlashState = Melee(r, "Energy Slash", 0, 30, 2.4f);
+        ai.EnergySlashState = Melee(r, "Energy Slash", 0, 20, 2.4f);
         ai.ChargingState = Simple(r, "Charging", "Charge Sword");
         ai.BlockState = Simple(r, "Block", "Block", 1);
         ai.EnergySlashTrf = r.T("Energy Slash Point", 0, 1.2f, 1f);
@@ -456,7 +458,7 @@ public static class EnemyPrefabs
         col.isTrigger = true; col.size = new Vector3(1.6f, 0.4f, 0.4f);
         p.Col = col;
         p.Velocity = 15f;
-        p.Damage = 25;
+        p.Damage = 20;
         p.Anim = go.AddComponent<Animation>();
         p.Anim.playAutomatically = false;
         // The slash fades after flying for two seconds.

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using RogueMansion;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 
 public static class EnemyRooms
 {
@@ -16,10 +17,16 @@ public static class EnemyRooms
         EnemyView.Hook();
     }
 
-    /// <summary>The tutorial enemy, and the hurtbox that thrown spikes and energy slashes strike (layer 26).</summary>
+    /// <summary>The tutorial enemy, the hurtbox that thrown spikes and energy slashes strike (layer 26), the boss's bar and name.</summary>
     static void Player(PlayerBehaviour p)
     {
         p.FirstEnemy = EnemyAssets.FirstEnemy;
+        p.BossHealthCanvasGroup = RunKit.Group("Boss Health", p.GameplayHUD.transform);
+        p.BossHealthFill = Kit.Ui("Fill", p.BossHealthCanvasGroup.transform).AddComponent<Image>();
+        p.BossHealthFill.sprite = Sprites.Blank("Boss Health");
+        p.BossHealthFill.type = Image.Type.Filled;
+        p.BossNameCanvasGroup = RunKit.Group("Boss Name", p.GameplayHUD.transform);
+        p.BossName = Kit.Text("Name", p.BossNameCanvasGroup.transform);
         var hb = Kit.Go("Projectile Hurtbox", p.transform);
         hb.layer = 26;
         var c = hb.AddComponent<CapsuleCollider>();

@@ -45,8 +45,10 @@ public static class EnemyView
             if (upper != null && upper != "None") sb.Append(" + ").Append(upper);
             if (e.IsDead) sb.Append(e.DissolveValue > 0f ? ", dissolving" : ", dead");
             else if (e.DissolveValue > 0.01f) sb.Append(", appearing");
-            var combuster = e.GetComponent<CombusterAI>();
-            if (combuster != null && e.Visuals.Length > 1 && e.Visuals[1].enabled) sb.Append(", burst open");
+            var twins = e.GetComponent<TwinsAI>();
+            if (twins != null && !e.IsDead) sb.Append(Mathf.Abs(Mathf.DeltaAngle(twins.ModelTrf.localEulerAngles.y, 0f)) > 90f ? ", back face forward" : ", front face forward");
+            if (e.GetComponent<CombusterAI>() != null && e.Visuals[1].enabled) sb.Append(", burst open");
+            if (e.GetComponent<ArmorBossAI>() != null && e.IsDead && !e.Visuals[0].enabled) sb.Append(", armor blown apart");
             sb.Append('\n');
         }
         foreach (var h in scene.CurrentRoom.SpawnedHearts)

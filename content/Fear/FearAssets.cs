@@ -6,16 +6,16 @@ using UnityEngine;
 
 public static class FearAssets
 {
-    // Room tags that call a survivor kind (RoomData.Tags): the wounded one leaning on a wall, the one who hands an item.
+    // Room tags that keep a survivor room to one kind (RoomData.Tags): the wounded one leaning on a wall, the one who hands an item.
     public const int LeaningRoomTag = 301, RewardRoomTag = 302;
 
     static MissingOneData marta, martaRescued, tomas;
     static ConsumableObject matches;
     static ItemObject heartJar;
 
-    public static MissingOneData Marta => marta ??= Data("Marta", Leaning("Marta"), LeaningRoomTag, MartaRescued);
+    public static MissingOneData Marta => marta ??= Data("Marta", Leaning("Marta"), RewardRoomTag, MartaRescued, EnemyAssets.EnemyArea);
     public static MissingOneData MartaRescued => martaRescued ??= Data("Marta Rescued", Reward("Marta Rescued"), -1, null);
-    public static MissingOneData Tomas => tomas ??= Data("Tomas", Reward("Tomas"), RewardRoomTag, null);
+    public static MissingOneData Tomas => tomas ??= Data("Tomas", Reward("Tomas"), LeaningRoomTag, null, -100);
 
     /// <summary>The ObjectDatabase's missing ones (one line in Assets); the rescued form is never placed on its own.</summary>
     public static MissingOneData[] MissingOnes => new[] { Marta, MartaRescued, Tomas };
@@ -51,17 +51,18 @@ public static class FearAssets
         return h;
     }
 
-    static MissingOneData Data(string id, MissingOneBehaviour prefab, int roomTag, MissingOneData rescued)
+    // A survivor placed in the given area (-100: any; none: never placed on its own), but never in a room tagged for the other kind.
+    static MissingOneData Data(string id, MissingOneBehaviour prefab, int otherKindTag, MissingOneData rescued, params int[] areas)
     {
         var d = Kit.Asset<MissingOneData>(id);
         d.ID = id;
         d.Prefab = prefab;
         d.RescuedData = rescued;
-        d.ValidAreas = roomTag < 0 ? new List<int>() : new List<int> { -100 };
-        var only = new RoomData.TagFilter(false);
-        only.TagAlternatives.Clear();
-        only.TagAlternatives.Add(roomTag);
-        d.TagFilters = new List<RoomData.TagFilter> { only };
+        d.ValidAreas = new List<int>(areas);
+        var exclude = new RoomData.TagFilter(true);
+        exclude.TagAlternatives.Clear();
+        exclude.TagAlternatives.Add(otherKindTag);
+        d.TagFilters = new List<RoomData.TagFilter> { exclude };
         return d;
     }
 

@@ -17,6 +17,7 @@ public static class FearView
         hooked = true;
         HeadlessPlayer.ScreenExtras.Add(Lines);
         Show(Mansion);
+        Show(Survivors);
     }
 
     static string Lines()
@@ -29,6 +30,32 @@ public static class FearView
             if (!string.IsNullOrEmpty(s)) sb.Append("view ").Append(s).Append('\n');
         }
         return sb.ToString().TrimEnd('\n');
+    }
+
+    static readonly (string state, string look)[] poses =
+    {
+        ("Leaning On Wall - Wounded Cover", "cowers against the wall, wounded"),
+        ("Leaning On Wall - Wounded", "leans on the wall, wounded, reaching out to you"),
+        ("Leaning On Wall - Death", "lies dead against the wall"),
+        ("Idle Wounded", "stands, wounded"),
+    };
+
+    // The survivors in the room and how they are.
+    static string Survivors()
+    {
+        var room = MasterManager.Scene != null ? MasterManager.Scene.CurrentRoom : null;
+        if (room == null) return null;
+        var sb = new StringBuilder();
+        foreach (var mo in room.SpawnedMissingOnes)
+        {
+            if (mo == null || mo.InstanceData == null || mo.InstanceData.missingOne == null) continue;
+            var anim = mo.GetComponent<Animator>();
+            var look = "is here";
+            foreach (var (state, l) in poses) if (anim != null && anim.GetCurrentAnimatorStateInfo(0).IsName(state)) look = l;
+            if (sb.Length > 0) sb.Append("\nview ");
+            sb.Append("Survivor ").Append(mo.InstanceData.missingOne.ID).Append(": ").Append(look);
+        }
+        return sb.ToString();
     }
 
     // The scene's fear effects: the warp (fear 50 and up), the whispers (fear 100), the lights out and the vines on the doors.

@@ -29,6 +29,7 @@ public static class ItemRooms
         box.center = new Vector3(0, 0.5f, 0);
         var io = go.AddComponent<InteractableObject>();
         io.DialogKey = dialog;
+        io.InteractionIcon = Sprites.Blank("Inspect Icon");
         Kit.Normalize(io);
         return io;
     }
@@ -43,11 +44,11 @@ public static class ItemRooms
         var brassKey = A.Place(A.BrassKey, null, Vector3.zero);
         var table = new (ItemObject item, int quantity, PickableObject inside)[]
         {
-            (A.TreeKey, -1, null), (A.Gunpowder, -1, null), (A.Gunpowder, -1, null), (A.Coins, 25, null), (A.MusicBox, -1, brassKey),
-            (A.Pills, -1, null), (A.DuctTape, -1, null), (A.Shells, 6, null), (A.Expansion, -1, null),
+            (A.Pistol, -1, null), (A.TreeKey, -1, null), (A.Gunpowder, -1, null), (A.Gunpowder, -1, null), (A.Coins, 25, null), (A.Expansion, -1, null),
+            (A.MusicBox, -1, brassKey), (A.Pills, -1, null), (A.DuctTape, -1, null), (A.Shells, 6, null), (A.Medkit, -1, null),
         };
         for (int i = 0; i < table.Length; i++)
-            A.Place(table[i].item, hall, start + new Vector3(i % 2 == 0 ? -0.05f : 0.05f, 0.8f, 0.35f + 0.075f * i), table[i].quantity, table[i].inside);
+            A.Place(table[i].item, hall, start + new Vector3(i % 2 == 0 ? -0.05f : 0.05f, 0.8f, 0.3f + 0.064f * i), table[i].quantity, table[i].inside);
 
         // A glass case locked with the brass key; the medkit inside comes out when it opens.
         var medkit = A.Place(A.Medkit, hall, start + new Vector3(1.3f, 0.8f, 0.1f));
@@ -74,14 +75,14 @@ public static class ItemRooms
         diary.FileData = A.Diary;
         diary.OnStopInspection.AddListener(() => diary.gameObject.SetActive(false));
 
-        // The vault behind the tree-key lock (off the storage room when it has a free wall): a shotgun, and a medkit that is not there.
+        // The vault behind the tree-key lock (off the storage room's south wall when it is free): a shotgun, and a medkit that is not there.
         var vault = m.Room("Vault", 6f, 6f, 0);
-        var from = m.Rooms.Find(r => r.name == "Storage Room" && !m.HasDoor(r, Side.North)) ?? m.Rooms.Find(r => r != m.Hall && r != vault && !m.HasDoor(r, Side.North));
-        m.Join(from, Side.North, vault, Side.South, DemoConnection.MasterKeyLock.Tree);
+        var from = m.Rooms.Find(r => r.name == "Storage Room" && !m.HasDoor(r, Side.South)) ?? m.Rooms.Find(r => r != m.Hall && r != vault && !m.HasDoor(r, Side.South));
+        m.Join(from, Side.South, vault, Side.North, DemoConnection.MasterKeyLock.Tree);
         var v = vault.Root.transform;
-        A.Place(A.Shotgun, v, new Vector3(-1f, 0.8f, 1f));
-        A.Place(A.Shells, v, new Vector3(-0.6f, 0.8f, 1f), 6);
-        A.Place(A.Medkit, v, new Vector3(1f, 0.8f, 1f)).FakePickup = true;
+        A.Place(A.Medkit, v, new Vector3(0f, 0.8f, 1.2f)).FakePickup = true;
+        A.Place(A.Shotgun, v, new Vector3(-1f, 0.8f, -1f));
+        A.Place(A.Shells, v, new Vector3(-0.6f, 0.8f, -1f), 6);
 
         // The map names each room: its localized name, or the room's own name where none is written.
         foreach (var r in m.Rooms)
@@ -95,6 +96,10 @@ public static class ItemRooms
     /// <summary>The HUD's dialog options: up to four, each its text and its cursor (shown on the chosen one).</summary>
     static void DialogOptions(PlayerBehaviour p)
     {
+        var next = Kit.Ui("Continue", p.InteractionMessageCanvasGroup.transform).AddComponent<Image>();
+        next.sprite = Sprites.Blank("Continue");
+        next.enabled = false;
+        Kit.Set(p, "messageConfirmIcon", next);
         p.QuestionMsgGroupFade = Kit.Ui("Dialog Options", p.GameplayHUD.transform).AddComponent<CanvasGroup>();
         p.QuestionMsgGroupFade.alpha = 0;
         var type = typeof(PlayerBehaviour).GetNestedType("Option", BindingFlags.NonPublic);

@@ -79,7 +79,7 @@ public static class PuzzleRooms
         var music = m.Room("Music Room", 8f, 8f, 0);
         m.Join(cards, Side.South, music, Side.North);
         var trap = m.Room("Trap Room", 6f, 10f, 0);
-        m.Join(m.Rooms.Find(r => r.name == "Library"), Side.North, trap, Side.South);
+        m.Join(storage, Side.North, trap, Side.South);
         m.Join(music, Side.East, trap, Side.West);
         var secretDoor = Mansion.DoorOf(music, Side.East);
         secretDoor.Locked = true;
@@ -92,16 +92,15 @@ public static class PuzzleRooms
         look.rotation = Quaternion.LookRotation(armor.transform.position + Vector3.up - look.position);
         Progress(music);
 
-        // Traps: spikes on a timer across the way in from the library, a pendulum beyond them.
+        // Traps: spikes on a timer across the way in from the storage room, a pendulum beyond them.
         var spikes = PuzzlePrefabs.Spikes(trap.Root.transform, In(trap, Side.South, 3f));
         PuzzlePrefabs.Pendulum(trap.Root.transform, In(trap, Side.South, 6.5f), 0f);
         PuzzlePrefabs.TrapSequence(trap.Root.transform, 1f, new TrapEntity[] { spikes }, new TrapEntity[] { spikes });
         trap.TrapRoom = true;
 
-        // The safe, in the study off the dining room, and its clue: the safe note.
-        var dining = m.Rooms.Find(r => r.name == "Dining Room");
+        // The safe, in the study off the card room, and its clue: the safe note.
         var study = m.Room("Study", 8f, 8f, 0);
-        m.Join(dining, Side.East, study, Side.West);
+        m.Join(cards, Side.East, study, Side.West);
         var bandage = ItemAssets.Place(ItemAssets.Medkit, study.Root.transform, Vector3.zero).gameObject;
         PuzzlePrefabs.Safe(study.Root.transform, In(study, Side.West, 2f), Facing(study, Side.West), ItemAssets.SafeNote, bandage);
         var note = PuzzlePrefabs.Interactable("Safe Note", study.Root.transform, In(study, Side.West, 1.6f, -1.2f), Facing(study, Side.West), false);
@@ -111,7 +110,7 @@ public static class PuzzleRooms
 
         // The gallery: twelve numbered paintings round the room like a clock face, the clock that tells which two by the door.
         var gallery = m.Room("Gallery", 10f, 10f, 0);
-        m.Join(dining, Side.South, gallery, Side.North);
+        m.Join(cards, Side.West, gallery, Side.North);
         var vault = PuzzlePrefabs.At("Vault", gallery.Root.transform, new Vector3(0f, 0f, -4.5f));
         var coins = ItemAssets.Place(ItemAssets.Coins, vault.transform, new Vector3(0f, 0.8f, 0f), 50).gameObject;
         coins.SetActive(false);

@@ -29,7 +29,7 @@ namespace KinematicCharacterController
 
     public class KinematicCharacterMotor : MonoBehaviour
     {
-        const float SnapDown = 0.3f, FallProbe = 10f, Skin = 0.02f;
+        const float SnapDown = 0.3f, FallProbe = 10f, Skin = 0.02f, CollisionOffset = 0.01f;
 
         public CapsuleCollider Capsule;
         public float CapsuleRadius = 0.5f, CapsuleHeight = 2f, CapsuleYOffset = 1f;
@@ -220,12 +220,12 @@ namespace KinematicCharacterController
             foreach (var hit in hits)
             {
                 if (hit.collider == null || IsOwn(hit.collider) || !CharacterController.IsColliderValidForCollisions(hit.collider) || !IsStableOnNormal(hit.normal)) continue;
-                if (pos.y - hit.point.y > SnapDown + GroundDetectionExtraDistance) { groundHeight = hit.point.y; GroundingStatus = air; return; }
+                if (pos.y - hit.point.y > SnapDown + GroundDetectionExtraDistance) { groundHeight = hit.point.y + CollisionOffset; GroundingStatus = air; return; }
                 var report = new HitStabilityReport { IsStable = true, InnerNormal = hit.normal, OuterNormal = hit.normal };
                 CharacterController.OnGroundHit(hit.collider, hit.normal, hit.point, ref report);
                 CharacterController.ProcessHitStabilityReport(hit.collider, hit.normal, hit.point, pos, TransientRotation, ref report);
                 if (!report.IsStable) continue;
-                groundHeight = hit.point.y;
+                groundHeight = hit.point.y + CollisionOffset;
                 GroundingStatus = StableReport(hit.point, hit.collider);
                 GroundingStatus.GroundNormal = GroundingStatus.InnerGroundNormal = GroundingStatus.OuterGroundNormal = hit.normal;
                 return;
