@@ -79,7 +79,7 @@ public static class InitScene
         KeyGlyphs(input);
         Kit.Blanks(input);
 
-        Kit.Add<PoolingSystem>("PoolingSystem", root.transform);
+        Kit.Add<PoolingSystem>("PoolingSystem", root.transform).EntitiesToRegister = new[] { new PoolingSystem.PoolEntityInitializer { Prefab = EnemyAssets.Blood, PoolSize = 8 } };
         var loading = Kit.Add<LoadingScreen>("LoadingScreen", root.transform);
         loading.LoadingScreenCanvas = Kit.Ui("LoadingCanvas", loading.transform).AddComponent<Canvas>();
         loading.LoadingScreenCanvas.enabled = false;

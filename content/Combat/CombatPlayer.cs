@@ -76,9 +76,36 @@ public static class CombatPlayer
         foreach (var (field, name) in new[] { ("dodgeSound", "Dodge"), ("SwitchWeaponSound", "Switch Weapon"), ("WeaponBreakSound", "Weapon Break"), ("GameOverSnd", "Game Over"), ("GOSProgressSnd", "Progress Tick"), ("GOS1ooSnd", "Full Progress") })
             Kit.Set(p, field, Kit.Asset<AudioObject>(name));
 
+        if (p.dodgeMeter == null) DodgeMeter(p, statusHud);
+        if (p.BrokenWeaponCG == null && p.GameplayHUD != null)
+        {
+            p.BrokenWeaponCG = Group("Broken Weapon", p.GameplayHUD.transform);
+            p.BrokenWeaponImg = Kit.Ui("Icon", p.BrokenWeaponCG.transform).AddComponent<Image>();
+            Kit.LText("Label", p.BrokenWeaponCG.transform, "UI_WeaponBroken");
+        }
         if (p.healthbar == null) p.healthbar = Bar("Healthbar", statusHud, "Health", true);
         if (p.fearBar == null) p.fearBar = Bar("Fear Bar", statusHud, "Fear", false);
         GameOverScreen(p, null);
+    }
+
+    /// <summary>The dodge streak beside the bars: three balls fill with the room's dodges, two glows flash.</summary>
+    static void DodgeMeter(PlayerBehaviour p, Transform parent)
+    {
+        var meter = Kit.Ui("Dodge Meter", parent).transform;
+        p.DodgeMeterBall = Sprites.Blank("Dodge Ball");
+        p.DodgeMeterEmpty = Sprites.Blank("Dodge Empty");
+        Image Img(string n, Sprite s, float alpha)
+        {
+            var i = Kit.Ui(n, meter).AddComponent<Image>();
+            i.sprite = s;
+            i.color = new Color(1f, 1f, 1f, alpha);
+            return i;
+        }
+        p.dodgeMeter = new PlayerBehaviour.DodgeMeter
+        {
+            Streak1 = Img("Streak 1", p.DodgeMeterEmpty, 1f), Streak2 = Img("Streak 2", p.DodgeMeterEmpty, 1f), Streak3 = Img("Streak 3", p.DodgeMeterEmpty, 1f),
+            Streak1Glow = Img("Streak 1 Glow", Sprites.Blank("Dodge Glow"), 0f), Streak2Glow = Img("Streak 2 Glow", Sprites.Blank("Dodge Glow"), 0f),
+        };
     }
 
     static WeaponModel WeaponModel(int index, Transform parent)

@@ -44,5 +44,10 @@ public static class PlayerAnimations
         S(c, "Flinch", 0.3f, FlinchAdd);
         S(c, "Death", 2.4f, Scripted);
         if (!c.states.Exists(x => x.name == "UseMedkit")) ItemAssets.AddUseStates(c, Use);
+
+        // Every action returns to its layer's Empty state when it ends, so the next Play of it starts over.
+        foreach (var st in c.states.ToArray())
+            if (st.layer >= Shoot && st.layer != Scripted && st.name != "Empty" && !st.loop)
+                c.AddTransition(st.name, "Empty", st.layer, true, 1f);
     }
 }

@@ -21,6 +21,7 @@ public static class EnemyRooms
     static void Player(PlayerBehaviour p)
     {
         p.FirstEnemy = EnemyAssets.FirstEnemy;
+        p.CombusterData = EnemyAssets.Combuster;
         p.BossHealthCanvasGroup = RunKit.Group("Boss Health", p.GameplayHUD.transform);
         p.BossHealthFill = Kit.Ui("Fill", p.BossHealthCanvasGroup.transform).AddComponent<Image>();
         p.BossHealthFill.sprite = Sprites.Blank("Boss Health");

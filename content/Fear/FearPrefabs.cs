@@ -31,6 +31,7 @@ public static class FearPrefabs
         State(c, "Scared", 3f, PlayerAnimations.Scripted, false);
         State(c, "UseMatch", 1.2f, PlayerAnimations.Use, false, E(0.8f, "ConsumableEffectEvent", 5), E(1.1f, "ToggleConsumable", 0));
 
+        if (p.ScareEvent != null) Object.DestroyImmediate(p.ScareEvent.gameObject);
         p.ScareEvent = ScareUI(p.GameplayHUD.transform);
         HandOfDeath(p);
     }

@@ -71,7 +71,7 @@ public static class FearRooms
         wardrobe.ExecuteEventsOneTime = true;
         wardrobe.OnInteract.AddListener(dead.EnableModel);
         ItemAssets.Place(FearAssets.HeartJar, attic.Root.transform, In(attic, ad, 1.5f, -2f) + Vector3.up * 0.8f, 1);
-        FearPrefabs.Fireplace(attic.Root.transform, In(attic, ad, 2f, 2.4f), Facing(attic, ad) - 90f);
+        FearPrefabs.Fireplace(attic.Root.transform, In(attic, ad, 2f, 2.4f), Facing(attic, ad) + 90f);
 
         // The infirmary: a wounded survivor cornered by the dead (enemies' area, ghouls only) until the room is cleared.
         var infirmary = m.Room("Infirmary", 8f, 8f, 0);

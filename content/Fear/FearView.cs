@@ -62,10 +62,10 @@ public static class FearView
     static string Mansion()
     {
         var scene = MasterManager.Scene;
-        if (scene == null || scene.Player == null || scene.CurrentRoom == null) return null;
+        if (scene == null || scene.Player == null || scene.CurrentRoom == null || scene.Player.isDead) return null;
         var parts = new List<string>();
         if (scene.FearWarped) parts.Add("the walls warp and pulse");
-        if (scene.Player.Fear == PlayerBehaviour.FearLevel.Extreme && !scene.Player.isDead) parts.Add("whispers fill your head");
+        if (scene.Player.Fear == PlayerBehaviour.FearLevel.Extreme) parts.Add("whispers fill your head");
         if (scene.LightsOff) parts.Add("the lights are out");
         if (scene.VinesPool != null)
             foreach (var v in scene.VinesPool)

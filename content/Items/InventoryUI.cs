@@ -49,8 +49,6 @@ public static class InventoryUI
         return g;
     }
 
-    static bool useStates;
-
     /// <summary>The player's inventory: its own HUD root with the PlayerInventory; also the player's lockpick and snap gun data and use animations.</summary>
     public static PlayerInventory Build(PlayerBehaviour p)
     {
@@ -60,8 +58,7 @@ public static class InventoryUI
         Build(inv, root.transform, p.UICamera);
         p.LockpickData = ItemAssets.Lockpick;
         p.SnapGunData = ItemAssets.SnapGun;
-        if (!useStates) ItemAssets.AddUseStates(PlayerPrefab.Controller);
-        useStates = true;
+        if (!PlayerPrefab.Controller.states.Exists(x => x.name == "UseMedkit")) ItemAssets.AddUseStates(PlayerPrefab.Controller);
         return inv;
     }
 

@@ -33,7 +33,7 @@ public static class ItemAssets
         Pills.ExtraSpawnMethod = "pills";
         DuctTape = Use("Duct Tape", ConsumableObject.ConsumableTypes.DuctTape, 100, "UseDuctTape", Cat.Other);
         Lockpick = Use("Lockpick", ConsumableObject.ConsumableTypes.Lockpick, 0, "", Cat.Other);
-        Lockpick.ExtraSpawnMethod = "lockpick";
+        (Lockpick.ExtraSpawnMethod, Lockpick.MaxQuantity) = ("lockpick", 3);
         SnapGun = Use("Snap Gun", ConsumableObject.ConsumableTypes.Other, 0, "", Cat.NonSpawneable);
         SnapGun.SpecialTags = new[] { "Snap Gun", "Ignore Quickslot" };
         SnapGun.CanBeDiscarted = false;

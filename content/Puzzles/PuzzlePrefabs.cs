@@ -362,7 +362,7 @@ public static class PuzzlePrefabs
         var go = Kit.Go("Hurt Trigger", parent);
         var box = go.AddComponent<BoxCollider>();
         box.size = size;
-        box.center = new Vector3(0f, size.y / 2f, 0f);
+        box.center = new Vector3(0f, size.y / 2f - 0.1f, 0f);
         var t = go.AddComponent<RogueMansion.EventTrigger>();
         Kit.Normalize(t);
         return t;

@@ -18,14 +18,16 @@ public static class PuzzleRooms
         p.lockpicking = PuzzlePrefabs.Lockpicking(null);
         p.SnapGunCinematic = PuzzlePrefabs.SnapGun(p.transform);
         p.SnapGunAlreadyUsedKey = "Interaction_SnapGunAlreadyUsed";
-        p.FailureCrossImg = Img(p.FailureCrossImg, "Wrong Pin", p);
-        p.SnapGunSuccessImg = Img(p.SnapGunSuccessImg, "Lock Opened", p);
-        p.SnapGunFailureImg = Img(p.SnapGunFailureImg, "Snap Gun Failed", p);
+        // The pin cross and the open/failed flashes belong to the lock's screen, which shows during the (HUD-less) cutscenes.
+        var screen = p.lockpicking.PuzzleTexture.canvas.transform;
+        p.FailureCrossImg = Img("Wrong Pin", screen);
+        p.SnapGunSuccessImg = Img("Lock Opened", screen);
+        p.SnapGunFailureImg = Img("Snap Gun Failed", screen);
     }
 
-    static UnityEngine.UI.Image Img(UnityEngine.UI.Image i, string sprite, PlayerBehaviour p)
+    static UnityEngine.UI.Image Img(string sprite, Transform screen)
     {
-        if (i == null) i = RunKit.Img(sprite, p.GameplayHUD.transform);
+        var i = RunKit.Img(sprite, screen);
         i.sprite = Sprites.Blank(sprite);
         return i;
     }
@@ -49,15 +51,14 @@ public static class PuzzleRooms
 
     static void Build(Mansion m)
     {
-        // Locks: the storage room off the hall, with lockpicks, the snap gun, a locked cabinet and a lockpick door.
+        // Locks: the storage room off the hall, with two lockpicks, the snap gun, a locked cabinet and a lockpick door.
         var storage = m.Room("Storage Room", 6f, 6f, 0);
         m.Join(m.Hall, Side.West, storage, Side.East);
         var closet = m.Room("Closet", 4f, 4f, 0);
         m.Join(storage, Side.West, closet, Side.East);
         var lockDoor = Mansion.DoorOf(storage, Side.West);
         lockDoor.Locked = lockDoor.NeedLockpick = true;
-        ItemAssets.Place(ItemAssets.Lockpick, storage.Root.transform, In(storage, Side.East, 1.8f, -0.3f) + Vector3.up * 0.8f);
-        ItemAssets.Place(ItemAssets.Lockpick, storage.Root.transform, In(storage, Side.East, 1.8f, 0.3f) + Vector3.up * 0.8f);
+        ItemAssets.Place(ItemAssets.Lockpick, storage.Root.transform, In(storage, Side.East, 1.8f, -0.3f) + Vector3.up * 0.8f, 2);
         ItemAssets.Place(ItemAssets.SnapGun, storage.Root.transform, In(storage, Side.East, 1.9f) + Vector3.up * 0.8f);
         var cabinet = PuzzlePrefabs.Interactable("Cabinet", storage.Root.transform, In(storage, Side.East, 3.2f), Facing(storage, Side.East), true, "Puzzle_CabinetOpen");
         cabinet.NeedLockpick = true;
@@ -101,9 +102,9 @@ public static class PuzzleRooms
         // The safe, in the study off the card room, and its clue: the safe note.
         var study = m.Room("Study", 8f, 8f, 0);
         m.Join(cards, Side.East, study, Side.West);
-        var bandage = ItemAssets.Place(ItemAssets.Medkit, study.Root.transform, Vector3.zero).gameObject;
-        PuzzlePrefabs.Safe(study.Root.transform, In(study, Side.West, 2f), Facing(study, Side.West), ItemAssets.SafeNote, bandage);
-        var note = PuzzlePrefabs.Interactable("Safe Note", study.Root.transform, In(study, Side.West, 1.6f, -1.2f), Facing(study, Side.West), false);
+        var pills = ItemAssets.Place(ItemAssets.Pills, study.Root.transform, Vector3.zero).gameObject;
+        PuzzlePrefabs.Safe(study.Root.transform, In(study, Side.West, 3.4f), Facing(study, Side.West), ItemAssets.SafeNote, pills);
+        var note = PuzzlePrefabs.Interactable("Safe Note", study.Root.transform, In(study, Side.West, 1.9f), Facing(study, Side.West), false);
         note.AddToFiles = true;
         note.FileData = ItemAssets.SafeNote;
         Progress(study);
@@ -116,8 +117,8 @@ public static class PuzzleRooms
         coins.SetActive(false);
         var g = PuzzlePrefabs.Gallery(gallery.Root.transform, Vector3.zero, PuzzleItems.ClockPhoto, () => coins.SetActive(true));
         var clock = g.transform.Find("Gallery Clock");
-        clock.localPosition = In(gallery, Side.North, 1.2f, -1.2f);
-        clock.localEulerAngles = new Vector3(0f, Facing(gallery, Side.North) - 90f, 0f);
+        clock.localPosition = In(gallery, Side.North, 2f);
+        clock.localEulerAngles = new Vector3(0f, Facing(gallery, Side.North), 0f);
         PuzzlePrefabs.Statue(gallery.Root.transform, new Vector3(4f, 0f, 4f), 225f);
         Progress(gallery);
 

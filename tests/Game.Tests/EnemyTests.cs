@@ -32,8 +32,10 @@ namespace Game.Tests
         // Running through a door: the camera looks the way the player came in, so "Move Vertical" is straight on.
         static string Door(string walk) => "hold Run\n" + walk + "release Run\nwait 0.3\npress Interact\nwait 2\n";
 
-        const string Hall = "hold \"Move Vertical\" 1\nwait 1.3\nrelease \"Move Vertical\"\n";
-        static readonly string ToEastCorridor = Start + Hall + Door(Go("Move Horizontal", 1, 1.5f)) + Door(Go("Move Vertical", 1, 2.1f));
+        // Round the hall's table: back a step, along to the east wall, up to its door.
+        static readonly string Hall = Go("Move Vertical", -1, 0.5f) + Go("Move Horizontal", 1, 3f) + Go("Move Vertical", 1, 1.7f) +
+                                      Go("Move Horizontal", 1, 0.15f) + "wait 0.3\npress Interact\nwait 2\n";
+        static readonly string ToEastCorridor = Start + Hall + Door(Go("Move Vertical", 1, 2.1f));
         static readonly string Ahead = Door(Go("Move Vertical", 1, 1.6f));
         static readonly string Left = Door(Go("Move Vertical", 1, 0.6f) + Go("Move Horizontal", -1, 0.8f));
         static readonly string Right = Door(Go("Move Vertical", 1, 0.6f) + Go("Move Horizontal", 1, 0.8f));
@@ -60,7 +62,7 @@ namespace Game.Tests
             Assert.Contains(" in Ghoul Den", parts[0]);
             Assert.Contains("  Ghoul(Clone) (", parts[0]);
             Assert.Matches(@"view enemy Ghoul, [\d.]+ m away: Movement", parts[0]);
-            Assert.Contains(": Attack", parts[0]);
+            Assert.Matches(@"view enemy Ghoul, [\d.]+ m away: .*Attack", parts[0]);
             Assert.True(Healths(parts[0]).Last() < 100, parts[0]);
             Assert.Matches(@"view enemy Ghoul, [\d.]+ m away: .*(Flinch|Stun)", parts[1]);
             Assert.Matches(@"view enemy Ghoul, [\d.]+ m away: Death", parts[1]);

@@ -20,6 +20,10 @@ namespace Game.Tests
         const string ToCaseFromStart = "hold \"Move Horizontal\" 1\nwait 0.6\nrelease \"Move Horizontal\"\nwait 0.5\npress Interact\nwait 1\n";
         const string Down = "press \"Move Vertical\" -1\nwait 0.2\n", Right = "press \"Move Horizontal\" 1\nwait 0.2\n", Left = "press \"Move Horizontal\" -1\nwait 0.2\n";
         const string Select = "press Confirm\nwait 0.3\n";
+        // Handgun and tree key from the table; the west door to the storage room; before its south door, the tree lock.
+        const string ToVaultDoor = Take + Take + "hold \"Move Vertical\" 1\nwait 1.45\nrelease \"Move Vertical\"\nwait 0.3\nhold \"Move Horizontal\" -1\nwait 2.75\n" +
+                                   "release \"Move Horizontal\"\nwait 0.5\npress Interact\nwait 2\nhold \"Move Vertical\" 1\nhold \"Move Horizontal\" -1\nwait 1.85\n" +
+                                   "release \"Move Vertical\"\nrelease \"Move Horizontal\"\nwait 0.5\n";
 
         static string Run(string commands) => GameRun.Run(Start + commands + "quit");
 
@@ -36,10 +40,7 @@ namespace Game.Tests
         [Fact]
         public void J9_ALockedDoorSaysSoAndItsKeyFromTheInventoryOpensItAndIsUsedUp()
         {
-            // Handgun and tree key from the table; west door to the storage room; its south door is the tree lock.
-            var o = Run(Take + Take + "hold \"Move Vertical\" 1\nwait 1.45\nrelease \"Move Vertical\"\nwait 0.3\nhold \"Move Horizontal\" -1\nwait 2.75\n" +
-                        "release \"Move Horizontal\"\nwait 0.5\npress Interact\nwait 2\nhold \"Move Vertical\" 1\nhold \"Move Horizontal\" -1\nwait 1.85\n" +
-                        "release \"Move Vertical\"\nrelease \"Move Horizontal\"\nwait 0.5\nwhere\npress Interact\nwait 1.5\nscreen\n" + Read +
+            var o = Run(ToVaultDoor + "where\npress Interact\nwait 1.5\nscreen\n" + Read +
                         Select + "screen\n" + Down + Down + Select + "wait 1.2\nscreen\nwhere\n" + Read + "press Inventory\nwait 0.5\nscreen\n");
             var s = Screens(o);
             Assert.Contains("locked (needs Tree Key) -> Vault", o);
@@ -106,7 +107,7 @@ namespace Game.Tests
             Assert.Contains("EquippedSlot/Icon: image Handgun Icon", s[1]);
             Assert.Contains("Option: text: \"DISCARD\"", s[2]);
             Assert.Contains("Title: text: \"Tree key\"", s[2]);
-            Assert.Matches(@"Tree Key \([-\d.]+, 0\.00,", Where(o));
+            Assert.Matches(@"Tree Key (x1 )?\([-\d.]+, 0\.00,", Where(o));
         }
 
         [Fact]
@@ -183,6 +184,18 @@ namespace Game.Tests
             Assert.Contains("Prohibited: image Prohibited", s[0]);
             Assert.Contains("text: \"You used Brass key.\"", s[1]);
             Assert.Contains("Medkit (1.30, 0.80, -1.90)", Where(o));
+        }
+
+        [Fact]
+        public void TheVaultsMedkitIsAFakeThatDissolvesWhenTaken()
+        {
+            var o = Run(ToVaultDoor + "press Interact\nwait 1.5\n" + Read + Down + Down + Select + "wait 1.2\n" + Read + "press Interact\nwait 2\n" +
+                        "press Interact\nwait 0.5\nscreen\npress Confirm\nwait 2\nwhere\npress Inventory\nwait 0.5\nscreen\n");
+            var s = Screens(o);
+            Assert.Contains("ItemName: text: \"Medkit\"", s[0]);
+            Assert.Contains(" in Vault", Where(o));
+            Assert.DoesNotContain("Medkit", Where(o));
+            Assert.DoesNotContain("Medkit Icon", s[1]);
         }
 
         [Fact]
