@@ -122,6 +122,7 @@ public static class FearAssets
         l.FinalInteraction = talk;
         var up = PuzzlePrefabs.Interactable("Help Up", root.transform, new Vector3(0f, 0f, 0.7f), 0f, false);
         up.IndicatorYOffset = 0.6f;
+        up.MinInteractableDistance = 1.5f;
         up.Active = false;
         up.OnInteract.AddListener(l.OnLeaningInteraction);
         l.StandUpInteraction = up;

@@ -83,7 +83,8 @@ public static class PuzzleRooms
         m.Join(storage, Side.North, trap, Side.South);
         m.Join(music, Side.East, trap, Side.West);
         var secretDoor = Mansion.DoorOf(music, Side.East);
-        secretDoor.Locked = true;
+        // Hidden behind the armor: a puzzle-locked door is no interactable until Unlock (the generator's join unlocks plain locks).
+        Kit.Set(secretDoor, "lockedByPuzzle", true);
         var armor = PuzzlePrefabs.ArmorPath(music.Root.transform, In(music, Side.East, 0.5f), Facing(music, Side.East), new Vector3(1.2f, 0f, 0f));
         var pianoPuzzle = music.Root.gameObject.AddComponent<PropPuzzle>();
         var piano = PuzzlePrefabs.Piano(music.Root.transform, In(music, Side.North, 2f), Facing(music, Side.North), PuzzleItems.SheetMusic,

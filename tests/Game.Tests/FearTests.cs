@@ -44,9 +44,11 @@ namespace Game.Tests
         static readonly string StareIntoTheMirror = Hold("Move Horizontal", 0.8f, -1) + "wait 0.3\n" +
             Repeat(4, "press Interact\nwait 1\npress Interact\nwait 1\npress Confirm\nwait 1\n");
 
-        // Fighting with the knife: aim, strike, close any tip, step back now and then.
-        static readonly string Fight = Repeat(12, "hold Aim\nwait 0.3\n" + Repeat(4, "press Attack\nwait 0.5\npress Confirm\nwait 0.3\n") +
-            "release Aim\n" + Hold("Move Vertical", 0.4f, -1));
+        // At the start: the handgun lying first in front of the player, taken and drawn (quick slot 3).
+        const string TakeTheHandgun = "press Interact\nwait 1\npress Confirm\nwait 1\n" + CloseTips + "press \"Quick Slot 3\"\nwait 1.5\n";
+
+        // Shooting: aim (the nearest enemy), fire, close any tip.
+        static readonly string Shoot = Repeat(6, "hold Aim\nwait 0.5\n" + Repeat(3, "press Attack\nwait 0.6\npress Confirm\nwait 0.3\n") + "release Aim\n");
 
         static string[] Wheres(string o) => o.Split("> where\n").Skip(1).Select(p => p.Split("\n> ")[0]).ToArray();
 
@@ -108,20 +110,30 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J24_TheLeaningSurvivorIsRescuedByClearingTheRoomAndTheRewardOneHandsAnItem()
+        public void J24_ClearingTheRoomRescuesTheLeaningSurvivorWhoHandsAnItemOnceHelpedUp()
         {
-            var o = GameRun.Run(StartRun + ToInfirmary + "screen\nwait 3\n" + CloseTips + Fight + "wait 0.3\nwhere\nscreen\nquit");
+            var o = GameRun.Run(StartRun + TakeTheHandgun + ToInfirmary + "screen\nwait 3\n" + CloseTips + Shoot + "wait 0.3\nwhere\nscreen\n" +
+                                "press \"Reset Camera\"\nwait 1\n" + Hold("Move Vertical", 3.6f) + "wait 0.3\npress Interact\nwait 2\n" +
+                                Repeat(4, "press Interact\nwait 1\nscreen\n") + "press Confirm\nwait 1\n" + CloseTips + "press Inventory\nwait 1\nscreen\nquit");
             var s = o.Split("> screen").Skip(1).ToArray();
             Assert.Contains("view Survivor Marta: cowers against the wall, wounded", s[0]);
             Assert.DoesNotContain("Ghoul(Clone)", Wheres(o).Last());
             Assert.Contains("view Survivor Marta: leans on the wall, wounded, reaching out to you", s[1]);
+            Assert.Contains("view Survivor Marta Rescued: stands, wounded", s[2]);
+            Assert.Matches("Interaction Message/Text: text: \"(You came back for me|Thank you|You're real)", string.Join("", s));
+            Assert.Contains("Pickup/Question: text: \"Take this?\"", o);
+            // The item handed over is new in the inventory (marked so).
+            Assert.Matches(@"Slot\(Clone\)/Icon: image (Pills|Medkit|Handgun Ammo|Shells|Bandage) Icon\n([^\n]*\n)?[^\n]*Slot\(Clone\)/New: image New", s.Last());
+        }
 
+        [Fact]
+        public void J24_TheSurvivorInTheQuartersSpeaksAndHandsAnItem()
+        {
             var r = GameRun.Run(StartRun + ToQuarters + "screen\nwait 1\n" + Repeat(4, "press Interact\nwait 1\nscreen\n") + "press Confirm\nwait 1\n" + CloseTips + "press Inventory\nwait 1\nscreen\nquit");
             var rs = r.Split("> screen").Skip(1).ToArray();
             Assert.Contains("view Survivor Tomas: stands, wounded", rs[0]);
             Assert.Matches("Interaction Message/Text: text: \"(You came back for me|Thank you|You're real)", string.Join("", rs));
             Assert.Contains("Pickup/Question: text: \"Take this?\"", r);
-            // The item handed over is new in the inventory (marked so), beside the starting knife and bandage.
             Assert.Matches(@"Slot\(Clone\)/Icon: image (Pills|Medkit|Handgun Ammo|Shells|Bandage) Icon\n([^\n]*\n)?[^\n]*Slot\(Clone\)/New: image New", rs.Last());
         }
 

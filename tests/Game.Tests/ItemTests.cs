@@ -125,16 +125,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J14_TheMapJoinsTheVisitedRoomsAndSelectingOneShowsItsNameAndWhatIsLeftInIt()
+        public void J14_TheMapJoinsTheVisitedRoomsShowsTheLocksAndSelectingOneShowsItsNameAndWhatIsLeftInIt()
         {
-            var o = Run("hold \"Move Vertical\" -1\nwait 1.6\nrelease \"Move Vertical\"\nwait 0.5\npress Interact\nwait 2\n" +
-                        "press Map\nwait 0.6\nscreen\nhold \"Move Vertical\" 1\nwait 0.8\nrelease \"Move Vertical\"\nwait 0.3\nscreen\n");
+            var o = Run("hold \"Move Vertical\" 1\nwait 1.45\nrelease \"Move Vertical\"\nwait 0.3\nhold \"Move Horizontal\" -1\nwait 2.75\n" +
+                        "release \"Move Horizontal\"\nwait 0.5\npress Interact\nwait 2\npress Map\nwait 0.6\nscreen\n" +
+                        "hold \"Move Horizontal\" 1\nwait 0.8\nrelease \"Move Horizontal\"\nwait 0.3\nscreen\n");
             var s = Screens(o);
             Assert.Equal(2, Regex.Matches(s[0], @"/Square: image MapRoom").Count);
             Assert.Contains("Square: image MapRoomPlayer", s[0]);
-            Assert.Contains("Back/Connection: image MapConnection", s[0]);
-            Assert.Contains("Front/Connection: image MapConnection", s[0]);
-            Assert.Contains("RoomName: text: \"Card room\"", s[0]);
+            Assert.Contains("Left/Connection: image MapConnection", s[0]);
+            Assert.Contains("Right/Connection: image MapConnection", s[0]);
+            Assert.Contains("Back/Lock: image MapTreeLock", s[0]);
+            Assert.Contains("RoomName: text: \"Storage room\"", s[0]);
+            Assert.Contains("RoomContents/Item(Clone)/Icon: image Lockpick Icon", s[0]);
             Assert.Contains("RoomName: text: \"Hall\"", s[1]);
             Assert.Contains("RoomContents/Item(Clone)/Icon: image Music Box Icon", s[1]);
         }
@@ -201,10 +204,10 @@ namespace Game.Tests
         [Fact]
         public void TheSafeNoteShowsThisRunsCombination()
         {
-            // South door to the card room, its east door to the study, the note by the safe.
+            // South door to the card room, its east door to the study, the note before the safe.
             var o = Run("hold \"Move Vertical\" -1\nwait 1.6\nrelease \"Move Vertical\"\nwait 0.5\npress Interact\nwait 2\n" +
                         "hold \"Move Vertical\" 1\nhold \"Move Horizontal\" -1\nwait 2.45\nrelease \"Move Vertical\"\nwait 0.45\nrelease \"Move Horizontal\"\nwait 0.5\n" +
-                        "press Interact\nwait 2\nhold \"Move Horizontal\" -1\nwait 0.6\nrelease \"Move Horizontal\"\nwait 0.5\npress Interact\nwait 1\nscreen\n");
+                        "press Interact\nwait 2\npress Interact\nwait 1\nscreen\n");
             var s = Screens(o)[0];
             Assert.Contains("Expanded/Title: text: \"SAFE NOTE\"", s);
             var turns = Regex.Matches(s, @"Move\d/Direction: image Turn (Left|Right)");

@@ -98,9 +98,9 @@ namespace Game.Tests
             GoTo(g, "Door East", -2.4f, 0f, -1f, 0f);
         }
         /// <summary>Opens the inventory (two slots a row), finds the item by the name it shows, and uses it.</summary>
-        static string Use(Play g, string item)
+        static string Use(Play g, string item, bool open = true)
         {
-            var s = g.Do("press Inventory\nwait 1.5\npress \"Move Vertical\" 1\nwait 0.5\npress \"Move Vertical\" 1\nwait 0.5\npress \"Move Horizontal\" -1\nwait 0.5\nscreen");
+            var s = g.Do((open ? "press Inventory\nwait 1.5\n" : "") + "press \"Move Vertical\" 1\nwait 0.5\npress \"Move Vertical\" 1\nwait 0.5\npress \"Move Horizontal\" -1\nwait 0.5\nscreen");
             for (int slot = 0; slot < 8 && !s.Contains("Info/Title: text: \"" + item + "\""); slot++)
                 s = g.Do((slot % 2 == 0 ? "press \"Move Horizontal\" 1\n" : "press \"Move Vertical\" -1\nwait 0.5\npress \"Move Horizontal\" -1\n") + "wait 0.5\nscreen");
             return g.Do("press Confirm\nwait 0.5\npress Confirm\nwait 2\nscreen");
@@ -205,7 +205,7 @@ namespace Game.Tests
         {
             using var g = new Play();
             ToCabinet(g);
-            var s = g.Do("press Interact\nwait 1\nscreen\nwait 0.5\nscreen\nwait 0.5\nscreen\nwait 0.5\nscreen\nwait 0.5\nscreen");
+            var s = g.Do("press Interact\nwait 2.5\nscreen\nwait 0.5\nscreen\nwait 0.5\nscreen");
             bool opened = s.Contains("image Lock Opened");
             Assert.True(opened || s.Contains("image Snap Gun Failed"));
             s = g.Do("press Interact\nwait 1.5\nscreen");
@@ -221,7 +221,7 @@ namespace Game.Tests
             Assert.Contains("image MapPuzzle", g.Do("press Map\nwait 1.5\nscreen\npress Map\nwait 1"));
             var w = Stand(g);
             Assert.Contains("Sheet Music", Items(w));
-            Assert.Contains("Sheet music", g.Do(Take + "press Inventory\nwait 1.5\nscreen\npress Inventory\nwait 1"));
+            Assert.Contains("image Sheet Music Icon", g.Do(Take + "press Inventory\nwait 1.5\nscreen\npress Inventory\nwait 1"));
             Assert.DoesNotContain("image MapPuzzle", g.Do("press Map\nwait 1.5\nscreen"));
         }
 
@@ -286,6 +286,23 @@ namespace Game.Tests
             GoTo(g, "Door South", 0f, 3f);
             w = g.Do("wait 2.5\nwhere");
             Assert.True(Health(w) < 100, w);
+        }
+    
+        [Fact]
+        public void J26_ThePianoPlayedWithTheSheetMusicMovesTheArmorAndOpensItsDoor()
+        {
+            using var g = new Play();
+            ToCardRoom(g);
+            Stand(g);
+            g.Do(Take);
+            var w = Through(g, "Door South", 0f, 1f);
+            Assert.Contains("locked by a puzzle -> Trap Room", w);
+            g.Do("press Interact\nwait 1.5\n" + Close);
+            Use(g, "Sheet music", false);
+            var s = g.Do(Close + "press Interact\nwait 1.5\nscreen");
+            Assert.Contains("Do you want to play the piano?", s);
+            w = g.Do("press Confirm\nwait 35\nwhere");
+            Assert.Contains("open -> Trap Room", w);
         }
     }
 }
