@@ -11,7 +11,7 @@ public static class FearAssets
 
     static MissingOneData marta, martaRescued, tomas;
     static ConsumableObject matches;
-    static ItemObject heartJar;
+    static ConsumableObject heartJar;
 
     public static MissingOneData Marta => marta ??= Data("Marta", Leaning("Marta"), RewardRoomTag, MartaRescued, EnemyAssets.EnemyArea);
     public static MissingOneData MartaRescued => martaRescued ??= Data("Marta Rescued", Reward("Marta Rescued"), -1, null);
@@ -27,27 +27,27 @@ public static class FearAssets
     public static ConsumableObject Matches => matches ??= MakeMatches();
 
     /// <summary>A heart kept in a jar: burnt at a fireplace (BurnHeartsInteraction) it calms the fear.</summary>
-    public static ItemObject HeartJar => heartJar ??= MakeHeartJar();
+    public static ConsumableObject HeartJar => heartJar ??= MakeHeartJar();
 
     /// <summary>Adds the missing ones and the fear items to the ObjectDatabase (one line in Assets).</summary>
     public static void AddTo(ObjectDatabase db)
     {
         db.MissingOnes = MissingOnes;
         db.Items = new List<ItemObject>(db.Items ?? new ItemObject[0]) { Matches, HeartJar }.ToArray();
-        db.Consumables = new List<ConsumableObject>(db.Consumables ?? new ConsumableObject[0]) { Matches }.ToArray();
+        db.Consumables = new List<ConsumableObject>(db.Consumables ?? new ConsumableObject[0]) { Matches, HeartJar }.ToArray();
     }
 
     static ConsumableObject MakeMatches()
     {
         var m = RunItems.Item<ConsumableObject>("Matches", ItemObject.Categories.Other);
-        (m.ConsumableType, m.MaxQuantity, m.AnimationName, m.SpecialTags) = (ConsumableObject.ConsumableTypes.Match, 3, "UseMatch", new[] { "Match" });
+        (m.ConsumableType, m.MaxQuantity, m.AnimationName, m.SpecialTags) = (ConsumableObject.ConsumableTypes.Match, 1, "UseMatch", new[] { "Match" });
         return m;
     }
 
-    static ItemObject MakeHeartJar()
+    static ConsumableObject MakeHeartJar()
     {
-        var h = RunItems.Item<ItemObject>("Heart Jar", ItemObject.Categories.NonSpawneable);
-        h.CanBeUsed = false;
+        var h = RunItems.Item<ConsumableObject>("Heart Jar", ItemObject.Categories.NonSpawneable);
+        (h.MaxQuantity, h.CanBeUsed) = (5, false);
         return h;
     }
 

@@ -60,9 +60,9 @@ public static class FearRooms
         FearPrefabs.Scare("Nursery Figure", nursery.Root.transform, In(nursery, nd, 7.2f, 2.5f), Facing(nursery, nd), false, new Vector3(3f, 0f, 1.6f));
         FearPrefabs.Ghost("Ghost", nursery.Root.transform, In(nursery, nd, 7f, -3f), Facing(nursery, nd));
         FearPrefabs.CursedContainer("Toy Chest", nursery.Root.transform, In(nursery, nd, 1.2f, 3f), Facing(nursery, nd) + 90f, "Fear_ToyChest", ItemAssets.Pills);
-        ItemAssets.Place(FearAssets.Matches, nursery.Root.transform, In(nursery, nd, 1.5f, -3f) + Vector3.up * 0.8f, 3);
+        ItemAssets.Place(FearAssets.Matches, nursery.Root.transform, In(nursery, nd, 1.5f, -3f) + Vector3.up * 0.8f, 1);
 
-        // The attic: a survivor hanged from the beams, another in the wardrobe, a jarred heart and the furnace.
+        // The attic: a survivor hanged from the beams, another in the wardrobe (a fright), a jarred heart and the furnace.
         var attic = m.Room("Attic", 6f, 6f, 0);
         var ad = Join(m, nursery, attic, Side.West);
         FearPrefabs.Hanging(attic.Root.transform, In(attic, ad, 3f, 1.5f), 1f, FearAssets.LostOnes[0], FearAssets.LostOnes[1]);
@@ -70,6 +70,7 @@ public static class FearRooms
         var dead = FearPrefabs.Dead(wardrobe.transform, new Vector3(0f, 0f, 0.3f), 0f, FearAssets.LostOnes[2]);
         wardrobe.ExecuteEventsOneTime = true;
         wardrobe.OnInteract.AddListener(dead.EnableModel);
+        wardrobe.OnInteract.AddListener(() => attic.AddPlayerFear(15));
         ItemAssets.Place(FearAssets.HeartJar, attic.Root.transform, In(attic, ad, 1.5f, -2f) + Vector3.up * 0.8f, 1);
         FearPrefabs.Fireplace(attic.Root.transform, In(attic, ad, 2f, 2.4f), Facing(attic, ad) + 90f);
 

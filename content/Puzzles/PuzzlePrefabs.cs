@@ -343,6 +343,7 @@ public static class PuzzlePrefabs
         {
             rc.AddState("Empty", 1f, true).isDefault = true;
             rc.AddState("Snap Gun", 1.5f, false, 0, new AnimationEvent { time = 1f, functionName = "CheckUnlock" });
+            rc.AddTransition("Snap Gun", "Empty", 0, true);
         });
         model.AddComponent<MLPASAnimatorSFXController>();
         var cam = Kit.Go("Snap Gun Camera", go.transform).transform;

@@ -136,7 +136,7 @@ namespace Game.Tests
             Action<JsonNode> coins = g => g["Coins"] = 100;
             var dead = Until(Armed + WalkIn, s => s.Contains("You are dead"), 120, 60, coins);
             var dir = Data(coins);
-            var o = Run(dead + "wait 15\nscreen\npress \"Move Back\"\nwait 0.5\nscreen\npress Confirm\nwait 5\nscreen\n", dir);
+            var o = Run(dead + "wait 15\nscreen\npress \"Move Back\"\nwait 0.5\nscreen\nclick \"GOS Exit\"\nwait 5\nscreen\n", dir);
             var s = Parts(o, "screen");
             Assert.Contains("Game Over Stats/Coins Earned/Value: text: \"20\"", s[0]);
             Assert.Contains("Game Over Stats/Coins/Value: text: \"120\"", s[0]);
@@ -146,6 +146,17 @@ namespace Game.Tests
             var game = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "SaveFile.es3")));
             Assert.Equal(120, (int)game["RMSP_Game"]["value"]["Coins"]);
             Assert.Equal(1, (int)game["RMSP_Stats"]["value"]["Tries"]);
+        }
+
+        [Fact]
+        public void QuickRestartFromTheGameOverScreenStartsANewRunInTheHall()
+        {
+            var dead = Until(Armed + WalkIn, s => s.Contains("You are dead"), 120, 60);
+            var dir = Data();
+            var w = Parts(Run(dead + "wait 15\nclick \"GOS Quick Restart\"\nwait 15\nwhere\n", dir), "where")[0];
+            Assert.Contains("in Hall", w);
+            Assert.Equal(100, Health(w));
+            Assert.True((bool)JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "SaveFile.es3")))["RMSP_Config"]["value"]["GameSettings"]["QuickStart"]);
         }
 
         // The hall's mirror cuts the hand that touches it (15 damage).

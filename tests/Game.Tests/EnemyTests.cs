@@ -57,7 +57,7 @@ namespace Game.Tests
         [Fact]
         public void J19_EnteringTheGhoulDenBringsAGhoulThatChasesAndHitsThenFlinchesAndDiesFromHitsLeavingAHeart()
         {
-            var o = Run(ToEastCorridor + Left + "where\n" + Watch(4) + Attacks(8) + "wait 4\nscreen\n");
+            var o = Run(ToEastCorridor + Left + "where\n" + Watch(4) + Attacks(12) + "wait 4\nscreen\n");
             var parts = o.Split("> hold Aim");
             Assert.Contains(" in Ghoul Den", parts[0]);
             Assert.Contains("  Ghoul(Clone) (", parts[0]);

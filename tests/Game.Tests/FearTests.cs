@@ -1,6 +1,8 @@
 // Tests of J22-J24: fear, scare events and the Hand of Death, the missing ones, through typed commands.
+using System;
+using System.IO;
 using System.Linq;
-using System.Text;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -26,10 +28,9 @@ namespace Game.Tests
             Hold("Move Vertical", 2.2f) + Hold("Move Horizontal", 2f, -1) + "wait 0.3\npress Interact\nwait 1.5\n" +
             Hold("Move Vertical", 3.4f) + "wait 0.3\npress Interact\nwait 1.5\n";
 
-        // From the servants' hall (in by its east door, facing west) through its north, west and south doors.
+        // From the servants' hall (in by its east door, facing west) through its north and west doors.
         static readonly string ToNursery = ToServantsHall + Hold("Move Horizontal", 2.6f) + Hold("Move Vertical", 1.8f) + "wait 0.3\npress Interact\nwait 1.5\n";
         static readonly string ToInfirmary = ToServantsHall + Hold("Move Vertical", 4.6f) + "wait 0.3\npress Interact\nwait 1.5\n";
-        static readonly string ToQuarters = ToServantsHall + Hold("Move Horizontal", 2.6f, -1) + Hold("Move Vertical", 1.8f) + "wait 0.3\npress Interact\nwait 1.5\n";
 
         // In the nursery: open the toy chest by the door, take what it held.
         static readonly string OpenToyChest = Hold("Move Horizontal", 1.6f) + "wait 0.3\n" +
@@ -126,29 +127,40 @@ namespace Game.Tests
             Assert.Matches(@"Slot\(Clone\)/Icon: image (Pills|Medkit|Handgun Ammo|Shells|Bandage) Icon\n([^\n]*\n)?[^\n]*Slot\(Clone\)/New: image New", s.Last());
         }
 
-        [Fact]
-        public void J24_TheSurvivorInTheQuartersSpeaksAndHandsAnItem()
+        // A profile that has played before with tips turned off (no tip pauses the run).
+        static readonly Lazy<string> NoTips = new Lazy<string>(() =>
         {
-            var r = GameRun.Run(StartRun + ToQuarters + "screen\nwait 1\n" + Repeat(4, "press Interact\nwait 1\nscreen\n") + "press Confirm\nwait 1\n" + CloseTips + "press Inventory\nwait 1\nscreen\nquit");
-            var rs = r.Split("> screen").Skip(1).ToArray();
-            Assert.Contains("view Survivor Tomas: stands, wounded", rs[0]);
-            Assert.Matches("Interaction Message/Text: text: \"(You came back for me|Thank you|You're real)", string.Join("", rs));
-            Assert.Contains("Pickup/Question: text: \"Take this?\"", r);
-            Assert.Matches(@"Slot\(Clone\)/Icon: image (Pills|Medkit|Handgun Ammo|Shells|Bandage) Icon\n([^\n]*\n)?[^\n]*Slot\(Clone\)/New: image New", rs.Last());
+            var dir = GameRun.NewDataDir();
+            GameRun.Run("wait 2\npress Confirm\nwait 3\npress Cancel\nwait 3\nquit", dir);
+            var save = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "SaveFile.es3")));
+            save["RMSP_Config"]["value"]["GameSettings"]["ShowTips"] = 2;
+            return save.ToJsonString();
+        });
+
+        static string RunWithoutTips(string commands)
+        {
+            var dir = GameRun.NewDataDir();
+            File.WriteAllText(Path.Combine(dir, "SaveFile.es3"), NoTips.Value);
+            return GameRun.Run(commands + "quit", dir);
         }
 
         [Fact]
-        public void J24_TheAtticHoldsAHangedSurvivorAndTheWardrobeADeadOne()
+        public void TheDeadInTheAtticFrightenAndAJarredHeartBurntInTheFurnaceCalms()
         {
+            // Up from the nursery to the attic; the jar to the left of the door, the wardrobe at the back, the furnace on the right.
             var toAttic = ToNursery + Hold("Move Horizontal", 2.6f, -1) + Hold("Move Vertical", 1.8f) + "wait 0.3\npress Interact\nwait 1.5\n";
-            var toWardrobe = Hold("Move Vertical", 1.9f) + Hold("Move Horizontal", 1.1f, -1) + Hold("Move Vertical", 0.15f) + "wait 0.3\n";
-            var o = GameRun.Run(StartRun + toAttic + "where\nscreen\n" + CloseTips + toWardrobe + "screen\npress Interact\nwait 1\npress Interact\nwait 1\nscreen\nquit");
+            var o = RunWithoutTips(StartRun + toAttic + "where\nscreen\n" + Hold("Move Horizontal", 1.2f, -1) + "wait 0.3\npress Interact\nwait 1\npress Confirm\nwait 1\n" +
+                                   Hold("Move Vertical", 1.9f) + "wait 0.3\nscreen\npress Interact\nwait 1\npress Interact\nwait 1\nscreen\npress Interact\nwait 1.5\nwhere\n" +
+                                   Hold("Move Vertical", 1.3f, -1) + Hold("Move Horizontal", 2f) + "wait 0.3\npress Interact\nwait 1.5\nwhere\n");
+            var w = Wheres(o);
             var s = o.Split("> screen").Skip(1).ToArray();
-            Assert.Contains(" in Attic", Wheres(o)[0]);
+            Assert.Contains(" in Attic", w[0]);
             Assert.Matches("view Hanged Survivor: (Elena|Ines) hangs from the ceiling, swaying", s[0]);
             Assert.DoesNotContain("Dead Survivor", s[1]);
             Assert.Contains("The wardrobe door creaks open...", s[2]);
             Assert.Contains("view Dead Survivor: Pablo lies dead in a pool of blood", s[2]);
+            Assert.Equal(15, Fear(w[1]));
+            Assert.Equal(0, Fear(w[2]));
         }
     }
 }

@@ -15,10 +15,8 @@ namespace Game.Tests
         sealed class Play : IDisposable
         {
             readonly Process p;
-            readonly string name;
-            public Play([System.Runtime.CompilerServices.CallerMemberName] string name = "")
+            public Play()
             {
-                this.name = name;
                 var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
                 foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "Game.dll"), "--data", GameRun.NewDataDir(), "--seed", "1" }) psi.ArgumentList.Add(a);
                 p = Process.Start(psi);
@@ -44,7 +42,6 @@ namespace Game.Tests
 
             public void Dispose()
             {
-                File.WriteAllText("/tmp/pz/" + name + ".txt", Log.ToString());
                 try { p.StandardInput.Write("quit\n"); p.StandardInput.Close(); if (!p.WaitForExit(20000)) p.Kill(true); } catch { }
                 p.Dispose();
             }
@@ -114,13 +111,20 @@ namespace Game.Tests
 
         static readonly string[] Symbols = { "Wind", "Leaf", "Water", "Fire" };
 
-        /// <summary>In the card room: reads the dealt cards, then sets the stand's wheels to the given symbols (null: the cards' answer).</summary>
+        // The newest file in the inventory's files tab.
+        const string ReadFile = "press Inventory\nwait 1.5\npress \"Next Tab\"\nwait 1\nscreen\npress Inventory\nwait 1\n";
+
+        /// <summary>
+        /// In the card room: turns the cards over (their photo goes to the files), reads the photo, then sets the stand's
+        /// wheels to the given symbols (null: the answer the photo shows).
+        /// </summary>
         static string Stand(Play g, Func<string[], string[]> answer = null)
         {
-            var s = g.Do("press Interact\nwait 2\nscreen");
-            var cards = Regex.Matches(s, @"Card (\d): (\w+)").OrderBy(m => m.Groups[1].Value).Select(m => m.Groups[2].Value).ToArray();
+            var s = g.Do("press Interact\nwait 2\n" + Close + ReadFile);
+            var cards = Regex.Matches(s, @"photo Cards: .*").Select(m => Regex.Matches(m.Value, @"Card (\d): (\w+)")).Single()
+                .OrderBy(m => m.Groups[1].Value).Select(m => m.Groups[2].Value).ToArray();
             Assert.Equal(4, cards.Length);
-            g.Do(Close + Walk("Move Vertical", 1, 1.3f));
+            g.Do(Walk("Move Vertical", 1, 1.3f));
             s = g.Do("press Interact\nwait 1\nscreen");
             var now = Regex.Matches(s, @"wheel \d (\w+)").Select(m => m.Groups[1].Value).ToArray();
             var want = (answer ?? (c => c))(cards);
@@ -205,12 +209,13 @@ namespace Game.Tests
         {
             using var g = new Play();
             ToCabinet(g);
-            var s = g.Do("press Interact\nwait 2.5\nscreen\nwait 0.5\nscreen\nwait 0.5\nscreen");
+            // The character's snap gun goes to work on the lock at once (its animation's CheckUnlock decides).
+            var s = g.Do("press Interact\nwait 2\nscreen\nwait 0.5\nscreen\nwait 0.5\nscreen\nwait 0.5\nscreen\nwait 0.5\nscreen");
             bool opened = s.Contains("image Lock Opened");
-            Assert.True(opened || s.Contains("image Snap Gun Failed"));
-            s = g.Do("press Interact\nwait 1.5\nscreen");
+            Assert.True(opened ^ s.Contains("image Snap Gun Failed"));
+            s = g.Do("wait 1\npress Interact\nwait 1.5\nscreen");
             if (opened) Assert.Contains("The cabinet opens", s);
-            else Assert.Contains("Info/Title: text: \"Lockpick\"", Use(g, "Lockpick") + s);
+            else Assert.Contains("view Lock: a lock with five pins", Use(g, "Lockpick", false));
         }
 
         [Fact]
@@ -260,10 +265,9 @@ namespace Game.Tests
             using var g = new Play();
             ToCardRoom(g);
             Through(g, "Door West", 1f, 0f);
-            var s = g.Do("press Interact\nwait 2\nscreen");
-            var hands = Regex.Match(s, @"hour hand points at (\d+), the minute hand at (\d+)");
+            var s = g.Do("press Interact\nwait 2\n" + Close + ReadFile);
+            var hands = Regex.Match(s, @"photo Gallery Clock: .*hour hand points at (\d+), the minute hand at (\d+)");
             Assert.True(hands.Success);
-            g.Do(Close);
             foreach (var n in new[] { int.Parse(hands.Groups[1].Value), int.Parse(hands.Groups[2].Value) })
             {
                 double a = n * Math.PI / 6;
