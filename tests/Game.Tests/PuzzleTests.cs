@@ -20,12 +20,9 @@ namespace Game.Tests
                 var psi = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
                 foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "Game.dll"), "--data", GameRun.NewDataDir(), "--seed", "1" }) psi.ArgumentList.Add(a);
                 p = Process.Start(psi);
-                p.ErrorDataReceived += (_, e) => { if (e.Data != null) lock (Log) Log.AppendLine(e.Data); };
                 p.BeginErrorReadLine();
                 Do(ToMansion);
             }
-
-            public readonly StringBuilder Log = new StringBuilder();
 
             /// <summary>Types the commands and returns what they printed.</summary>
             public string Do(string commands)
@@ -34,11 +31,8 @@ namespace Game.Tests
                 p.StandardInput.Flush();
                 var sb = new StringBuilder();
                 for (string line; (line = p.StandardOutput.ReadLine()) != null && line != "> frames 0";) sb.AppendLine(line);
-                lock (Log) Log.Append(sb);
                 return sb.ToString();
             }
-
-            public string Screen() => Do("screen");
 
             public void Dispose()
             {
@@ -94,6 +88,7 @@ namespace Game.Tests
             g.Do(Take + Take);
             GoTo(g, "Door East", -2.4f, 0f, -1f, 0f);
         }
+
         /// <summary>Opens the inventory (two slots a row), finds the item by the name it shows, and uses it.</summary>
         static string Use(Play g, string item, bool open = true)
         {
