@@ -235,7 +235,8 @@ public partial class PlayerBehaviour : MonoBehaviour, KinematicCharacterControll
 
                             for (int i = 0; i < PlayerInventory.QuickSlotsUI.Length; i++)
                             {
-                                PlayerInventory.QuickSlotsUI[i].RefreshInventorySlot(2);
+                                if (i < 4) PlayerInventory.QuickSlotsUI[i].RefreshInventorySlot(2);
+                                else { PlayerInventory.QuickSlotsUI[i].ItemInstance = MasterManager.Scene.Player.EquippedWeapon; PlayerInventory.QuickSlotsUI[i].RefreshInventorySlot(0); }
                             }
 
                             PlayerInventory.SetEquippedWeaponSlot(MasterManager.Scene.Player.EquippedWeapon);

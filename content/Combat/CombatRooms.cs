@@ -1,4 +1,4 @@
-// Content: the armory, a practice room off the kitchen: a worn pipe, a half-empty pistol and its ammo by the door, and a ghoul past the middle.
+// Content: the armory, a practice room off the kitchen: a worn pipe, a half-empty pistol and its ammo by the door, a shotgun and a flare gun aside, and a ghoul past the middle.
 using RogueMansion;
 using UnityEngine;
 using UnityEngine.Events;
@@ -31,6 +31,11 @@ public static class CombatRooms
         ItemAssets.Place(ItemAssets.Pistol, root, In(1.9f), 2);
         ItemAssets.Place(ItemAssets.PistolAmmo, root, In(2.6f), 10);
         ItemAssets.Place(RunItems.Pipe, root, In(3.3f), 1);
+        // Off the way in, to the right the shotgun (its pickup wakes two ghouls) and shells, to the left the flare gun and flares.
+        var shotgun = ItemAssets.Place(ItemAssets.Shotgun, root, In(1.9f, 2.5f), 4);
+        ItemAssets.Place(ItemAssets.Shells, root, In(2.6f, 2.5f), 6);
+        ItemAssets.Place(ItemAssets.FlareGun, root, In(1.9f, -2.5f), 1);
+        ItemAssets.Place(ItemAssets.Flares, root, In(2.6f, -2.5f), 2);
 
         for (int i = 0; i < 2; i++)
         {
@@ -48,5 +53,6 @@ public static class CombatRooms
         Kit.Set(t, "OnEnter", Kit.Event(() => room.EnemyManagement.CreateBoss(EnemyAssets.Ghoul)));
         Kit.Set(t, "OnExit", new UnityEvent());
         Kit.Set(t, "OnStay", new UnityEvent());
+        shotgun.OnPickup.AddListener(() => { room.EnemyManagement.CreateBoss(EnemyAssets.Ghoul); room.EnemyManagement.CreateBoss(EnemyAssets.Ghoul); });
     }
 }

@@ -47,6 +47,7 @@ public static class EnemyView
             else if (e.DissolveValue > 0.01f) sb.Append(", appearing");
             var twins = e.GetComponent<TwinsAI>();
             if (twins != null && !e.IsDead) sb.Append(Mathf.Abs(Mathf.DeltaAngle(twins.ModelTrf.localEulerAngles.y, 0f)) > 90f ? ", back face forward" : ", front face forward");
+            if (e.HasFlare) sb.Append(", burning with a flare");
             if (e.GetComponent<CombusterAI>() != null && e.Visuals[1].enabled) sb.Append(", burst open");
             if (e.GetComponent<ArmorBossAI>() != null && e.IsDead && !e.Visuals[0].enabled) sb.Append(", armor blown apart");
             sb.Append('\n');

@@ -122,7 +122,7 @@ public static class PlayerPrefab
         foreach (Transform t in new List<Transform>(Children(p.transform)))
             if (t.GetComponent<Graphic>() != null || t.GetComponent<CanvasGroup>() != null || t.GetComponent<Canvas>() != null)
                 t.SetParent(over.transform, false);
-        Kit.NormalizeAll(root, camera.gameObject, p.GameplayHUD.gameObject, p.PlayerInventory.gameObject);
+        Kit.NormalizeAll(root, camera.gameObject, p.GameplayHUD.gameObject, p.BlackScreen.canvas.gameObject, p.PlayerInventory.gameObject);
         return p;
     }
 
@@ -227,16 +227,19 @@ public static class PlayerPrefab
         p.ScareEvent.Group.alpha = 0f;
         RunKit.Fill(p.ScareEvent);
 
-        p.BlackScreen = Kit.Ui("Black Screen", hud.transform).AddComponent<Image>();
+        // Cutscenes switch the gameplay HUD off: the fade, the cinematic bars and the dialog panel sit on a canvas of their own above it.
+        var cinematic = Kit.Ui("Cinematic HUD", null).AddComponent<Canvas>();
+        cinematic.sortingOrder = 10;
+        p.BlackScreen = Kit.Ui("Black Screen", cinematic.transform).AddComponent<Image>();
         p.BlackScreen.sprite = Sprites.Blank("Black Screen");
         p.BlackScreen.color = Color.black;
-        p.CinematicTop = RunKit.Img("Cinematic Top", hud.transform);
-        p.CinematicBottom = RunKit.Img("Cinematic Bottom", hud.transform);
+        p.CinematicTop = RunKit.Img("Cinematic Top", cinematic.transform);
+        p.CinematicBottom = RunKit.Img("Cinematic Bottom", cinematic.transform);
         p.FPSCrosshair = RunKit.Img("FPS Crosshair", hud.transform);
         p.DodgeMeterUsed = RunKit.Img("Dodge Meter Used", hud.transform);
         p.DodgeMeterGlow = RunKit.Group("Dodge Meter Glow", hud.transform);
 
-        var message = RunKit.Group("Interaction Message", hud.transform);
+        var message = RunKit.Group("Interaction Message", cinematic.transform);
         p.InteractionMessageCanvasGroup = message;
         p.InteractionMessage = Kit.Text("Text", message.transform);
         p.InteractionMessageTypewriterEffect = p.InteractionMessage.gameObject.AddComponent<TypewriterEffect>();

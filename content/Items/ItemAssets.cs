@@ -6,8 +6,8 @@ using Cat = ItemObject.Categories;
 
 public static class ItemAssets
 {
-    public static WeaponObject Pistol, Shotgun, Knife;
-    public static ConsumableObject PistolAmmo, Bandage, Shells, Medkit, Pills, DuctTape, Lockpick, SnapGun;
+    public static WeaponObject Pistol, Shotgun, Knife, FlareGun;
+    public static ConsumableObject PistolAmmo, Bandage, Shells, Medkit, Pills, DuctTape, Lockpick, SnapGun, Flares;
     public static ItemObject Gunpowder, Coins, Expansion, MusicBox, BrassKey, TreeKey;
     public static FileObject Diary, SafeNote;
     public static ItemCombinations Combinations;
@@ -62,6 +62,13 @@ public static class ItemAssets
         safe.UsePrefab = true;
         safe.Prefab = SafeNotePage;
         SafeNote = File("SafeNote", safe, Page("File_SafeNote_P2"));
+
+        // The flare gun: one flare a load; a flare that strikes sticks to the enemy and burns it (AttachedFlare).
+        FlareGun = Item<WeaponObject>("Flare Gun", Cat.RangeWeapon);
+        (FlareGun.WeaponType, FlareGun.Tier, FlareGun.MagazineSize, FlareGun.Damage, FlareGun.AttackSpeed) = (WeaponObject.RangedWeaponTypes.Flare, WeaponObject.Tiers.B, 1, 15, 1);
+        FlareGun.ModelIndex = FlareGun.NormalAnimationIndex = FlareGun.AimingAnimationIndex = FlareGun.HurtAnimationIndex = 5;
+        Flares = Item<ConsumableObject>("Flares", Cat.Ammo);
+        (Flares.Ammo, Flares.AmmoType, Flares.MaxQuantity, Flares.CanBeUsed) = (true, WeaponObject.RangedWeaponTypes.Flare, 6, false);
         return true;
     }
 

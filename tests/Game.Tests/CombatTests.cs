@@ -185,5 +185,24 @@ namespace Game.Tests
             Assert.Contains("Broken Weapon/Label: text: \"Your weapon broke\"", s);
             Assert.Equal(60, Health(w[1], "Ghoul"));
         }
+
+        [Fact]
+        public void TheShotgunsSpreadHitsBothGhoulsItsPickupWakes()
+        {
+            var o = Run(ToArmory.Value + R(2.5f) + F(0.3f) + Take + "press \"Quick Slot 3\"\nwait 0.5\nhold Aim\nwait 1\n" + Shot + "where\n");
+            var hp = Regex.Matches(Parts(o, "where")[0], @"Ghoul.*health (\d+)");
+            Assert.Equal(2, hp.Count);
+            Assert.All(hp, m => Assert.InRange(int.Parse(m.Groups[1].Value), 1, 99));
+        }
+
+        [Fact]
+        public void AFlareSticksToTheGhoulAndBurnsIt()
+        {
+            var o = Run(ToArmory.Value + L(2.5f) + F(0.3f) + Take + "press \"Quick Slot 3\"\nwait 1\n" + R(2.5f) + WalkIn.Replace("wait 2", "wait 2.2") +
+                        "hold Aim\nwait 0.5\n" + Shot + "where\nscreen\nwait 1\nwhere\n");
+            var w = Parts(o, "where");
+            Assert.Contains("burning with a flare", Parts(o, "screen")[0]);
+            Assert.True(Health(w[1], "Ghoul") < Health(w[0], "Ghoul") - 30, w[1]);
+        }
     }
 }
