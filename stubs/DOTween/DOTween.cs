@@ -94,39 +94,11 @@ namespace DG.Tweening
 
         public static int Kill(object targetOrId, bool complete = false) => Each(targetOrId, t => t.KillWith(complete));
         public static int KillAll(bool complete = false) => All(t => t.KillWith(complete));
-        public static int Complete(object targetOrId, bool withCallbacks = false) => Each(targetOrId, t => t.DoComplete());
-        public static int CompleteAll(bool withCallbacks = false) => All(t => t.DoComplete());
         public static int Pause(object targetOrId) => Each(targetOrId, t => t.DoPause());
-        public static int PauseAll() => All(t => t.DoPause());
         public static int Play(object targetOrId) => Each(targetOrId, t => t.DoPlay());
-        public static int PlayAll() => All(t => t.DoPlay());
         public static int TogglePause(object targetOrId) => Each(targetOrId, t => { if (t.isPlaying) t.DoPause(); else t.DoPlay(); });
         public static int Restart(object targetOrId, bool includeDelay = true, float changeDelayTo = -1f)
             => Each(targetOrId, t => { if (changeDelayTo >= 0f) t.delay = changeDelayTo; t.DoRestart(includeDelay); });
-        public static int RestartAll(bool includeDelay = true) => All(t => t.DoRestart(includeDelay));
         public static int Rewind(object targetOrId, bool includeDelay = true) => Each(targetOrId, t => t.DoRewind(includeDelay));
-        public static int RewindAll(bool includeDelay = true) => All(t => t.DoRewind(includeDelay));
-
-        public static bool IsTweening(object targetOrId, bool alsoCheckIfIsPlaying = false)
-            => Each(targetOrId, t => { }) > 0 && (!alsoCheckIfIsPlaying || TweensById(targetOrId, true).Count > 0);
-
-        public static int TotalPlayingTweens() => PlayingTweens().Count;
-
-        public static List<Tween> PlayingTweens(List<Tween> fillableList = null)
-        {
-            var l = fillableList ?? new List<Tween>();
-            l.Clear();
-            foreach (var t in tweens) if (t.active && t.isPlaying && t.sequenceParent == null) l.Add(t);
-            return l;
-        }
-
-        public static List<Tween> TweensById(object id, bool playingOnly = false, List<Tween> fillableList = null)
-        {
-            var l = fillableList ?? new List<Tween>();
-            l.Clear();
-            foreach (var t in tweens)
-                if (t.active && t.sequenceParent == null && (!playingOnly || t.isPlaying) && Match(t, id)) l.Add(t);
-            return l;
-        }
     }
 }

@@ -31,12 +31,6 @@ namespace DG.Tweening
 
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
             => V(target, () => target.position, x => target.position = x, endValue, duration, snapping);
-        public static TweenerCore<float, float, FloatOptions> DOMoveX(this Transform target, float endValue, float duration, bool snapping = false)
-            => MoveAxis(target, false, 0, endValue, duration, snapping);
-        public static TweenerCore<float, float, FloatOptions> DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
-            => MoveAxis(target, false, 1, endValue, duration, snapping);
-        public static TweenerCore<float, float, FloatOptions> DOMoveZ(this Transform target, float endValue, float duration, bool snapping = false)
-            => MoveAxis(target, false, 2, endValue, duration, snapping);
 
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
             => V(target, () => target.localPosition, x => target.localPosition = x, endValue, duration, snapping);
@@ -51,19 +45,9 @@ namespace DG.Tweening
             => V(target, () => target.localScale, x => target.localScale = x, endValue, duration, false);
         public static TweenerCore<Vector3, Vector3, VectorOptions> DOScale(this Transform target, float endValue, float duration)
             => target.DOScale(new Vector3(endValue, endValue, endValue), duration);
-        public static TweenerCore<float, float, FloatOptions> DOScaleX(this Transform target, float endValue, float duration)
-            => F(target, () => target.localScale.x, x => target.localScale = With(target.localScale, 0, x), endValue, duration);
-        public static TweenerCore<float, float, FloatOptions> DOScaleY(this Transform target, float endValue, float duration)
-            => F(target, () => target.localScale.y, x => target.localScale = With(target.localScale, 1, x), endValue, duration);
-        public static TweenerCore<float, float, FloatOptions> DOScaleZ(this Transform target, float endValue, float duration)
-            => F(target, () => target.localScale.z, x => target.localScale = With(target.localScale, 2, x), endValue, duration);
 
-        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
-            => Rotate(target, false, endValue, duration, mode);
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
             => Rotate(target, true, endValue, duration, mode);
-        public static Tweener DORotateQuaternion(this Transform target, Quaternion endValue, float duration)
-            => RotateQ(target, false, endValue, duration);
         public static Tweener DOLocalRotateQuaternion(this Transform target, Quaternion endValue, float duration)
             => RotateQ(target, true, endValue, duration);
 
@@ -113,6 +97,5 @@ namespace DG.Tweening
             => F(target, () => target.intensity, x => target.intensity = x, endValue, duration);
 
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
-        public static int DOComplete(this Component target, bool withCallbacks = false) => DOTween.Complete(target, withCallbacks);
     }
 }

@@ -60,10 +60,7 @@ namespace DG.Tweening
         public static Sequence Join(this Sequence s, Tween t) => s.Put(s.LastAt, t, null);
         public static Sequence Insert(this Sequence s, float atPosition, Tween t) => s.Put(atPosition, t, null);
         public static Sequence AppendInterval(this Sequence s, float interval) => s.Interval(interval);
-        public static Sequence PrependInterval(this Sequence s, float interval) => s.Shift(interval);
         public static Sequence AppendCallback(this Sequence s, TweenCallback callback) => s.Put(s.Duration, null, callback);
-        public static Sequence JoinCallback(this Sequence s, TweenCallback callback) => s.Put(s.LastAt, null, callback);
-        public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback) => s.Put(atPosition, null, callback);
     }
 
     public static class TweenExtensions
@@ -82,53 +79,9 @@ namespace DG.Tweening
         }
         public static void Rewind(this Tween t, bool includeDelay = true) => t?.DoRewind(includeDelay);
 
-        public static void Goto(this Tween t, float to, bool andPlay = false)
-        {
-            if (t == null || !t.active || t.sequenceParent != null) return;
-            t.elapsedDelay = t.delay;
-            t.Seek(to);
-            t.isPlaying = andPlay;
-            if (t.isComplete && t.autoKill) DOTween.DoKill(t);
-        }
-
         public static bool IsActive(this Tween t) => t != null && t.active;
         public static bool IsPlaying(this Tween t) => t != null && t.active && t.isPlaying && !t.isComplete;
-        public static bool IsComplete(this Tween t) => t != null && t.isComplete;
-        public static bool IsInitialized(this Tween t) => t != null && t.started;
-        public static int CompletedLoops(this Tween t) => t == null ? 0 : t.completedLoops;
         public static float Delay(this Tween t) => t == null ? 0f : t.delay;
         public static int Loops(this Tween t) => t == null ? 0 : t.loops;
-
-        public static float Duration(this Tween t, bool includeLoops = true)
-        {
-            if (t == null) return 0f;
-            if (!includeLoops) return t.duration;
-            return t.loops < 0 ? float.PositiveInfinity : t.duration * t.loops;
-        }
-
-        public static float Elapsed(this Tween t, bool includeLoops = true)
-        {
-            if (t == null) return 0f;
-            if (includeLoops) return t.fullPosition;
-            if (t.isComplete) return t.duration;
-            return t.fullPosition - t.completedLoops * t.duration;
-        }
-
-        public static float ElapsedPercentage(this Tween t, bool includeLoops = true)
-        {
-            if (t == null) return 0f;
-            float d = t.Duration(includeLoops);
-            if (float.IsInfinity(d)) return t.duration <= 0f ? 0f : t.Elapsed(false) / t.duration;
-            return d <= 0f ? (t.isComplete ? 1f : 0f) : t.Elapsed(includeLoops) / d;
-        }
-
-        public static CustomYieldInstruction WaitForCompletion(this Tween t) => new TweenWait(t);
-
-        sealed class TweenWait : CustomYieldInstruction
-        {
-            readonly Tween t;
-            internal TweenWait(Tween t) { this.t = t; }
-            public override bool keepWaiting => t != null && t.active && !t.isComplete;
-        }
     }
 }

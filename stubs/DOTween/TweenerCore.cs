@@ -18,7 +18,6 @@ namespace DG.Tweening.Core
     public class TweenerCore<T1, T2, TPlugOptions> : Tweener where TPlugOptions : struct
     {
         public T2 startValue, endValue, changeValue;
-        public TPlugOptions plugOptions;
         public DOGetter<T1> getter;
         public DOSetter<T1> setter;
         internal bool snapping;

@@ -11,8 +11,7 @@ using System.Text.Json.Serialization.Metadata;
 
 public class ES3Settings
 {
-    public static string defaultPath = "SaveFile.es3";
-    public string path = defaultPath;
+    public string path = "SaveFile.es3";
     public ES3.Location location = ES3.Location.File;
     public ES3Settings() { }
     public ES3Settings(string path) { if (!string.IsNullOrEmpty(path)) this.path = path; }
@@ -67,10 +66,6 @@ public static class ES3
     public static bool KeyExists(string key, string filePath) => KeyExists(key, new ES3Settings(filePath));
     public static bool KeyExists(string key, ES3Settings settings) => Read(settings).ContainsKey(key);
 
-    public static bool FileExists() => FileExists(new ES3Settings());
-    public static bool FileExists(string filePath) => FileExists(new ES3Settings(filePath));
-    public static bool FileExists(ES3Settings settings) => settings.location == Location.File ? File.Exists(settings.FullPath) : memory.ContainsKey(settings.path);
-
     public static void DeleteFile() => DeleteFile(new ES3Settings());
     public static void DeleteFile(string filePath) => DeleteFile(new ES3Settings(filePath));
     public static void DeleteFile(ES3Settings settings)
@@ -85,15 +80,6 @@ public static class ES3
     {
         var file = Read(settings);
         if (file.Remove(key)) Write(settings, file);
-    }
-
-    public static string[] GetKeys() => GetKeys(new ES3Settings());
-    public static string[] GetKeys(string filePath) => GetKeys(new ES3Settings(filePath));
-    public static string[] GetKeys(ES3Settings settings)
-    {
-        var keys = new List<string>();
-        foreach (var kv in Read(settings)) keys.Add(kv.Key);
-        return keys.ToArray();
     }
 
     static T Convert<T>(JsonNode entry)

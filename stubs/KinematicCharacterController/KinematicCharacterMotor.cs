@@ -8,12 +8,6 @@ namespace KinematicCharacterController
         public bool FoundAnyGround, IsStableOnGround, SnappingPrevented;
         public Vector3 GroundNormal, InnerGroundNormal, OuterGroundNormal, GroundPoint;
         public Collider GroundCollider;
-        public void CopyFrom(CharacterTransientGroundingReport t)
-        {
-            FoundAnyGround = t.FoundAnyGround; IsStableOnGround = t.IsStableOnGround; SnappingPrevented = t.SnappingPrevented;
-            GroundNormal = t.GroundNormal; InnerGroundNormal = t.InnerGroundNormal; OuterGroundNormal = t.OuterGroundNormal;
-            GroundCollider = null; GroundPoint = Vector3.zero;
-        }
     }
 
     public struct CharacterTransientGroundingReport
@@ -36,24 +30,20 @@ namespace KinematicCharacterController
         public float GroundDetectionExtraDistance = 0f, MaxStableSlopeAngle = 60f;
         public LayerMask StableGroundLayers = -1;
         public LayerMask CollidableLayers = -1;
-        public bool DiscreteCollisionEvents;
         public StepHandlingMethod StepHandling = StepHandlingMethod.Standard;
         public float MaxStepHeight = 0.5f, MinRequiredStepDepth = 0.1f;
-        public bool AllowSteppingWithoutStableGrounding, LedgeAndDenivelationHandling = true;
-        public float MaxStableDistanceFromLedge = 0.5f, MaxVelocityForLedgeSnap = 0f, MaxStableDenivelationAngle = 180f;
-        public bool InteractiveRigidbodyHandling = true;
+        public bool AllowSteppingWithoutStableGrounding;
+        public float MaxVelocityForLedgeSnap = 0f, MaxStableDenivelationAngle = 180f;
         public RigidbodyInteractionType RigidbodyInteractionType;
-        public float SimulatedCharacterMass = 1f;
-        public bool PreserveAttachedRigidbodyMomentum = true, HasPlanarConstraint;
+        public bool HasPlanarConstraint;
         public Vector3 PlanarConstraintAxis = Vector3.forward;
-        public int MaxMovementIterations = 5, MaxDecollisionIterations = 1;
-        public bool CheckMovementInitialOverlaps = true, KillVelocityWhenExceedMaxMovementIterations = true, KillRemainingMovementWhenExceedMaxMovementIterations = true;
+        public int MaxDecollisionIterations = 1;
+        public bool KillVelocityWhenExceedMaxMovementIterations = true, KillRemainingMovementWhenExceedMaxMovementIterations = true;
 
         [System.NonSerialized] public CharacterGroundingReport GroundingStatus;
         [System.NonSerialized] public CharacterTransientGroundingReport LastGroundingStatus;
         [System.NonSerialized] public ICharacterController CharacterController;
         [System.NonSerialized] public bool LastMovementIterationFoundAnyGround;
-        [System.NonSerialized] public int IndexInCharacterSystem;
         [System.NonSerialized] public Rigidbody AttachedRigidbodyOverride;
         [System.NonSerialized] public Vector3 BaseVelocity;
 
@@ -71,11 +61,6 @@ namespace KinematicCharacterController
         public Vector3 InitialTickPosition { get; private set; }
         public Quaternion InitialTickRotation { get; private set; } = Quaternion.identity;
         public Vector3 CharacterUp => TransientRotation * Vector3.up;
-        public Vector3 CharacterForward => TransientRotation * Vector3.forward;
-        public Vector3 CharacterRight => TransientRotation * Vector3.right;
-        public Vector3 CharacterTransformToCapsuleCenter => new Vector3(0f, CapsuleYOffset, 0f);
-        public Vector3 CharacterTransformToCapsuleBottom => new Vector3(0f, CapsuleYOffset - CapsuleHeight * 0.5f, 0f);
-        public Vector3 CharacterTransformToCapsuleTop => new Vector3(0f, CapsuleYOffset + CapsuleHeight * 0.5f, 0f);
         public Vector3 Velocity => BaseVelocity + AttachedRigidbodyVelocity;
         public Rigidbody AttachedRigidbody => AttachedRigidbodyOverride;
         public Vector3 AttachedRigidbodyVelocity => Vector3.zero;
@@ -102,8 +87,6 @@ namespace KinematicCharacterController
             Capsule.radius = CapsuleRadius; Capsule.height = CapsuleHeight; Capsule.center = new Vector3(0f, CapsuleYOffset, 0f);
         }
         public void SetCapsuleCollisionsActivation(bool collisionsActive) { Init(); Capsule.isTrigger = !collisionsActive; }
-        public void SetMovementCollisionsSolvingActivation(bool active) => solveMovementCollisions = active;
-        public void SetGroundSolvingActivation(bool active) => solveGrounding = active;
 
         public void SetPosition(Vector3 position, bool bypassInterpolation = true)
         {
@@ -124,8 +107,6 @@ namespace KinematicCharacterController
             SetRotation(rotation, bypassInterpolation);
         }
         public void MoveCharacter(Vector3 toPosition) { movePositionDirty = true; movePositionTarget = toPosition; }
-        public void RotateCharacter(Quaternion toRotation) { moveRotationDirty = true; moveRotationTarget = toRotation; }
-        public void ForceUnground(float time = 0.1f) { mustUnground = true; mustUngroundTime = time; }
 
         public Vector3 GetDirectionTangentToSurface(Vector3 direction, Vector3 surfaceNormal)
         {
@@ -133,21 +114,6 @@ namespace KinematicCharacterController
             return Vector3.Cross(surfaceNormal, right).normalized;
         }
         public bool IsStableOnNormal(Vector3 normal) => Vector3.Angle(CharacterUp, normal) <= MaxStableSlopeAngle;
-
-        public KinematicCharacterMotorState GetState() => new KinematicCharacterMotorState
-        {
-            Position = TransientPosition, Rotation = TransientRotation, BaseVelocity = BaseVelocity, MustUnground = mustUnground,
-            MustUngroundTime = mustUngroundTime, LastMovementIterationFoundAnyGround = LastMovementIterationFoundAnyGround,
-            GroundingStatus = Transient(GroundingStatus), AttachedRigidbody = AttachedRigidbodyOverride
-        };
-        public void ApplyState(KinematicCharacterMotorState state, bool bypassInterpolation = true)
-        {
-            SetPositionAndRotation(state.Position, state.Rotation, bypassInterpolation);
-            BaseVelocity = state.BaseVelocity; mustUnground = state.MustUnground; mustUngroundTime = state.MustUngroundTime;
-            LastMovementIterationFoundAnyGround = state.LastMovementIterationFoundAnyGround;
-            GroundingStatus.CopyFrom(state.GroundingStatus);
-            AttachedRigidbodyOverride = state.AttachedRigidbody;
-        }
 
         void FixedUpdate()
         {

@@ -28,7 +28,6 @@ namespace MireZo
         float elapsed, delay, fadeVolume = 1f, fadeRate;
 
         public bool IsPlaying => playing;
-        public float CurrentVolume => MasterVolume * fadeVolume * (AudioObject != null ? AudioObject.volume : 1f);
 
         public void Play() => Begin(0f, 0f);
         public void PlayFadeIn(float fadeInTime) => Begin(0f, fadeInTime);

@@ -8,14 +8,9 @@ namespace Rewired
     {
         public int id { get; internal set; }
         public string name { get; internal set; }
-        public string hardwareName => name;
         public string tag { get; set; }
         public ControllerType type { get; internal set; }
-        public bool isConnected { get; internal set; } = true;
         public bool enabled { get; set; } = true;
-        public Guid hardwareTypeGuid => Guid.Empty;
-        public virtual int buttonCount => 0;
-        public virtual int axisCount => 0;
         public virtual bool GetAnyButton() => false;
         public virtual bool GetAnyButtonDown() => false;
         public virtual bool GetButton(int index) => false;
@@ -29,7 +24,6 @@ namespace Rewired
     {
         static KeyCode[] allKeys;
         internal Keyboard() { type = ControllerType.Keyboard; name = "Keyboard"; }
-        public override int buttonCount => AllKeys.Length;
         static KeyCode[] AllKeys => allKeys ??= Array.ConvertAll((KeyboardKeyCode[])Enum.GetValues(typeof(KeyboardKeyCode)), ReInput.ToKeyCode);
         internal static bool KeyHeld(KeyCode k) { try { return k != KeyCode.None && UnityEngine.Input.GetKey(k); } catch { return false; } }
         internal static bool ModifiersHeld(ModifierKeyFlags f) =>
@@ -40,7 +34,6 @@ namespace Rewired
         public bool GetKeyDown(KeyCode key) => UnityEngine.Input.GetKeyDown(key);
         public bool GetKeyUp(KeyCode key) => UnityEngine.Input.GetKeyUp(key);
         public bool GetKey(KeyboardKeyCode key) => KeyHeld(ReInput.ToKeyCode(key));
-        public bool GetModifierKey(ModifierKey key) => key == ModifierKey.None || ModifiersHeld(key == ModifierKey.Control ? ModifierKeyFlags.Control : key == ModifierKey.Alt ? ModifierKeyFlags.Alt : key == ModifierKey.Shift ? ModifierKeyFlags.Shift : ModifierKeyFlags.Command);
         public override bool GetAnyButton() => Array.Exists(AllKeys, KeyHeld);
         public override bool GetAnyButtonDown() => Array.Exists(AllKeys, k => k != KeyCode.None && UnityEngine.Input.GetKeyDown(k));
         public override bool GetButton(int index) => index >= 0 && index < AllKeys.Length && KeyHeld(AllKeys[index]);
@@ -50,15 +43,6 @@ namespace Rewired
     {
         static readonly string[] axisNames = { "Mouse X", "Mouse Y", "Mouse ScrollWheel" };
         internal Mouse() { type = ControllerType.Mouse; name = "Mouse"; }
-        public override int buttonCount => 7;
-        public override int axisCount => 3;
-        public Vector2 screenPosition => UnityEngine.Input.mousePosition;
-        public Vector2 screenPositionDelta => new Vector2(ElementValue(0), ElementValue(1));
-        internal static string ElementName(int id) => id switch
-        {
-            0 => "Mouse Horizontal", 1 => "Mouse Vertical", 2 => "Mouse Wheel", 3 => "Left Mouse Button",
-            4 => "Right Mouse Button", 5 => "Mouse Button 3", _ => "Mouse Button " + (id - 2)
-        };
         internal static float ElementValue(int id)
         {
             try
@@ -83,10 +67,6 @@ namespace Rewired
         readonly float[] motorLevels = new float[2];
         internal Joystick(int id, string name) { type = ControllerType.Joystick; this.id = id; this.name = name; }
         public bool supportsVibration { get; internal set; } = true;
-        public int vibrationMotorCount => motorLevels.Length;
-        public float vibrationLeftMotor { get => motorLevels[0]; set => motorLevels[0] = value; }
-        public float vibrationRightMotor { get => motorLevels[1]; set => motorLevels[1] = value; }
-        public float GetVibration(int motorIndex) => motorIndex >= 0 && motorIndex < motorLevels.Length ? motorLevels[motorIndex] : 0f;
         public void SetVibration(int motorIndex, float motorLevel) => SetVibration(motorIndex, motorLevel, 0f, false);
         public void SetVibration(int motorIndex, float motorLevel, bool stopOtherMotors) => SetVibration(motorIndex, motorLevel, 0f, stopOtherMotors);
         public void SetVibration(int motorIndex, float motorLevel, float duration) => SetVibration(motorIndex, motorLevel, duration, false);

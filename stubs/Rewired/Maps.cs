@@ -14,8 +14,6 @@ namespace Rewired
         public string negativeDescriptiveName { get; internal set; }
         public InputActionType type { get; internal set; }
         public int categoryId { get; internal set; }
-        public bool userAssignable { get; internal set; } = true;
-        public int behaviorId => 0;
         internal readonly List<(string name, float sign)> commandNames = new List<(string, float)>();
     }
 
@@ -24,7 +22,6 @@ namespace Rewired
         public int id { get; internal set; }
         public string name { get; internal set; }
         public string descriptiveName => name;
-        public bool userAssignable => true;
     }
     public class InputMapCategory : InputCategory { }
     public class InputActionCategory : InputCategory { }
@@ -63,7 +60,6 @@ namespace Rewired
         public int actionId { get; internal set; }
         public ControllerElementType elementType { get; internal set; }
         public int elementIdentifierId { get; internal set; }
-        public int elementIndex => elementIdentifierId;
         public Pole axisContribution { get; internal set; }
         public AxisRange axisRange { get; internal set; }
         public bool invert { get; internal set; }
@@ -72,23 +68,6 @@ namespace Rewired
         public ControllerMap controllerMap { get; internal set; }
         public bool enabled { get; set; } = true;
         public KeyCode keyCode => ReInput.ToKeyCode(keyboardKeyCode);
-        public AxisType axisType => elementType != ControllerElementType.Axis ? AxisType.None : axisRange == AxisRange.Full ? AxisType.Normal : AxisType.Split;
-        public bool hasModifiers => modifierKeyFlags != ModifierKeyFlags.None;
-        public ModifierKey modifierKey1 => ModifierAt(0);
-        public ModifierKey modifierKey2 => ModifierAt(1);
-        public ModifierKey modifierKey3 => ModifierAt(2);
-        public string actionDescriptiveName => ReInput.mapping.GetAction(actionId)?.descriptiveName;
-        public string elementIdentifierName => controllerMap != null && controllerMap.controllerType == ControllerType.Mouse
-            ? Mouse.ElementName(elementIdentifierId) : keyboardKeyCode.ToString();
-        public string keyboardKeyName => keyboardKeyCode.ToString();
-
-        ModifierKey ModifierAt(int n)
-        {
-            foreach (ModifierKeyFlags f in new[] { ModifierKeyFlags.Control, ModifierKeyFlags.Alt, ModifierKeyFlags.Shift, ModifierKeyFlags.Command })
-                if ((modifierKeyFlags & f) != 0 && n-- == 0)
-                    return f == ModifierKeyFlags.Control ? ModifierKey.Control : f == ModifierKeyFlags.Alt ? ModifierKey.Alt : f == ModifierKeyFlags.Shift ? ModifierKey.Shift : ModifierKey.Command;
-            return ModifierKey.None;
-        }
 
         internal void Assign(ElementAssignment a)
         {
@@ -142,13 +121,7 @@ namespace Rewired
         public Controller controller => ReInput.controllers.GetController(controllerType, controllerId);
         public string name => controllerType + " " + ReInput.mapping.MapCategoryName(categoryId);
 
-        public IEnumerable<ActionElementMap> AllMaps => elements.ToArray();
-        public IEnumerable<ActionElementMap> ButtonMaps => elements.FindAll(x => x.elementType == ControllerElementType.Button);
-        public IEnumerable<ActionElementMap> AxisMaps => elements.FindAll(x => x.elementType == ControllerElementType.Axis);
-        public int elementMapCount => elements.Count;
-
         public bool ContainsAction(int actionId) => elements.Exists(x => x.actionId == actionId);
-        public bool ContainsElementMap(int elementMapId) => elements.Exists(x => x.id == elementMapId);
         public IEnumerable<ActionElementMap> ElementMapsWithAction(int actionId) => elements.FindAll(x => x.actionId == actionId);
         public IEnumerable<ActionElementMap> ElementMapsWithAction(string actionName) => ElementMapsWithAction(ReInput.mapping.ActionId(actionName));
         public ActionElementMap[] GetElementMapsWithAction(int actionId) => elements.FindAll(x => x.actionId == actionId).ToArray();
@@ -162,12 +135,10 @@ namespace Rewired
         public ActionElementMap GetFirstElementMapWithAction(int actionId) => elements.Find(x => x.actionId == actionId);
         public ActionElementMap GetFirstElementMapWithAction(string actionName) => GetFirstElementMapWithAction(ReInput.mapping.ActionId(actionName));
         public ActionElementMap GetFirstElementMapMatch(Predicate<ActionElementMap> predicate) => elements.Find(predicate);
-        public ActionElementMap[] GetElementMapMatches(Predicate<ActionElementMap> predicate) => elements.FindAll(predicate).ToArray();
         public ActionElementMap GetElementMap(int elementMapId) => elements.Find(x => x.id == elementMapId);
 
         public bool DeleteElementMap(int elementMapId) => elements.RemoveAll(x => x.id == elementMapId) > 0;
         public bool DeleteElementMapsWithAction(int actionId) => elements.RemoveAll(x => x.actionId == actionId) > 0;
-        public void ClearElementMaps() => elements.Clear();
 
         public bool ReplaceOrCreateElementMap(ElementAssignment assignment) => ReplaceOrCreateElementMap(assignment, out _);
         public bool ReplaceOrCreateElementMap(ElementAssignment assignment, out ActionElementMap result)
@@ -175,13 +146,6 @@ namespace Rewired
             result = assignment.elementMapId >= 0 ? GetElementMap(assignment.elementMapId) : null;
             if (result == null) { result = new ActionElementMap { controllerMap = this }; elements.Add(result); }
             result.Assign(assignment);
-            return true;
-        }
-        public bool ReplaceElementMap(ElementAssignment assignment)
-        {
-            var existing = GetElementMap(assignment.elementMapId);
-            if (existing == null) return false;
-            existing.Assign(assignment);
             return true;
         }
         public bool CreateElementMap(ElementAssignment assignment)

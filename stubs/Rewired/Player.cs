@@ -7,8 +7,7 @@ namespace Rewired
 {
     public class Player
     {
-        const float DoubleClickSpeed = 0.3f;
-        class State { public float value, prev, posTime, negTime, lastDown = -10f; public bool doubleDown, doubleHeld; }
+        class State { public float value, prev; }
         readonly Dictionary<int, State> states = new Dictionary<int, State>();
 
         public int id { get; }
@@ -35,21 +34,11 @@ namespace Rewired
 
         internal void Refresh()
         {
-            float now = ReInput.unscaledTime;
             foreach (var a in ReInput.mapping.Actions)
             {
                 if (!states.TryGetValue(a.id, out var s)) states[a.id] = s = new State();
                 s.prev = s.value;
                 s.value = isPlaying ? Evaluate(a) : 0f;
-                if (s.value > 0f && s.prev <= 0f) s.posTime = now;
-                if (s.value < 0f && s.prev >= 0f) s.negTime = now;
-                s.doubleDown = false;
-                if (s.value > 0f && s.prev <= 0f)
-                {
-                    s.doubleDown = s.doubleHeld = now - s.lastDown <= DoubleClickSpeed;
-                    s.lastDown = s.doubleDown ? -10f : now;
-                }
-                if (s.value <= 0f) s.doubleHeld = false;
             }
         }
 
@@ -76,22 +65,15 @@ namespace Rewired
 
         State S(int actionId) => states.TryGetValue(actionId, out var s) ? s : new State();
         int Id(string actionName) => ReInput.mapping.ActionId(actionName);
-        float Held(float since) => ReInput.unscaledTime - since;
 
         public float GetAxis(int actionId) => S(actionId).value;
         public float GetAxis(string actionName) => GetAxis(Id(actionName));
         public float GetAxisRaw(int actionId) => S(actionId).value;
         public float GetAxisRaw(string actionName) => GetAxisRaw(Id(actionName));
-        public float GetAxisPrev(int actionId) => S(actionId).prev;
-        public float GetAxisPrev(string actionName) => GetAxisPrev(Id(actionName));
-        public float GetAxisRawPrev(int actionId) => S(actionId).prev;
-        public float GetAxisDelta(int actionId) => S(actionId).value - S(actionId).prev;
         public Vector2 GetAxis2D(int xAxisActionId, int yAxisActionId) => new Vector2(GetAxis(xAxisActionId), GetAxis(yAxisActionId));
         public Vector2 GetAxis2D(string xAxisActionName, string yAxisActionName) => GetAxis2D(Id(xAxisActionName), Id(yAxisActionName));
         public Vector2 GetAxis2DRaw(int xAxisActionId, int yAxisActionId) => GetAxis2D(xAxisActionId, yAxisActionId);
         public Vector2 GetAxis2DRaw(string xAxisActionName, string yAxisActionName) => GetAxis2D(xAxisActionName, yAxisActionName);
-        public Vector2 GetAxis2DPrev(int xAxisActionId, int yAxisActionId) => new Vector2(GetAxisPrev(xAxisActionId), GetAxisPrev(yAxisActionId));
-        public float GetAxisTimeActive(int actionId) { var s = S(actionId); return s.value > 0f ? Held(s.posTime) : s.value < 0f ? Held(s.negTime) : 0f; }
 
         public bool GetButton(int actionId) => S(actionId).value > 0f;
         public bool GetButton(string actionName) => GetButton(Id(actionName));
@@ -99,43 +81,13 @@ namespace Rewired
         public bool GetButtonDown(string actionName) => GetButtonDown(Id(actionName));
         public bool GetButtonUp(int actionId) { var s = S(actionId); return s.value <= 0f && s.prev > 0f; }
         public bool GetButtonUp(string actionName) => GetButtonUp(Id(actionName));
-        public bool GetButtonPrev(int actionId) => S(actionId).prev > 0f;
         public bool GetNegativeButton(int actionId) => S(actionId).value < 0f;
         public bool GetNegativeButton(string actionName) => GetNegativeButton(Id(actionName));
         public bool GetNegativeButtonDown(int actionId) { var s = S(actionId); return s.value < 0f && s.prev >= 0f; }
         public bool GetNegativeButtonDown(string actionName) => GetNegativeButtonDown(Id(actionName));
-        public bool GetNegativeButtonUp(int actionId) { var s = S(actionId); return s.value >= 0f && s.prev < 0f; }
-        public bool GetNegativeButtonUp(string actionName) => GetNegativeButtonUp(Id(actionName));
-        public bool GetButtonDoublePressDown(int actionId) => S(actionId).doubleDown;
-        public bool GetButtonDoublePressDown(string actionName) => GetButtonDoublePressDown(Id(actionName));
-        public bool GetButtonDoublePressHold(int actionId) => S(actionId).doubleHeld;
-        public bool GetButtonDoubleClick(int actionId) => GetButtonDoublePressDown(actionId);
-        public bool GetButtonTimedPress(int actionId, float time) { var s = S(actionId); return s.value > 0f && Held(s.posTime) >= time; }
-        public bool GetButtonTimedPress(string actionName, float time) => GetButtonTimedPress(Id(actionName), time);
-        public bool GetButtonTimedPressDown(int actionId, float time)
-        {
-            var s = S(actionId);
-            if (s.value <= 0f) return false;
-            float held = Held(s.posTime);
-            return held >= time && held - Time.unscaledDeltaTime < time;
-        }
-        public bool GetButtonTimedPressDown(string actionName, float time) => GetButtonTimedPressDown(Id(actionName), time);
-        public bool GetButtonTimedPressUp(int actionId, float time) => GetButtonTimedPressUp(actionId, time, float.MaxValue);
-        public bool GetButtonTimedPressUp(int actionId, float time, float expireIn)
-        {
-            var s = S(actionId);
-            if (!(s.value <= 0f && s.prev > 0f)) return false;
-            float held = Held(s.posTime) - Time.unscaledDeltaTime;
-            return held >= time && held <= time + expireIn;
-        }
-        public bool GetButtonShortPressUp(int actionId, float time) { var s = S(actionId); return s.value <= 0f && s.prev > 0f && Held(s.posTime) - Time.unscaledDeltaTime < time; }
-        public float GetButtonTimePressed(int actionId) { var s = S(actionId); return s.value > 0f ? Held(s.posTime) : 0f; }
 
         public bool GetAnyButton() { foreach (var s in states.Values) if (s.value > 0f) return true; return false; }
         public bool GetAnyButtonDown() { foreach (var s in states.Values) if (s.value > 0f && s.prev <= 0f) return true; return false; }
-        public bool GetAnyButtonUp() { foreach (var s in states.Values) if (s.value <= 0f && s.prev > 0f) return true; return false; }
-        public bool GetAnyNegativeButton() { foreach (var s in states.Values) if (s.value < 0f) return true; return false; }
-        public bool GetAnyNegativeButtonDown() { foreach (var s in states.Values) if (s.value < 0f && s.prev >= 0f) return true; return false; }
 
         public void SetVibration(int motorIndex, float motorLevel) { foreach (var j in controllers.Joysticks) j.SetVibration(motorIndex, motorLevel); }
         public void SetVibration(int motorIndex, float motorLevel, float duration) { foreach (var j in controllers.Joysticks) j.SetVibration(motorIndex, motorLevel, duration); }
@@ -150,8 +102,6 @@ namespace Rewired
             internal ControllerHelper(Player player, bool human) { this.player = player; this.human = human; maps = new MapHelper(player); }
             public MapHelper maps { get; }
             public bool hasKeyboard => human;
-            public bool hasMouse => human;
-            public bool excludeFromControllerAutoAssignment { get; set; }
             public Keyboard Keyboard => human ? ReInput.controllers.Keyboard : null;
             public Mouse Mouse => human ? ReInput.controllers.Mouse : null;
             public IList<Joystick> Joysticks => human ? ReInput.controllers.Joysticks : new List<Joystick>().AsReadOnly();
@@ -159,7 +109,6 @@ namespace Rewired
             public int controllerCount => Joysticks.Count + (human ? 2 : 0);
             public IEnumerable<Controller> Controllers { get { if (!human) yield break; foreach (var c in ReInput.controllers.Controllers) yield return c; } }
             public Controller GetController(ControllerType type, int controllerId) => human ? ReInput.controllers.GetController(type, controllerId) : null;
-            public bool ContainsController(Controller controller) => human && controller != null;
             public Controller GetLastActiveController() => human ? ReInput.controllers.GetLastActiveController() : null;
             public Controller GetLastActiveController(ControllerType type) => human ? ReInput.controllers.GetLastActiveController(type) : null;
             public void AddLastActiveControllerChangedDelegate(PlayerActiveControllerChangedDelegate d) => lastActiveChanged += d;
@@ -175,26 +124,18 @@ namespace Rewired
             internal MapHelper(Player player) { this.player = player; }
 
 
-            public int mapCount => maps.Count;
-            public IEnumerable<ControllerMap> GetAllMaps() => maps.ToArray();
-            public IEnumerable<ControllerMap> GetAllMaps(ControllerType controllerType) => maps.FindAll(m => m.controllerType == controllerType);
             public IEnumerable<ControllerMap> GetAllMapsInCategory(int categoryId) => maps.FindAll(m => m.categoryId == categoryId);
             public IEnumerable<ControllerMap> GetAllMapsInCategory(string categoryName) => GetAllMapsInCategory(ReInput.mapping.GetMapCategoryId(categoryName));
             public IEnumerable<ControllerMap> GetAllMapsInCategory(int categoryId, ControllerType controllerType) => maps.FindAll(m => m.categoryId == categoryId && m.controllerType == controllerType);
-            public IEnumerable<ControllerMap> GetMaps(ControllerType controllerType, int controllerId) => maps.FindAll(m => m.controllerType == controllerType && m.controllerId == controllerId);
             public ControllerMap GetMap(int mapId) => maps.Find(m => m.id == mapId);
             public ControllerMap GetMap(ControllerType controllerType, int controllerId, int categoryId, int layoutId) =>
                 maps.Find(m => m.controllerType == controllerType && m.controllerId == controllerId && m.categoryId == categoryId && m.layoutId == layoutId);
             public ControllerMap GetMap(ControllerType controllerType, int controllerId, string categoryName, string layoutName) =>
                 GetMap(controllerType, controllerId, ReInput.mapping.GetMapCategoryId(categoryName), 0);
-            public KeyboardMap GetKeyboardMap(int categoryId, int layoutId) => GetMap(ControllerType.Keyboard, 0, categoryId, layoutId) as KeyboardMap;
-            public MouseMap GetMouseMap(int categoryId, int layoutId) => GetMap(ControllerType.Mouse, 0, categoryId, layoutId) as MouseMap;
 
             public IEnumerable<ActionElementMap> ElementMapsWithAction(int actionId, bool skipDisabledMaps) => Collect(null, actionId, skipDisabledMaps);
             public IEnumerable<ActionElementMap> ElementMapsWithAction(string actionName, bool skipDisabledMaps) => ElementMapsWithAction(ReInput.mapping.ActionId(actionName), skipDisabledMaps);
             public IEnumerable<ActionElementMap> ElementMapsWithAction(ControllerType controllerType, int actionId, bool skipDisabledMaps) => Collect(controllerType, actionId, skipDisabledMaps);
-            public IEnumerable<ActionElementMap> ButtonMapsWithAction(int actionId, bool skipDisabledMaps) => Collect(null, actionId, skipDisabledMaps).FindAll(e => e.elementType == ControllerElementType.Button);
-            public IEnumerable<ActionElementMap> AxisMapsWithAction(int actionId, bool skipDisabledMaps) => Collect(null, actionId, skipDisabledMaps).FindAll(e => e.elementType == ControllerElementType.Axis);
             public int GetElementMapsWithAction(int actionId, bool skipDisabledMaps, List<ActionElementMap> results) => Fill(Collect(null, actionId, skipDisabledMaps), results);
             public int GetElementMapsWithAction(ControllerType controllerType, int actionId, bool skipDisabledMaps, List<ActionElementMap> results) => Fill(Collect(controllerType, actionId, skipDisabledMaps), results);
             public int GetElementMapsWithAction(ControllerType controllerType, int controllerId, int actionId, bool skipDisabledMaps, List<ActionElementMap> results) =>
@@ -218,23 +159,10 @@ namespace Rewired
                 return found.Count;
             }
 
-            public void SetMapsEnabled(bool state, int categoryId) { foreach (var m in maps) if (m.categoryId == categoryId) m.enabled = state; }
-            public void SetMapsEnabled(bool state, string categoryName) => SetMapsEnabled(state, ReInput.mapping.GetMapCategoryId(categoryName));
-            public void SetMapsEnabled(bool state, ControllerType controllerType, int categoryId) { foreach (var m in maps) if (m.categoryId == categoryId && m.controllerType == controllerType) m.enabled = state; }
-            public void SetAllMapsEnabled(bool state) { foreach (var m in maps) m.enabled = state; }
-            public void ClearAllMaps(bool userAssignableOnly) => maps.Clear();
-            public void ClearMaps(ControllerType controllerType, bool userAssignableOnly) => maps.RemoveAll(m => m.controllerType == controllerType);
-            public void AddMap(ControllerType controllerType, int controllerId, ControllerMap map) { map.controllerType = controllerType; map.controllerId = controllerId; maps.Add(map); }
-
             public void LoadDefaultMaps(ControllerType controllerType)
             {
                 maps.RemoveAll(m => m.controllerType == controllerType);
                 maps.AddRange(DefaultMaps.Build(controllerType));
-            }
-            public void LoadMap(ControllerType controllerType, int controllerId, int categoryId, int layoutId)
-            {
-                maps.RemoveAll(m => m.controllerType == controllerType && m.categoryId == categoryId && m.layoutId == layoutId);
-                maps.AddRange(DefaultMaps.Build(controllerType).FindAll(m => m.categoryId == categoryId && m.layoutId == layoutId));
             }
         }
     }

@@ -8,11 +8,9 @@ namespace Rewired
 {
     public static class ReInput
     {
-        public static bool isReady => true;
         public static PlayerHelper players { get; }
         public static ControllerHelper controllers { get; }
         public static MappingHelper mapping { get; }
-        public static UpdateLoopType currentUpdateLoop => UpdateLoopType.Update;
         public static float unscaledTime { get; private set; }
         public static int frame { get; private set; }
         public static event Action InputSourceUpdateEvent;
@@ -68,13 +66,7 @@ namespace Rewired
                 var main = new Player(RewiredConsts.Player.PLAYER, "Player0", "Player 0", true);
                 all.Add(system); all.Add(main); players.Add(main);
             }
-            public int playerCount => players.Count;
-            public int allPlayerCount => all.Count;
-            public IList<Player> Players => players.AsReadOnly();
             public IList<Player> AllPlayers => all.AsReadOnly();
-            public IList<Player> GetPlayers(bool includeSystemPlayer = false) => includeSystemPlayer ? AllPlayers : Players;
-            public Player SystemPlayer => all[0];
-            public Player GetSystemPlayer() => all[0];
             public Player GetPlayer(int playerId) => all.Find(p => p.id == playerId);
             public Player GetPlayer(string playerName) => all.Find(p => p.name == playerName || p.descriptiveName == playerName);
         }
@@ -90,25 +82,18 @@ namespace Rewired
             public IList<Joystick> Joysticks => joysticks.AsReadOnly();
             public int joystickCount => joysticks.Count;
             public int controllerCount => joysticks.Count + 2;
-            public bool isPollingEnabled { get; set; }
             public IEnumerable<Controller> Controllers { get { yield return Keyboard; yield return Mouse; foreach (var j in joysticks) yield return j; } }
-            public IEnumerable<Controller> GetControllers(ControllerType type) { foreach (var c in Controllers) if (c.type == type) yield return c; }
             public Controller GetController(ControllerType type, int controllerId) => type switch
             {
                 ControllerType.Keyboard => Keyboard, ControllerType.Mouse => Mouse,
                 ControllerType.Joystick => joysticks.Find(j => j.id == controllerId), _ => null
             };
-            public Joystick GetJoystick(int joystickId) => joysticks.Find(j => j.id == joystickId);
             public Controller GetLastActiveController() => lastActive;
             public Controller GetLastActiveController(ControllerType type) => type == ControllerType.Joystick ? (joysticks.Count > 0 ? joysticks[0] : null) : GetController(type, 0);
-            public ControllerType GetLastActiveControllerType() => lastActive.type;
             public bool GetAnyButton() => Keyboard.GetAnyButton() || Mouse.GetAnyButton();
             public bool GetAnyButtonDown() => Keyboard.GetAnyButtonDown() || Mouse.GetAnyButtonDown();
             public void StopVibration() { foreach (var j in joysticks) j.StopVibration(); }
 
-            public event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
-            public event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
-            public event Action<ControllerStatusChangedEventArgs> ControllerPreDisconnectEvent;
             event ActiveControllerChangedDelegate lastActiveChanged;
             public void AddLastActiveControllerChangedDelegate(ActiveControllerChangedDelegate d) => lastActiveChanged += d;
             public void RemoveLastActiveControllerChangedDelegate(ActiveControllerChangedDelegate d) => lastActiveChanged -= d;
@@ -183,22 +168,12 @@ namespace Rewired
             }
 
             public IList<InputAction> Actions => actions.AsReadOnly();
-            public IList<InputCategory> ActionCategories => actionCategories.AsReadOnly();
-            public IList<InputMapCategory> MapCategories => mapCategories.AsReadOnly();
-            public IList<InputMapCategory> UserAssignableMapCategories => mapCategories.AsReadOnly();
-            public int ActionCount => actions.Count;
             public InputAction GetAction(int actionId) => actions.Find(a => a.id == actionId);
             public InputAction GetAction(string actionName) => actions.Find(a => a.name == actionName)
                 ?? actions.Find(a => string.Equals(a.name, actionName, StringComparison.OrdinalIgnoreCase) || a.commandNames.Exists(c => c.sign > 0 && string.Equals(c.name, actionName, StringComparison.OrdinalIgnoreCase)));
-            public IEnumerable<InputAction> ActionsInCategory(int categoryId) => actions.FindAll(a => a.categoryId == categoryId);
-            public IEnumerable<InputAction> ActionsInCategory(string categoryName) => ActionsInCategory(GetActionCategoryId(categoryName));
-            public InputCategory GetActionCategory(int categoryId) => actionCategories.Find(c => c.id == categoryId);
-            public InputCategory GetActionCategory(string name) => actionCategories.Find(c => c.name == name);
-            public int GetActionCategoryId(string name) => GetActionCategory(name)?.id ?? -1;
             public InputMapCategory GetMapCategory(int categoryId) => mapCategories.Find(c => c.id == categoryId);
             public InputMapCategory GetMapCategory(string name) => mapCategories.Find(c => c.name == name);
             public int GetMapCategoryId(string name) => GetMapCategory(name)?.id ?? -1;
-            public int GetActionId(string actionName) => ActionId(actionName);
             internal int ActionId(string actionName) => GetAction(actionName)?.id ?? -1;
             internal string MapCategoryName(int id) => GetMapCategory(id)?.name ?? id.ToString();
         }

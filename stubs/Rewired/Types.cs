@@ -6,11 +6,8 @@ namespace Rewired
     public enum ControllerType { Keyboard = 0, Mouse = 1, Joystick = 2, Custom = 20 }
     public enum Pole { Positive = 0, Negative = 1 }
     public enum AxisRange { Full = 0, Positive = 1, Negative = 2 }
-    public enum AxisType { None = 0, Normal = 1, Split = 2 }
     public enum ControllerElementType { Axis = 0, Button = 1, CompoundElement = 2 }
     public enum InputActionType { Axis = 0, Button = 1 }
-    public enum UpdateLoopType { Update = 0, FixedUpdate = 1, OnGUI = 2 }
-    public enum ModifierKey { None = 0, Control = 1, Alt = 2, Shift = 3, Command = 4 }
     [Flags] public enum ModifierKeyFlags { None = 0, Control = 1, Alt = 2, Shift = 4, Command = 8 }
     public enum ElementAssignmentType { KeyboardKey = 0, SplitAxis = 1, FullAxis = 2, Button = 3 }
     public enum InputActionEventType
@@ -47,14 +44,6 @@ namespace Rewired
     public delegate void PlayerActiveControllerChangedDelegate(Player player, Controller controller);
     public delegate void ActiveControllerChangedDelegate(Controller controller);
 
-    public class ControllerStatusChangedEventArgs : EventArgs
-    {
-        public string name; public int controllerId; public ControllerType controllerType;
-        public ControllerStatusChangedEventArgs(string name, int controllerId, ControllerType controllerType)
-        { this.name = name; this.controllerId = controllerId; this.controllerType = controllerType; }
-        public Controller controller => ReInput.controllers.GetController(controllerType, controllerId);
-    }
-
     public interface IControllerTemplateElement { int id { get; } string name { get; } }
     public interface IControllerTemplateAxis : IControllerTemplateElement { float value { get; } }
     public interface IControllerTemplateButton : IControllerTemplateElement { bool value { get; } }
@@ -75,9 +64,8 @@ namespace Rewired.UI.ControlMapper
 {
     public class ControlMapper : UnityEngine.MonoBehaviour
     {
-        public bool isOpen { get; private set; }
-        public event Action ScreenOpenedEvent, ScreenClosedEvent;
-        public void Open() { isOpen = true; ScreenOpenedEvent?.Invoke(); }
-        public void Close(bool save) { isOpen = false; ScreenClosedEvent?.Invoke(); }
+        public event Action ScreenOpenedEvent;
+        public void Open() { ScreenOpenedEvent?.Invoke(); }
+        public void Close(bool save) { }
     }
 }

@@ -1,7 +1,5 @@
 // Stand-in for TextMesh Pro (TMPro): text components as plain data; visible text (tags stripped, cut at maxVisibleCharacters) goes to the `screen` command.
 using System;
-using System.Globalization;
-using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,14 +16,8 @@ namespace TMPro
         CaplineLeft, Capline, CaplineRight, CaplineJustified, CaplineFlush, CaplineGeoAligned, Converted
     }
 
-    [Flags]
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
-
-    public enum TextOverflowModes { Overflow, Ellipsis, Masking, Truncate, ScrollRect, Page, Linked }
-
     public abstract class TMP_Asset : ScriptableObject { }
     public class TMP_FontAsset : TMP_Asset { public Material material; }
-    public class TMP_SpriteAsset : TMP_Asset { public Texture spriteSheet; }
 
     public class TMP_TextInfo
     {
@@ -35,19 +27,14 @@ namespace TMPro
     public abstract class TMP_Text : MaskableGraphic, IHeadlessScreenItem
     {
         static readonly Regex s_Tag = new Regex(@"<\/?[A-Za-z#][^<>]*>");
-        static readonly Regex s_Arg = new Regex(@"\{(\d)(?::(\d+))?\}");
 
         [SerializeField] protected string m_text = "";
         public TMP_FontAsset font;
-        public TMP_SpriteAsset spriteAsset;
-        public Material fontSharedMaterial, fontMaterial;
+        public Material fontSharedMaterial;
         public float fontSize = 36f, fontSizeMin = 18f, fontSizeMax = 72f;
-        public bool enableAutoSizing, isRightToLeftText, autoSizeTextContainer;
+        public bool enableAutoSizing, isRightToLeftText;
         public bool richText = true, enableWordWrapping = true, parseCtrlCharacters = true;
-        public FontStyles fontStyle;
         public TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft;
-        public TextOverflowModes overflowMode;
-        public Vector4 margin;
         public float characterSpacing, wordSpacing, lineSpacing;
         public int maxVisibleCharacters = 99999, maxVisibleWords = 99999, maxVisibleLines = 99999, pageToDisplay = 1;
         readonly TMP_TextInfo m_TextInfo = new TMP_TextInfo();
@@ -79,27 +66,6 @@ namespace TMPro
             get { int w = 0; foreach (var l in GetParsedText().Split('\n')) w = Math.Max(w, l.Length); return w * fontSize * 0.5f; }
         }
         public float preferredHeight => textInfo.lineCount * fontSize * 1.2f;
-        public float renderedWidth => preferredWidth;
-        public float renderedHeight => preferredHeight;
-        public Vector2 GetPreferredValues() => new Vector2(preferredWidth, preferredHeight);
-
-        public void SetText(string sourceText) => text = sourceText;
-        public void SetText(string sourceText, bool syncTextInputBox) => text = sourceText;
-        public void SetText(StringBuilder sourceText) => text = sourceText?.ToString();
-        public void SetText(string sourceText, float arg0) => text = Format(sourceText, arg0, 0f, 0f);
-        public void SetText(string sourceText, float arg0, float arg1) => text = Format(sourceText, arg0, arg1, 0f);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2) => text = Format(sourceText, arg0, arg1, arg2);
-
-        static string Format(string s, float a0, float a1, float a2)
-        {
-            if (s == null) return "";
-            return s_Arg.Replace(s, m =>
-            {
-                int i = m.Groups[1].Value[0] - '0';
-                float v = i == 0 ? a0 : i == 1 ? a1 : a2;
-                return m.Groups[2].Success ? v.ToString("F" + m.Groups[2].Value, CultureInfo.InvariantCulture) : v.ToString(CultureInfo.InvariantCulture);
-            });
-        }
 
         public string ScreenLine()
         {

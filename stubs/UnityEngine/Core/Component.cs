@@ -66,11 +66,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout = true;
-        public bool runInEditMode;
-
-        public static void print(object message) => Debug.Log(message);
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
@@ -94,10 +89,8 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(routine); }
         public void StopCoroutine(IEnumerator routine) { if (routine != null) Coroutines.StopWhere(c => c.owner == this && c.routine == routine); }
         public void StopCoroutine(string methodName) => Coroutines.StopWhere(c => c.owner == this && c.methodName == methodName);
-        public void StopAllCoroutines() => Coroutines.StopWhere(c => c.owner == this);
 
         public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Invokes.Add(this, methodName, time, repeatRate);
         public void CancelInvoke() => Invokes.Cancel(this, null);
         public void CancelInvoke(string methodName) => Invokes.Cancel(this, methodName);
         public bool IsInvoking() => Invokes.IsInvoking(this, null);

@@ -17,34 +17,23 @@ namespace UnityEngine
 
     public static class Time
     {
-        internal static double t, ut, ft, fut, levelLoad, fixedAccum;
+        internal static double t, ut, ft, fut, fixedAccum;
         internal static bool inFixed;
         static float scale = 1f, fdt = 0.02f;
         public static int frameCount { get; internal set; }
         public static float timeScale { get => scale; set => scale = Math.Max(0f, value); }
         public static float fixedDeltaTime { get => fdt; set => fdt = Math.Max(0.0001f, value); }
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
-        public static float maximumParticleDeltaTime { get; set; } = 0.03f;
-        public static float captureFramerate { get; set; }
-        public static float captureDeltaTime { get; set; }
-        public static bool inFixedTimeStep => inFixed;
         public static float deltaTime => inFixed ? fdt : Math.Min(EngineLoop.FrameTime * scale, maximumDeltaTime);
-        public static float smoothDeltaTime => deltaTime;
         public static float unscaledDeltaTime => inFixed ? fixedUnscaledDeltaTime : EngineLoop.FrameTime;
         public static float fixedUnscaledDeltaTime => scale > 0f ? fdt / scale : fdt;
         public static float time => (float)timeAsDouble;
         public static double timeAsDouble => inFixed ? ft : t;
         public static float unscaledTime => (float)ut;
-        public static double unscaledTimeAsDouble => ut;
         public static float fixedTime => (float)ft;
-        public static double fixedTimeAsDouble => ft;
-        public static float fixedUnscaledTime => (float)fut;
-        public static float realtimeSinceStartup => (float)ut;
         public static double realtimeSinceStartupAsDouble => ut;
-        public static float timeSinceLevelLoad => (float)(t - levelLoad);
-        public static double timeSinceLevelLoadAsDouble => t - levelLoad;
 
-        internal static void Reset() { t = ut = ft = fut = levelLoad = fixedAccum = 0; frameCount = 0; scale = 1f; fdt = 0.02f; inFixed = false; }
+        internal static void Reset() { t = ut = ft = fut = fixedAccum = 0; frameCount = 0; scale = 1f; fdt = 0.02f; inFixed = false; }
     }
 
     public static class EngineLoop
@@ -85,7 +74,6 @@ namespace UnityEngine
             try { return build(); }
             finally { creationStack.Pop(); }
         }
-        public static bool IsPrefab(GameObject go) => go != null && (go.RootScene == prefabScene || (go.born != null && go.born.isPrefab));
 
         public static bool Building => creationStack.Count > 0;
         internal static SceneData CreationScene => creationStack.Count > 0 ? creationStack.Peek() : SceneManager.ActiveData ?? SceneManager.ddol;
@@ -96,7 +84,6 @@ namespace UnityEngine
         {
             for (int i = 0; i < count && !QuitRequested; i++) Frame();
         }
-        public static void RunSeconds(float seconds) => RunFrames((int)Math.Round(seconds / FrameTime));
 
         static void Frame()
         {

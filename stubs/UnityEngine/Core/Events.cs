@@ -10,8 +10,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-    public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
-    public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
 
     [Serializable]
     public abstract class UnityEventBase
@@ -39,9 +37,6 @@ namespace UnityEngine.Events
         }
         public void RemoveAllListeners() => runtime.Clear();
         public int GetPersistentEventCount() => persistent.Count;
-        public Object GetPersistentTarget(int index) => persistent[index].Target as Object;
-        public string GetPersistentMethodName(int index) => persistent[index].Method.Name;
-        public void SetPersistentListenerState(int index, UnityEventCallState state) { }
         public override string ToString() => base.ToString() + " " + GetType().FullName;
     }
 

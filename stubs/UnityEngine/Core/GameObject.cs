@@ -6,7 +6,6 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public sealed class GameObject : Object
     {
@@ -65,8 +64,6 @@ namespace UnityEngine
             m_Active = value;
             EngineLoop.ActivationChanged(this, before);
         }
-
-        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type) => EngineLoop.AddComponent(this, type);
@@ -183,18 +180,6 @@ namespace UnityEngine
             foreach (var g in EngineLoop.LiveObjects())
                 if (g.m_Active && HeadlessPlayer.PathMatches(g, name) && g.activeInHierarchy) return g;
             return null;
-        }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (var g in EngineLoop.LiveObjects()) if (g.m_Tag == tag && g.activeInHierarchy) return g;
-            return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var l = new List<GameObject>();
-            foreach (var g in EngineLoop.LiveObjects()) if (g.m_Tag == tag && g.activeInHierarchy) l.Add(g);
-            return l.ToArray();
         }
     }
 }

@@ -21,14 +21,12 @@ namespace UnityEngine
         public static float GetActionPrevious(string action) => prev.TryGetValue(action, out var v) ? v : 0f;
         public static bool GetActionDown(string action) => GetAction(action) != 0f && GetActionPrevious(action) == 0f;
         public static bool GetActionUp(string action) => GetAction(action) == 0f && GetActionPrevious(action) != 0f;
-        public static IEnumerable<string> ActiveActions => cur.Keys;
 
         public static void SetKey(KeyCode key, bool down) { if (down) reqKeys.Add(key); else reqKeys.Remove(key); }
         public static bool GetKey(KeyCode key) => curKeys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => curKeys.Contains(key) && !prevKeys.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !curKeys.Contains(key) && prevKeys.Contains(key);
         public static IEnumerable<KeyCode> HeldKeys => curKeys;
-        internal static bool AnyKeyDown { get { foreach (var k in curKeys) if (!prevKeys.Contains(k)) return true; return false; } }
 
         internal static void BeginFrame()
         {
@@ -83,7 +81,6 @@ namespace UnityEngine
         public static bool GetKeyUp(string name) => HeadlessInput.TryParseKey(name, out var k) ? GetKeyUp(k) : throw new ArgumentException("Input Key named: " + name + " is unknown");
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
         static float KeyAxis(KeyCode neg, KeyCode neg2, KeyCode pos, KeyCode pos2) =>
             (GetKey(pos) || GetKey(pos2) ? 1f : 0f) - (GetKey(neg) || GetKey(neg2) ? 1f : 0f);
@@ -105,16 +102,6 @@ namespace UnityEngine
         public static bool GetButtonUp(string buttonName) => HeadlessInput.GetActionUp(buttonName) || GetKeyUp(ButtonKey(buttonName));
 
         public static Vector3 mousePosition => HeadlessInput.MousePosition;
-        public static Vector2 mouseScrollDelta => new Vector2(0f, GetAxis("Mouse ScrollWheel"));
-        public static bool mousePresent => true;
-        public static bool anyKey { get { foreach (var _ in HeadlessInput.HeldKeys) return true; return false; } }
-        public static bool anyKeyDown => HeadlessInput.AnyKeyDown;
-        public static int touchCount => 0;
-        public static bool touchSupported => false;
-        public static bool simulateMouseWithTouches { get; set; }
-        public static string compositionString => "";
-        public static string[] GetJoystickNames() => new string[0];
-        public static void ResetInputAxes() => HeadlessInput.Clear();
         public static string inputString
         {
             get

@@ -92,7 +92,6 @@ namespace UnityEngine
             EngineLoop.CallPlain(so, "OnEnable");
             return so;
         }
-        public void SetDirty() { }
     }
 
     public interface ISerializationCallbackReceiver

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine Debug, Application, Random, Resources, PlayerPrefs, SystemInfo and Profiler: console output, paths, seeded random.
+// Stand-in for UnityEngine Debug, Application, Random, Resources, PlayerPrefs and Profiler: console output, paths, seeded random.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,13 +8,9 @@ namespace UnityEngine
     public enum LogType { Error, Assert, Warning, Log, Exception }
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, PS4 = 25, XboxOne = 27, Switch = 32 }
     public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian = 18, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
 
     public static class Debug
     {
-        public static bool isDebugBuild => false;
-        public static bool developerConsoleVisible { get; set; }
         static void Write(LogType type, object message)
         {
             string s = message == null ? "Null" : message.ToString();
@@ -23,14 +19,10 @@ namespace UnityEngine
         }
         public static void Log(object message) => Write(LogType.Log, message);
         public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => EngineLoop.LogException(exception);
         public static void LogException(Exception exception, Object context) => EngineLoop.LogException(exception);
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
@@ -49,7 +41,6 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
         public static event Action quitting;
-        public static event Action<bool> focusChanged;
 
         internal static void SetPersistentDataPath(string path) { dataPathOverride = path; dataPathMade = false; }
         public static string persistentDataPath
@@ -63,28 +54,14 @@ namespace UnityEngine
                 return p;
             }
         }
-        public static string dataPath => Path.Combine(Directory.GetCurrentDirectory(), "Data");
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-        public static string temporaryCachePath => Path.GetTempPath();
-        public static string productName => "Game";
-        public static string companyName => "Studio";
         public static string identifier => "com.studio.game";
         public static string version => "1.0";
-        public static string unityVersion => "2021.3.0f1";
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isBatchMode => true;
-        public static bool isFocused => true;
-        public static bool isMobilePlatform => false;
-        public static bool isConsolePlatform => false;
-        public static bool runInBackground { get; set; } = true;
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
         public static void Quit() => Quit(0);
         public static void Quit(int exitCode) { HeadlessPlayer.ExitCode = exitCode; EngineLoop.QuitRequested = true; }
-        public static void OpenURL(string url) { }
         internal static void RaiseQuitting()
         {
             try { quitting?.Invoke(); } catch (Exception e) { EngineLoop.LogException(e); }
@@ -96,7 +73,6 @@ namespace UnityEngine
             logMessageReceived = null;
             try { h(s, stack, t); } catch { } finally { logMessageReceived = h; }
         }
-        internal static void RaiseFocus(bool f) => focusChanged?.Invoke(f);
     }
 
     public static class Random
@@ -163,8 +139,6 @@ namespace UnityEngine
             }
         }
         public static Quaternion rotation => Quaternion.Normalize(new Quaternion(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)));
-        public static Quaternion rotationUniform => rotation;
-        public static Color ColorHSV() => new Color(value, value, value, 1f);
     }
 
     public static class Resources
@@ -181,8 +155,6 @@ namespace UnityEngine
             return l.ToArray();
         }
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => Object.FindObjectsOfType<T>(true);
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 
     public static class PlayerPrefs
@@ -192,26 +164,9 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) => prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static void SetFloat(string key, float value) => prefs[key] = value;
         public static float GetFloat(string key, float defaultValue = 0f) => prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static void SetString(string key, string value) => prefs[key] = value;
         public static string GetString(string key, string defaultValue = "") => prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => prefs.ContainsKey(key);
         public static void DeleteKey(string key) => prefs.Remove(key);
-        public static void DeleteAll() => prefs.Clear();
         public static void Save() { }
-    }
-
-    public static class SystemInfo
-    {
-        public static string deviceUniqueIdentifier => "headless";
-        public static string deviceName => Environment.MachineName;
-        public static string deviceModel => "Headless";
-        public static DeviceType deviceType => DeviceType.Desktop;
-        public static string operatingSystem => Environment.OSVersion.ToString();
-        public static int processorCount => Environment.ProcessorCount;
-        public static int systemMemorySize => 8192;
-        public static string graphicsDeviceName => "Null Device";
-        public static int graphicsMemorySize => 0;
-        public static bool supportsShadows => false;
     }
 }
 
@@ -220,8 +175,5 @@ namespace UnityEngine.Profiling
     public static class Profiler
     {
         public static bool enabled { get; set; }
-        public static void BeginSample(string name) { }
-        public static void BeginSample(string name, Object targetObject) { }
-        public static void EndSample() { }
     }
 }

@@ -62,12 +62,6 @@ namespace UnityEngine.SceneManagement
         public string path => Data == null ? "" : "Assets/Scenes/" + Data.name + ".unity";
         public int buildIndex => Data?.buildIndex ?? -1;
         public bool isLoaded => Data != null && Data.loaded;
-        public bool isDirty => false;
-        public bool isSubScene { get => false; set { } }
-        public bool IsValid() => Data != null && Data.valid;
-        public int rootCount => GetRootGameObjects().Length;
-        public GameObject[] GetRootGameObjects() => new List<GameObject>(Data == null ? new GameObject[0] : EngineLoop.Roots(Data)).ToArray();
-        public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
         public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
         public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
         public bool Equals(Scene o) => m_Handle == o.m_Handle;
@@ -109,9 +103,6 @@ namespace UnityEngine.SceneManagement
             ddol = NewData("DontDestroyOnLoad", -1, true);
         }
 
-        public static int sceneCount => loaded.Count;
-        public static int loadedSceneCount => loaded.Count;
-        public static int sceneCountInBuildSettings => buildList.Count;
         public static Scene GetActiveScene() => new Scene(active);
         public static bool SetActiveScene(Scene scene)
         {
@@ -127,23 +118,15 @@ namespace UnityEngine.SceneManagement
             active = d;
             try { activeSceneChanged?.Invoke(new Scene(old), new Scene(d)); } catch (Exception e) { EngineLoop.LogException(e); }
         }
-        public static Scene GetSceneAt(int index) => new Scene(loaded[index]);
         public static Scene GetSceneByName(string name)
         {
             foreach (var s in loaded) if (NameMatches(s.name, name)) return new Scene(s);
             return default;
         }
-        public static Scene GetSceneByPath(string scenePath) => GetSceneByName(scenePath);
         public static Scene GetSceneByBuildIndex(int buildIndex)
         {
             foreach (var s in loaded) if (s.buildIndex == buildIndex) return new Scene(s);
             return default;
-        }
-        public static Scene CreateScene(string sceneName)
-        {
-            var d = NewData(sceneName, -1, true);
-            loaded.Add(d);
-            return new Scene(d);
         }
 
         static bool NameMatches(string sceneName, string query)
@@ -247,7 +230,6 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single)
             {
                 foreach (var s in loaded.ToArray()) Unload(s);
-                Time.levelLoad = Time.t;
             }
             data.building = true;
             data.loaded = true;

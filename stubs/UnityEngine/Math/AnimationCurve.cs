@@ -37,8 +37,6 @@ namespace UnityEngine
             m_Keys.Insert(i, key);
             return i;
         }
-        public void RemoveKey(int index) => m_Keys.RemoveAt(index);
-        public int MoveKey(int index, Keyframe key) { m_Keys.RemoveAt(index); return AddKey(key); }
 
         public float Evaluate(float time)
         {
@@ -64,11 +62,6 @@ namespace UnityEngine
             if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
             float s = (valueEnd - valueStart) / (timeEnd - timeStart);
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, s), new Keyframe(timeEnd, valueEnd, s, 0f));
-        }
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
         }
     }
 }

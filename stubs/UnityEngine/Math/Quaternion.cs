@@ -178,9 +178,6 @@ namespace UnityEngine
             float angle = Angle(from, to);
             return angle == 0f ? to : SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
         }
-        public void SetLookRotation(Vector3 view, Vector3 up) => this = LookRotation(view, up);
-        public void SetLookRotation(Vector3 view) => this = LookRotation(view);
-        public void SetFromToRotation(Vector3 from, Vector3 to) => this = FromToRotation(from, to);
 
         public bool Equals(Quaternion o) => x == o.x && y == o.y && z == o.z && w == o.w;
         public override bool Equals(object o) => o is Quaternion q && Equals(q);

@@ -28,8 +28,6 @@ namespace UnityEngine
         public static Vector3 right => new Vector3(1f, 0f, 0f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
         public static Vector3 back => new Vector3(0f, 0f, -1f);
-        public static Vector3 positiveInfinity => new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
-        public static Vector3 negativeInfinity => new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity);
 
         public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
@@ -38,8 +36,6 @@ namespace UnityEngine
         public void Normalize() => this = Normalize(this);
         public void Scale(Vector3 s) { x *= s.x; y *= s.y; z *= s.z; }
 
-        public static float Magnitude(Vector3 v) => v.magnitude;
-        public static float SqrMagnitude(Vector3 v) => v.sqrMagnitude;
         public static Vector3 Normalize(Vector3 v)
         {
             float m = v.magnitude;

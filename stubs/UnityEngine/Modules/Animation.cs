@@ -7,30 +7,15 @@ namespace UnityEngine
 {
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-    public enum AnimationBlendMode { Blend = 0, Additive = 1 }
-    public enum AnimationCullingType { AlwaysAnimate = 0, BasedOnRenderers = 1 }
 
     public class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
-        public float frameRate { get; set; } = 60f;
         public WrapMode wrapMode { get; set; }
         public bool legacy { get; set; } = true;
         public bool empty => false;
-        public bool isLooping => wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong;
-        public bool humanMotion => false;
         public Bounds localBounds { get; set; }
         public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
-        public void AddEvent(AnimationEvent evt)
-        {
-            var l = new List<AnimationEvent>(events ?? new AnimationEvent[0]) { evt };
-            l.Sort((a, b) => a.time.CompareTo(b.time));
-            events = l.ToArray();
-        }
-        public void SampleAnimation(GameObject go, float time) { }
-        public void EnsureQuaternionContinuity() { }
-        public void ClearCurves() { }
     }
 
     public class AnimationState
@@ -44,10 +29,8 @@ namespace UnityEngine
         public float time { get; set; }
         public float speed { get; set; } = 1f;
         public int layer { get; set; }
-        public AnimationBlendMode blendMode { get; set; }
         public float length => clip != null ? clip.length : 0f;
         public float normalizedTime { get => length > 0f ? time / length : 0f; set => time = value * length; }
-        public float normalizedSpeed { get => length > 0f ? speed / length : 0f; set => speed = value * length; }
         internal bool Loops => (wrapMode == WrapMode.Default ? clip?.wrapMode ?? WrapMode.Default : wrapMode) is WrapMode.Loop or WrapMode.PingPong;
         internal bool Clamps => (wrapMode == WrapMode.Default ? clip?.wrapMode ?? WrapMode.Default : wrapMode) == WrapMode.ClampForever;
     }
@@ -59,7 +42,6 @@ namespace UnityEngine
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
         public bool animatePhysics { get; set; }
-        public AnimationCullingType cullingType { get; set; }
         public Bounds localBounds { get; set; }
 
         class Run { public Animation owner; public List<AnimationState> states = new List<AnimationState>(); }
@@ -87,8 +69,6 @@ namespace UnityEngine
 
         public AnimationState this[string name] { get { var l = States; return Find(name); } }
         public IEnumerator GetEnumerator() => States.GetEnumerator();
-        public int GetClipCount() => States.Count;
-        public AnimationClip GetClip(string name) => this[name]?.clip;
 
         public void AddClip(AnimationClip clip, string newName)
         {
@@ -121,9 +101,6 @@ namespace UnityEngine
             return true;
         }
         public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) => Play(animation, mode);
-        public void Blend(string animation, float targetWeight = 1f, float fadeLength = 0.3f) { var s = this[animation]; if (s != null) { s.weight = targetWeight; if (!s.enabled) { s.enabled = true; s.time = 0f; } } }
-        public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); return this[animation]; }
-        public AnimationState CrossFadeQueued(string animation, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer) => PlayQueued(animation, queue, mode);
         public void Stop() { foreach (var s in States) { s.enabled = false; s.time = 0f; } }
         public void Stop(string name) { var s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
         public void Rewind() { foreach (var s in States) s.time = 0f; }
@@ -184,6 +161,4 @@ namespace UnityEngine.Animations
 
 namespace UnityEngine.Playables
 {
-    public enum PlayState { Paused = 0, Playing = 1 }
-    public enum DirectorWrapMode { Hold = 0, Loop = 1, None = 2 }
 }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
-    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
     public enum AnimatorConditionMode { If = 1, IfNot = 2, Greater = 3, Less = 4, Equals = 6, NotEqual = 7 }
 
     public class AnimationEvent
@@ -86,8 +85,6 @@ namespace UnityEngine
             return t;
         }
 
-        public AnimationClip[] animationClips { get { var l = new List<AnimationClip>(); foreach (var s in states) l.Add(s.Clip()); return l.ToArray(); } }
-
         public int LayerCount
         {
             get { int n = Math.Max(1, layerNames.Count); foreach (var s in states) n = Math.Max(n, s.layer + 1); return n; }
@@ -125,11 +122,6 @@ namespace UnityEngine
     {
         internal int m_Full, m_Short, m_Tag; internal float m_Norm, m_Length, m_Speed, m_SpeedMul; internal bool m_Loop;
         public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_Full || h == m_Short; }
-        public bool IsTag(string tag) => Animator.StringToHash(tag) == m_Tag;
-        public int fullPathHash => m_Full;
-        public int nameHash => m_Full;
-        public int shortNameHash => m_Short;
-        public int tagHash => m_Tag;
         public float normalizedTime => m_Norm;
         public float length => m_Length;
         public float speed => m_Speed;
@@ -152,12 +144,8 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController { get => m_Controller; set { m_Controller = value; m_Run = null; } }
         public float speed { get; set; } = 1f;
         public AnimatorUpdateMode updateMode { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public bool applyRootMotion { get; set; }
         public bool keepAnimatorStateOnDisable { get; set; }
         public bool fireEvents { get; set; } = true;
-        public bool logWarnings { get; set; } = true;
-        public bool isInitialized => m_Controller != null;
 
         public static int StringToHash(string name)
         {
@@ -305,8 +293,6 @@ namespace UnityEngine
         public float GetFloat(int id) => R.floats.TryGetValue(id, out var v) ? v : 0f;
         public void SetBool(string name, bool value) => R.bools[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => R.bools[id] = value;
-        public bool GetBool(string name) => GetBool(StringToHash(name));
-        public bool GetBool(int id) => R.bools.TryGetValue(id, out var v) && v;
         public void SetInteger(string name, int value) => R.ints[StringToHash(name)] = value;
         public void SetInteger(int id, int value) => R.ints[id] = value;
         public int GetInteger(string name) => GetInteger(StringToHash(name));
@@ -317,16 +303,6 @@ namespace UnityEngine
         public void ResetTrigger(int id) => R.triggers.Remove(id);
         // Layers and state info
         public int layerCount => R.layers.Length;
-        public string GetLayerName(int layerIndex) => m_Controller != null ? m_Controller.LayerName(layerIndex) : layerIndex == 0 ? "Base Layer" : "Layer " + layerIndex;
-        public int GetLayerIndex(string layerName)
-        {
-            for (int i = 0; i < layerCount; i++) if (GetLayerName(i) == layerName) return i;
-            return -1;
-        }
-        public float GetLayerWeight(int layerIndex) => layerIndex == 0 ? 1f : Layer(layerIndex).weight;
-        public void SetLayerWeight(int layerIndex, float weight) { if (layerIndex > 0) Layer(layerIndex).weight = weight; }
-        public bool IsInTransition(int layerIndex) => false;
-        public bool HasState(int layerIndex, int stateID) => m_Controller?.Find(layerIndex, stateID) != null;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -339,16 +315,7 @@ namespace UnityEngine
                 m_Norm = len > 0f ? lr.total / len : 1f, m_Length = len, m_Speed = lr.state.speed, m_SpeedMul = SpeedMul(lr.state), m_Loop = lr.state.loop
             };
         }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
-        {
-            var lr = Layer(layerIndex);
-            return lr.state == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { m_Clip = lr.state.Clip(), m_Weight = 1f } };
-        }
 
-        public void Rebind() { m_Run = null; }
-        public Transform GetBoneTransform(HumanBodyBones humanBoneId) => null;
-        public void SetLookAtPosition(Vector3 lookAtPosition) { }
         public void SetLookAtWeight(float weight, float bodyWeight = 0f, float headWeight = 1f, float eyesWeight = 0f, float clampWeight = 0.5f) { }
         // Loop
         void OnDisable() { if (!keepAnimatorStateOnDisable) m_NeedsReset = true; }
@@ -485,13 +452,6 @@ namespace UnityEngine
             }
             return false;
         }
-    }
-
-    public enum HumanBodyBones
-    {
-        Hips = 0, LeftUpperLeg, RightUpperLeg, LeftLowerLeg, RightLowerLeg, LeftFoot, RightFoot, Spine, Chest, Neck, Head,
-        LeftShoulder, RightShoulder, LeftUpperArm, RightUpperArm, LeftLowerArm, RightLowerArm, LeftHand, RightHand,
-        LeftToes, RightToes, LeftEye, RightEye, Jaw, UpperChest = 54, LastBone = 55
     }
 
     // Calls an animation event's function on every MonoBehaviour of a GameObject with the matching parameter.

@@ -5,9 +5,6 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-    public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
-    public enum AudioVelocityUpdateMode { Auto = 0, Fixed = 1, Dynamic = 2 }
-    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
     public enum AudioClipLoadType { DecompressOnLoad = 0, CompressedInMemory = 1, Streaming = 2 }
     public enum AudioReverbPreset
     {
@@ -19,48 +16,24 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; set; }
-        public int samples { get; set; }
-        public int channels { get; set; } = 2;
-        public int frequency { get; set; } = 44100;
         public AudioClipLoadType loadType { get; set; }
-        public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
-        public bool preloadAudioData { get; set; } = true;
-        public bool loadInBackground { get; set; }
-        public bool ambisonic { get; set; }
         public AudioClip() { }
         public AudioClip(string name, float length) { this.name = name; this.length = length; }
-        public bool LoadAudioData() => true;
-        public bool UnloadAudioData() => true;
-        public bool GetData(float[] data, int offsetSamples) => true;
-        public bool SetData(float[] data, int offsetSamples) => true;
     }
 
     // Silent: "playing" lasts the clip's length (times pitch) of game time, or forever when looping.
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public AudioMixerGroup outputAudioMixerGroup { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
-        public bool bypassEffects { get; set; }
-        public bool bypassListenerEffects { get; set; }
-        public bool bypassReverbZones { get; set; }
-        public bool spatialize { get; set; }
-        public float spatialBlend { get; set; }
-        public float panStereo { get; set; }
-        public float reverbZoneMix { get; set; } = 1f;
-        public float dopplerLevel { get; set; } = 1f;
         public float spread { get; set; }
         public int priority { get; set; } = 128;
-        public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
-        public AudioRolloffMode rolloffMode { get; set; }
-        public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
 
         bool m_Playing, m_Paused, m_Started;
         float m_Start, m_PausedAt;
@@ -82,19 +55,12 @@ namespace UnityEngine
             get { if (!m_Playing) return 0f; float t = ((m_Paused ? m_PausedAt : Now) - m_Start) * pitch; float len = clip != null ? clip.length : 0f; return len > 0f ? (loop ? t % len : Math.Min(t, len)) : 0f; }
             set { m_Start = (m_Paused ? m_PausedAt : Now) - value / Math.Max(Math.Abs(pitch), 1e-4f); }
         }
-        public int timeSamples { get => clip != null ? (int)(time * clip.frequency) : 0; set { if (clip != null) time = value / (float)clip.frequency; } }
 
         public void Play() { m_Playing = true; m_Paused = false; m_Start = Now; }
         public void Play(ulong delay) => PlayDelayed(delay / 44100f);
         public void PlayDelayed(float delay) { Play(); m_Start = Now + delay; }
-        public void PlayScheduled(double time) => Play();
-        public void SetScheduledStartTime(double time) { }
-        public void SetScheduledEndTime(double time) { }
         public void Stop() { m_Playing = false; m_Paused = false; }
         public void Pause() { if (m_Playing && !m_Paused) { m_Paused = true; m_PausedAt = Now; } }
-        public void UnPause() { if (m_Paused) { m_Start += Now - m_PausedAt; m_Paused = false; } }
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume = 1f) { }
 
         void OnEnable() { if (playOnAwake && clip != null && !m_Started) Play(); m_Started = true; }
         void OnDisable() { m_Playing = false; m_Paused = false; m_Started = false; }
@@ -104,7 +70,6 @@ namespace UnityEngine
     {
         public static float volume { get; set; } = 1f;
         public static bool pause { get; set; }
-        public AudioVelocityUpdateMode velocityUpdateMode { get; set; }
     }
 }
 
@@ -115,38 +80,11 @@ namespace UnityEngine.Audio
     public class AudioMixer : Object
     {
         readonly Dictionary<string, float> values = new Dictionary<string, float>();
-        public List<AudioMixerGroup> groups = new List<AudioMixerGroup>();
-        public List<AudioMixerSnapshot> snapshots = new List<AudioMixerSnapshot>();
-        public AudioMixerGroup outputAudioMixerGroup { get; set; }
         public AudioMixerUpdateMode updateMode { get; set; }
         public AudioMixerSnapshot CurrentSnapshot { get; internal set; }
 
         public bool SetFloat(string name, float value) { if (name == null) return false; values[name] = value; return true; }
         public bool GetFloat(string name, out float value) { if (name != null && values.TryGetValue(name, out value)) return true; value = 0f; return false; }
-        public bool ClearFloat(string name) => name != null && values.Remove(name);
-        public AudioMixerSnapshot FindSnapshot(string name)
-        {
-            foreach (var s in snapshots) if (s != null && s.name == name) return s;
-            return null;
-        }
-        public AudioMixerGroup[] FindMatchingGroups(string subPath)
-        {
-            var l = new List<AudioMixerGroup>();
-            foreach (var g in groups) if (g != null && (string.IsNullOrEmpty(subPath) || (g.name ?? "").Contains(subPath))) l.Add(g);
-            return l.ToArray();
-        }
-        public void TransitionToSnapshots(AudioMixerSnapshot[] snapshots, float[] weights, float timeToReach)
-        {
-            if (snapshots == null || snapshots.Length == 0) return;
-            int best = 0;
-            for (int i = 1; i < snapshots.Length; i++) if (weights != null && i < weights.Length && weights[i] > weights[best]) best = i;
-            CurrentSnapshot = snapshots[best];
-        }
-    }
-
-    public class AudioMixerGroup : Object
-    {
-        public AudioMixer audioMixer { get; set; }
     }
 
     public class AudioMixerSnapshot : Object

@@ -5,48 +5,27 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-    [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
-    public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2, DeferredShading = 3 }
-    public enum OpaqueSortMode { Default = 0, FrontToBack = 1, NoDistanceSort = 2 }
 
     public class Camera : Behaviour
     {
         public enum MonoOrStereoscopicEye { Left = 0, Right = 1, Mono = 2 }
-        public enum GateFitMode { Vertical = 1, Horizontal = 2, Fill = 3, Overscan = 4, None = 0 }
 
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public int cullingMask { get; set; } = -1;
-        public int eventMask { get; set; } = -1;
         public float depth { get; set; }
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public DepthTextureMode depthTextureMode { get; set; }
-        public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
         public RenderTexture targetTexture { get; set; }
-        public int targetDisplay { get; set; }
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-        public bool allowHDR { get; set; } = true;
-        public bool allowMSAA { get; set; } = true;
-        public bool useOcclusionCulling { get; set; } = true;
-        public bool forceIntoRenderTexture { get; set; }
-        public OpaqueSortMode opaqueSortMode { get; set; }
-        public float stereoSeparation { get; set; } = 0.022f;
-        public bool usePhysicalProperties { get; set; }
-        public float[] layerCullDistances { get; set; } = new float[32];
-        public bool layerCullSpherical { get; set; }
         float m_Aspect = -1f;
 
         public int pixelWidth => targetTexture != null ? targetTexture.width : Math.Max(1, (int)(Screen.width * rect.width));
         public int pixelHeight => targetTexture != null ? targetTexture.height : Math.Max(1, (int)(Screen.height * rect.height));
-        public Rect pixelRect { get => new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight); set => rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
-        public int scaledPixelWidth => pixelWidth;
-        public int scaledPixelHeight => pixelHeight;
         public float aspect { get => m_Aspect > 0f ? m_Aspect : pixelWidth / (float)pixelHeight; set => m_Aspect = value; }
-        public void ResetAspect() => m_Aspect = -1f;
         public Vector3 velocity => Vector3.zero;
 
         public static Camera current => null;
@@ -64,22 +43,8 @@ namespace UnityEngine
                 return any;
             }
         }
-        public static Camera[] allCameras
-        {
-            get
-            {
-                var l = new List<Camera>();
-                foreach (var c in Object.FindObjectsOfType<Camera>()) if (c != null && c.isActiveAndEnabled) l.Add(c);
-                l.Sort((a, b) => a.depth.CompareTo(b.depth));
-                return l.ToArray();
-            }
-        }
-        public static int allCamerasCount => allCameras.Length;
 
         public void Render() { }
-        public void RenderWithShader(Shader shader, string replacementTag) { }
-        public void SetReplacementShader(Shader shader, string replacementTag) { }
-        public void ResetReplacementShader() { }
         public void CopyFrom(Camera other)
         {
             if (other == null) return;
@@ -101,35 +66,9 @@ namespace UnityEngine
         }
         public Vector3 WorldToViewportPoint(Vector3 position, MonoOrStereoscopicEye eye) => WorldToViewportPoint(position);
 
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            Transform t = transform;
-            float z = position.z;
-            Vector3 l = orthographic
-                ? new Vector3((position.x - 0.5f) * 2f * orthographicSize * aspect, (position.y - 0.5f) * 2f * orthographicSize, z)
-                : new Vector3((position.x - 0.5f) * 2f * z * TanHalf * aspect, (position.y - 0.5f) * 2f * z * TanHalf, z);
-            return t.position + t.rotation * l;
-        }
-
         public Vector3 ViewportToScreenPoint(Vector3 position) => new Vector3(position.x * pixelWidth + rect.x * Screen.width, position.y * pixelHeight + rect.y * Screen.height, position.z);
-        public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3((position.x - rect.x * Screen.width) / pixelWidth, (position.y - rect.y * Screen.height) / pixelHeight, position.z);
         public Vector3 WorldToScreenPoint(Vector3 position) => ViewportToScreenPoint(WorldToViewportPoint(position));
         public Vector3 WorldToScreenPoint(Vector3 position, MonoOrStereoscopicEye eye) => WorldToScreenPoint(position);
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
-
-        public Ray ViewportPointToRay(Vector3 position)
-        {
-            Transform t = transform;
-            if (orthographic)
-            {
-                Vector3 o = ViewportToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
-                return new Ray(o, t.forward);
-            }
-            Vector3 far = ViewportToWorldPoint(new Vector3(position.x, position.y, 1f));
-            Vector3 dir = (far - t.position).normalized;
-            return new Ray(t.position + dir * nearClipPlane, dir);
-        }
-        public Ray ScreenPointToRay(Vector3 position) => ViewportPointToRay(ScreenToViewportPoint(position));
 
         // Frustum planes as (normal.xyz, distance): a point p is inside a plane when dot(n, p) + d >= 0.
         internal Vector4[] FrustumPlanes()
@@ -171,14 +110,6 @@ namespace UnityEngine
                 if (p.x * v.x + p.y * v.y + p.z * v.z + p.w < 0f) return false;
             }
             return true;
-        }
-
-        public static Bounds CalculateBounds(Vector3[] positions, Transform transform)
-        {
-            if (positions == null || positions.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);
-            var b = new Bounds(positions[0], Vector3.zero);
-            foreach (var p in positions) b.Encapsulate(p);
-            return b;
         }
     }
 }

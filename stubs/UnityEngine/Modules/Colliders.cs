@@ -12,7 +12,6 @@ namespace UnityEngine
         None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
         FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
     }
-    public enum CollisionDetectionMode { Discrete = 0, Continuous = 1, ContinuousDynamic = 2, ContinuousSpeculative = 3 }
     public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
@@ -32,18 +31,6 @@ namespace UnityEngine
             names[17] = "Obstruction"; names[18] = "Mirror"; names[20] = "Trigger"; names[22] = "Floor"; names[23] = "Hitbox";
             names[26] = "PlayerHurtbox"; names[27] = "Walls";
         }
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
-        public static int NameToLayer(string layerName)
-        {
-            for (int i = 0; i < 32; i++) if (names[i] != null && names[i] == layerName) return i;
-            return -1;
-        }
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            if (layerNames != null) foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
         public override string ToString() => m_Mask.ToString();
     }
 
@@ -53,9 +40,6 @@ namespace UnityEngine
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
         public float distance { get; set; }
-        public Vector3 barycentricCoordinate { get; set; }
-        public int triangleIndex => -1;
-        public Vector2 textureCoord => Vector2.zero;
         public Collider collider => m_Collider;
         public Transform transform { get { var rb = rigidbody; return rb != null ? rb.transform : m_Collider != null ? m_Collider.transform : null; } }
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
@@ -66,8 +50,6 @@ namespace UnityEngine
         internal Vector3 m_Point, m_Normal; internal Collider m_This, m_Other; internal float m_Separation;
         public Vector3 point => m_Point;
         public Vector3 normal => m_Normal;
-        public Collider thisCollider => m_This;
-        public Collider otherCollider => m_Other;
         public float separation => m_Separation;
     }
 
@@ -80,15 +62,11 @@ namespace UnityEngine
         public Transform transform => rigidbody != null ? rigidbody.transform : m_Collider != null ? m_Collider.transform : null;
         public Vector3 relativeVelocity => m_RelativeVelocity;
         public Vector3 impulse => m_Impulse;
-        public ContactPoint[] contacts => m_Contacts;
-        public int contactCount => m_Contacts.Length;
-        public ContactPoint GetContact(int index) => m_Contacts[index];
-        public int GetContacts(ContactPoint[] contacts) { int n = Math.Min(contacts.Length, m_Contacts.Length); Array.Copy(m_Contacts, contacts, n); return n; }
     }
 
     public class ControllerColliderHit
     {
-        internal CharacterController m_Controller; internal Collider m_Collider; internal Vector3 m_Point, m_Normal, m_MoveDirection; internal float m_MoveLength;
+        internal CharacterController m_Controller; internal Collider m_Collider; internal Vector3 m_Point, m_Normal, m_MoveDirection;
         public CharacterController controller => m_Controller;
         public Collider collider => m_Collider;
         public Rigidbody rigidbody => m_Collider != null ? m_Collider.attachedRigidbody : null;
@@ -97,7 +75,6 @@ namespace UnityEngine
         public Vector3 point => m_Point;
         public Vector3 normal => m_Normal;
         public Vector3 moveDirection => m_MoveDirection;
-        public float moveLength => m_MoveLength;
     }
 
     public class Collider : Component
@@ -106,7 +83,6 @@ namespace UnityEngine
         public Collider() { PhysicsWorld.Register(this); }
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get; set; }
-        public float contactOffset { get; set; } = 0.01f;
         public Rigidbody attachedRigidbody => this == null ? null : GetComponentInParent<Rigidbody>();
 
         [ThreadStatic] static Transform[] chain;
@@ -205,7 +181,6 @@ namespace UnityEngine
     {
         public Mesh sharedMesh { get; set; }
         public bool convex { get; set; }
-        public MeshColliderCookingOptions cookingOptions { get; set; }
         internal override PhysShape Build(Vector3 pos, Quaternion rot, Vector3 scale)
         {
             if (sharedMesh == null) return default;
@@ -214,19 +189,12 @@ namespace UnityEngine
         }
     }
 
-    [Flags] public enum MeshColliderCookingOptions { None = 0, CookForFasterSimulation = 2, EnableMeshCleaning = 4, WeldColocatedVertices = 8, UseFastMidphase = 16 }
-
     public class CharacterController : Collider
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public float slopeLimit { get; set; } = 45f;
-        public float stepOffset { get; set; } = 0.3f;
-        public float skinWidth { get; set; } = 0.08f;
-        public float minMoveDistance { get; set; } = 0.001f;
         public bool detectCollisions { get; set; } = true;
-        public bool enableOverlapRecovery { get; set; } = true;
         public Vector3 velocity { get; private set; }
         public bool isGrounded { get; private set; }
         public CollisionFlags collisionFlags { get; private set; }
@@ -263,7 +231,6 @@ namespace UnityEngine
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
         public float maxAngularVelocity { get; set; } = 7f;
-        public float maxDepenetrationVelocity { get; set; } = 1e10f;
         public float sleepThreshold { get; set; } = 0.005f;
         public bool detectCollisions { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
@@ -273,10 +240,6 @@ namespace UnityEngine
             set => constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation;
         }
         public RigidbodyInterpolation interpolation { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
-        public Vector3 centerOfMass { get; set; }
-        public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
-        public Vector3 inertiaTensor { get; set; } = Vector3.one;
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
@@ -299,12 +262,6 @@ namespace UnityEngine
             }
         }
         public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
-        {
-            AddForce(force, mode);
-            AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
-        }
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
             if (isKinematic) return;
@@ -319,13 +276,6 @@ namespace UnityEngine
             }
         }
         public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddTorque(new Vector3(x, y, z), mode);
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) => AddTorque(transform.TransformDirection(torque), mode);
-        public void MovePosition(Vector3 position) { m_MoveTarget = position; m_HasMoveTarget = true; }
-        public void MoveRotation(Quaternion rot) { m_RotTarget = rot; m_HasRotTarget = true; }
-        public void Sleep() { m_Sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; }
-        public void WakeUp() => m_Sleeping = false;
-        public bool IsSleeping() => m_Sleeping;
-        public Vector3 GetPointVelocity(Vector3 worldPoint) => velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass);
         public Vector3 ClosestPointOnBounds(Vector3 position)
         {
             Vector3 best = position; float bd = float.MaxValue;
@@ -337,7 +287,5 @@ namespace UnityEngine
             }
             return best;
         }
-        public void ResetCenterOfMass() => centerOfMass = Vector3.zero;
-        public void ResetInertiaTensor() => inertiaTensor = Vector3.one;
     }
 }

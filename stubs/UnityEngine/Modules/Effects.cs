@@ -8,14 +8,9 @@ namespace UnityEngine
     public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3, Rectangle = 3, Disc = 4 }
     public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
     public enum LightRenderMode { Auto = 0, ForcePixel = 1, ForceVertex = 2 }
-    public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
     public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
-    public enum ParticleSystemSimulationSpace { Local = 0, World = 1, Custom = 2 }
-    public enum ParticleSystemScalingMode { Hierarchy = 0, Local = 1, Shape = 2 }
-    public enum ParticleSystemStopAction { None = 0, Disable = 1, Destroy = 2, Callback = 3 }
     public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
     public enum ParticleSystemGradientMode { Color = 0, Gradient = 1, TwoColors = 2, TwoGradients = 3, RandomColor = 4 }
-    public enum ParticleSystemShapeType { Sphere = 0, Hemisphere = 2, Cone = 4, Box = 5, Mesh = 6, Circle = 10, Edge = 12 }
     public enum ParticleSystemRenderMode { Billboard = 0, Stretch = 1, HorizontalBillboard = 2, VerticalBillboard = 3, Mesh = 4, None = 5 }
 
     public class Light : Behaviour
@@ -23,25 +18,12 @@ namespace UnityEngine
         public LightType type { get; set; } = LightType.Point;
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
-        public float bounceIntensity { get; set; } = 1f;
         public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
-        public float innerSpotAngle { get; set; } = 21.8f;
-        public float colorTemperature { get; set; } = 6570f;
-        public bool useColorTemperature { get; set; }
         public LightShadows shadows { get; set; }
-        public float shadowStrength { get; set; } = 1f;
-        public float shadowBias { get; set; } = 0.05f;
-        public float shadowNormalBias { get; set; } = 0.4f;
-        public float shadowNearPlane { get; set; } = 0.2f;
         public LightShadowResolution shadowResolution { get; set; } = LightShadowResolution.FromQualitySettings;
-        public int shadowCustomResolution { get; set; } = -1;
         public int cullingMask { get; set; } = -1;
         public int renderingLayerMask { get; set; } = 1;
         public LightRenderMode renderMode { get; set; }
-        public Texture cookie { get; set; }
-        public float cookieSize { get; set; } = 10f;
-        public Vector2 areaSize { get; set; } = Vector2.one;
     }
 
     public class Projector : Behaviour
@@ -49,10 +31,8 @@ namespace UnityEngine
         public float nearClipPlane { get; set; } = 0.1f;
         public float farClipPlane { get; set; } = 100f;
         public float fieldOfView { get; set; } = 60f;
-        public float aspectRatio { get; set; } = 1f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 10f;
-        public int ignoreLayers { get; set; }
         public Material material { get; set; }
     }
 
@@ -61,55 +41,27 @@ namespace UnityEngine
         int m_Render;
         public float intensity { get; set; } = 1f;
         public ReflectionProbeMode mode { get; set; } = ReflectionProbeMode.Baked;
-        public ReflectionProbeRefreshMode refreshMode { get; set; } = ReflectionProbeRefreshMode.OnAwake;
-        public ReflectionProbeTimeSlicingMode timeSlicingMode { get; set; } = ReflectionProbeTimeSlicingMode.AllFacesAtOnce;
         public ReflectionProbeClearFlags clearFlags { get; set; } = ReflectionProbeClearFlags.Skybox;
         public Color backgroundColor { get; set; }
         public Vector3 size { get; set; } = new Vector3(10f, 10f, 10f);
         public Vector3 center { get; set; }
-        public bool boxProjection { get; set; }
         public int resolution { get; set; } = 128;
-        public int importance { get; set; } = 1;
-        public float blendDistance { get; set; } = 1f;
         public bool hdr { get; set; } = true;
         public int cullingMask { get; set; } = -1;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public float shadowDistance { get; set; } = 100f;
         public Texture bakedTexture { get; set; }
-        public Texture customBakedTexture { get; set; }
         public RenderTexture realtimeTexture { get; set; }
         public Texture texture => realtimeTexture != null ? (Texture)realtimeTexture : bakedTexture;
         public Bounds bounds => new Bounds(transform.position + center, size);
         public int RenderProbe(RenderTexture targetTexture = null) => ++m_Render;
-        public bool IsFinishedRendering(int renderId) => true;
         public void Reset() { }
     }
 
     public static class RenderSettings
     {
-        public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
-        public static Color ambientSkyColor { get => ambientLight; set => ambientLight = value; }
-        public static Color ambientEquatorColor { get; set; } = new Color(0.1f, 0.1f, 0.1f, 1f);
-        public static Color ambientGroundColor { get; set; } = new Color(0.05f, 0.05f, 0.05f, 1f);
-        public static float ambientIntensity { get; set; } = 1f;
-        public static AmbientMode ambientMode { get; set; } = AmbientMode.Skybox;
         public static bool fog { get; set; }
-        public static Color fogColor { get; set; } = Color.gray;
-        public static float fogDensity { get; set; } = 0.01f;
-        public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
-        public static float fogStartDistance { get; set; }
-        public static float fogEndDistance { get; set; } = 300f;
-        public static Material skybox { get; set; }
-        public static Light sun { get; set; }
-        public static float reflectionIntensity { get; set; } = 1f;
-        public static int reflectionBounces { get; set; } = 1;
-        public static DefaultReflectionMode defaultReflectionMode { get; set; }
-        public static int defaultReflectionResolution { get; set; } = 128;
-        public static Texture customReflection { get; set; }
-        public static Color subtractiveShadowColor { get; set; } = new Color(0.42f, 0.48f, 0.63f, 1f);
-        public static float haloStrength { get; set; } = 0.5f;
-        public static float flareStrength { get; set; } = 1f;
     }
 
     public struct ParticleCollisionEvent
@@ -118,20 +70,12 @@ namespace UnityEngine
         public Vector3 intersection => m_Intersection;
         public Vector3 normal => m_Normal;
         public Vector3 velocity => m_Velocity;
-        public Component colliderComponent => m_Collider;
     }
 
     public class ParticleSystemRenderer : Renderer
     {
         public ParticleSystemRenderMode renderMode { get; set; }
         public Mesh mesh { get; set; }
-        public Material trailMaterial { get; set; }
-        public float minParticleSize { get; set; }
-        public float maxParticleSize { get; set; } = 0.5f;
-        public float lengthScale { get; set; } = 2f;
-        public float velocityScale { get; set; }
-        public float cameraVelocityScale { get; set; }
-        public float sortingFudge { get; set; }
     }
 
     // Nothing is simulated: playing state and time follow game time from Play, using duration, loop and lifetime.
@@ -143,7 +87,6 @@ namespace UnityEngine
             public float constant { get => constantMax; set { constantMax = value; constantMin = value; } }
             public float constantMin { get; set; }
             public float constantMax { get; set; }
-            public float curveMultiplier { get; set; }
             public AnimationCurve curve { get; set; }
             public MinMaxCurve(float constant) : this() { constantMin = constantMax = constant; }
             public MinMaxCurve(float min, float max) : this() { mode = ParticleSystemCurveMode.TwoConstants; constantMin = min; constantMax = max; }
@@ -167,8 +110,6 @@ namespace UnityEngine
         {
             public float time { get; set; }
             public MinMaxCurve count { get; set; }
-            public int cycleCount { get; set; }
-            public float repeatInterval { get; set; }
             public Burst(float time, short count) : this() { this.time = time; this.count = count; }
             public Burst(float time, float count) : this() { this.time = time; this.count = count; }
         }
@@ -178,42 +119,15 @@ namespace UnityEngine
             internal ParticleSystem s;
             public float duration { get => s.m_Duration; set => s.m_Duration = value; }
             public bool loop { get => s.m_Loop; set => s.m_Loop = value; }
-            public bool prewarm { get => s.m_Prewarm; set => s.m_Prewarm = value; }
             public bool playOnAwake { get => s.m_PlayOnAwake; set => s.m_PlayOnAwake = value; }
             public MinMaxCurve startDelay { get => s.m_StartDelay; set => s.m_StartDelay = value; }
-            public MinMaxCurve startLifetime { get => s.m_StartLifetime; set => s.m_StartLifetime = value; }
-            public MinMaxCurve startSpeed { get => s.m_StartSpeed; set => s.m_StartSpeed = value; }
-            public MinMaxCurve startSize { get => s.m_StartSize; set => s.m_StartSize = value; }
-            public MinMaxCurve startRotation { get => s.m_StartRotation; set => s.m_StartRotation = value; }
             public MinMaxGradient startColor { get => s.m_StartColor; set => s.m_StartColor = value; }
-            public MinMaxCurve gravityModifier { get => s.m_Gravity; set => s.m_Gravity = value; }
-            public float simulationSpeed { get => s.m_SimSpeed; set => s.m_SimSpeed = value; }
-            public bool useUnscaledTime { get => s.m_Unscaled; set => s.m_Unscaled = value; }
-            public int maxParticles { get => s.m_MaxParticles; set => s.m_MaxParticles = value; }
-            public ParticleSystemSimulationSpace simulationSpace { get => s.m_Space; set => s.m_Space = value; }
-            public ParticleSystemScalingMode scalingMode { get => s.m_Scaling; set => s.m_Scaling = value; }
-            public ParticleSystemStopAction stopAction { get => s.m_StopAction; set => s.m_StopAction = value; }
-        }
-
-        public struct EmissionModule
-        {
-            internal ParticleSystem s;
-            public bool enabled { get => s.m_EmissionOn; set => s.m_EmissionOn = value; }
-            public MinMaxCurve rateOverTime { get => s.m_Rate; set => s.m_Rate = value; }
-            public float rateOverTimeMultiplier { get => s.m_Rate.constantMax; set => s.m_Rate = value; }
-            public MinMaxCurve rateOverDistance { get => s.m_RateDist; set => s.m_RateDist = value; }
-            public int burstCount => s.m_Bursts.Length;
-            public void SetBursts(Burst[] bursts) => s.m_Bursts = bursts != null ? (Burst[])bursts.Clone() : new Burst[0];
-            public int GetBursts(Burst[] bursts) { int n = Math.Min(bursts.Length, s.m_Bursts.Length); Array.Copy(s.m_Bursts, bursts, n); return n; }
-            public void SetBurst(int index, Burst burst) { var b = (Burst[])s.m_Bursts.Clone(); if (index >= 0 && index < b.Length) { b[index] = burst; s.m_Bursts = b; } }
-            public Burst GetBurst(int index) => s.m_Bursts[index];
         }
 
         public struct ShapeModule
         {
             internal ParticleSystem s;
             public bool enabled { get => s.m_ShapeOn; set => s.m_ShapeOn = value; }
-            public ParticleSystemShapeType shapeType { get => s.m_Shape; set => s.m_Shape = value; }
             public float radius { get => s.m_Radius; set => s.m_Radius = value; }
             public float angle { get => s.m_Angle; set => s.m_Angle = value; }
             public Vector3 position { get => s.m_ShapePos; set => s.m_ShapePos = value; }
@@ -222,32 +136,22 @@ namespace UnityEngine
         }
 
         internal float m_Duration = 5f, m_SimSpeed = 1f, m_Radius = 1f, m_Angle = 25f;
-        internal bool m_Loop = true, m_Prewarm, m_PlayOnAwake = true, m_Unscaled, m_EmissionOn = true, m_ShapeOn = true;
-        internal MinMaxCurve m_StartDelay, m_StartLifetime = 5f, m_StartSpeed = 5f, m_StartSize = 1f, m_StartRotation, m_Gravity, m_Rate = 10f, m_RateDist;
+        internal bool m_Loop = true, m_PlayOnAwake = true, m_Unscaled, m_ShapeOn = true;
+        internal MinMaxCurve m_StartDelay, m_StartLifetime = 5f;
         internal MinMaxGradient m_StartColor = Color.white;
-        internal int m_MaxParticles = 1000;
-        internal ParticleSystemSimulationSpace m_Space;
-        internal ParticleSystemScalingMode m_Scaling = ParticleSystemScalingMode.Local;
-        internal ParticleSystemStopAction m_StopAction;
-        internal ParticleSystemShapeType m_Shape = ParticleSystemShapeType.Cone;
         internal Vector3 m_ShapePos, m_ShapeRot, m_ShapeScale = Vector3.one;
-        internal Burst[] m_Bursts = new Burst[0];
 
         bool m_Playing, m_Paused, m_Emitting;
         float m_Start, m_PausedAt, m_StopAt;
         int m_Emitted;
 
         public MainModule main => new MainModule { s = this };
-        public EmissionModule emission => new EmissionModule { s = this };
         public ShapeModule shape => new ShapeModule { s = this };
-        public bool useAutoRandomSeed { get; set; } = true;
-        public uint randomSeed { get; set; }
 
         float Now => m_Unscaled ? Time.unscaledTime : Time.time;
         float Elapsed => (m_Paused ? m_PausedAt : Now) - m_Start;
         float Life => m_StartLifetime.constantMax;
 
-        public bool isEmitting => m_Playing && m_Emitting && (m_Loop || Elapsed < m_Duration);
         public bool isPlaying
         {
             get
@@ -259,14 +163,11 @@ namespace UnityEngine
             }
         }
         public bool isStopped => !m_Playing && !m_Paused;
-        public bool isPaused => m_Paused;
-        public int particleCount => isPlaying ? Math.Max(m_Emitted, 1) : 0;
         public float time
         {
             get { float e = Elapsed * m_SimSpeed; return m_Loop && m_Duration > 0f ? e % m_Duration : Math.Min(e, m_Duration); }
             set { m_Start = Now - value / Math.Max(m_SimSpeed, 1e-4f); }
         }
-        public float totalTime => Elapsed;
 
         IEnumerable<ParticleSystem> Tree(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
 
@@ -292,8 +193,6 @@ namespace UnityEngine
         public void Pause(bool withChildren = true) { foreach (var p in Tree(withChildren)) if (p.m_Playing && !p.m_Paused) { p.m_Paused = true; p.m_PausedAt = p.Now; } }
         public void Clear(bool withChildren = true) { foreach (var p in Tree(withChildren)) { p.m_Emitted = 0; if (!p.m_Emitting) p.m_Playing = false; } }
         public void Simulate(float t, bool withChildren = true, bool restart = true, bool fixedTimeStep = true) { foreach (var p in Tree(withChildren)) { if (restart) p.m_Start = p.Now; p.m_Start -= t; p.m_Playing = true; p.m_Paused = true; p.m_PausedAt = p.Now; } }
-        public bool IsAlive(bool withChildren = true) { foreach (var p in Tree(withChildren)) if (p.isPlaying) return true; return false; }
-        public void Emit(int count) { m_Emitted += Math.Max(0, count); if (!m_Playing) { m_Playing = true; m_Emitting = false; m_StopAt = Now; } }
         public int GetCollisionEvents(GameObject go, List<ParticleCollisionEvent> collisionEvents) { collisionEvents?.Clear(); return 0; }
     }
 }

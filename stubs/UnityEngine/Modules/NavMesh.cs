@@ -4,9 +4,7 @@ using System;
 namespace UnityEngine.AI
 {
     public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
-    public enum ObstacleAvoidanceType { NoObstacleAvoidance = 0, LowQualityObstacleAvoidance = 1, MedQualityObstacleAvoidance = 2, GoodQualityObstacleAvoidance = 3, HighQualityObstacleAvoidance = 4 }
     public enum NavMeshObstacleShape { Capsule = 0, Box = 1 }
-    public enum CollectObjects { All = 0, Volume = 1, Children = 2 }
 
     public struct NavMeshHit
     {
@@ -22,21 +20,12 @@ namespace UnityEngine.AI
         internal Vector3[] m_Corners = new Vector3[0];
         public Vector3[] corners => (Vector3[])m_Corners.Clone();
         public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
-        public void ClearCorners() { m_Corners = new Vector3[0]; status = NavMeshPathStatus.PathInvalid; }
-        public int GetCornersNonAlloc(Vector3[] results)
-        {
-            int n = Math.Min(results.Length, m_Corners.Length);
-            Array.Copy(m_Corners, results, n);
-            return n;
-        }
         internal void SetStraight(Vector3 from, Vector3 to) { m_Corners = new[] { from, to }; status = NavMeshPathStatus.PathComplete; }
     }
 
     public static class NavMesh
     {
         public const int AllAreas = -1;
-        public static float avoidancePredictionTime { get; set; } = 2f;
-        public static int pathfindingIterationsPerFrame { get; set; } = 100;
 
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
@@ -56,14 +45,6 @@ namespace UnityEngine.AI
             hit = new NavMeshHit { position = targetPosition, normal = Vector3.zero, distance = (targetPosition - sourcePosition).magnitude, mask = 1, hit = false };
             return false;
         }
-
-        public static bool FindClosestEdge(Vector3 sourcePosition, out NavMeshHit hit, int areaMask)
-        {
-            hit = new NavMeshHit { position = sourcePosition, normal = Vector3.up, mask = 1, hit = true };
-            return true;
-        }
-
-        public static int GetAreaFromName(string areaName) => areaName == "Walkable" ? 0 : areaName == "Not Walkable" ? 1 : areaName == "Jump" ? 2 : -1;
     }
 
     public class NavMeshAgent : Behaviour
@@ -74,21 +55,13 @@ namespace UnityEngine.AI
         public float stoppingDistance { get; set; }
         public bool autoBraking { get; set; } = true;
         public bool autoTraverseOffMeshLink { get; set; } = true;
-        public bool autoRepath { get; set; } = true;
         public float baseOffset { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
-        public bool updateUpAxis { get; set; } = true;
-        public int avoidancePriority { get; set; } = 50;
-        public ObstacleAvoidanceType obstacleAvoidanceType { get; set; } = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
         public int areaMask { get; set; } = NavMesh.AllAreas;
-        public int agentTypeID { get; set; }
         public bool isStopped { get; set; }
-        public bool pathPending => false;
-        public bool isPathStale => false;
-        public bool isOnOffMeshLink => false;
         public bool isOnNavMesh => isActiveAndEnabled;
         public bool hasPath { get; private set; }
         public Vector3 velocity { get; set; }
@@ -111,9 +84,6 @@ namespace UnityEngine.AI
             set => SetDestination(value);
         }
 
-        public Vector3 steeringTarget => hasPath ? m_Dest : Pos;
-        public NavMeshPathStatus pathStatus => hasPath ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid;
-
         public NavMeshPath path
         {
             get { var p = new NavMeshPath(); if (hasPath) p.SetStraight(Pos, m_Dest); return p; }
@@ -121,8 +91,6 @@ namespace UnityEngine.AI
         }
 
         static Vector3 Flat(Vector3 v) { v.y = 0f; return v; }
-
-        public float remainingDistance => hasPath ? Flat(m_Dest - Pos).magnitude : 0f;
 
         public Vector3 desiredVelocity
         {
@@ -149,7 +117,6 @@ namespace UnityEngine.AI
             return true;
         }
 
-        public bool SetPath(NavMeshPath path) { this.path = path; return hasPath; }
         public void ResetPath() { hasPath = false; velocity = Vector3.zero; }
 
         public bool Warp(Vector3 newPosition)
@@ -161,9 +128,6 @@ namespace UnityEngine.AI
         }
 
         public void Move(Vector3 offset) { m_Pos = Pos + offset; if (updatePosition) transform.position = m_Pos; }
-        public void CompleteOffMeshLink() { }
-        public bool SamplePathPosition(int areaMask, float maxDistance, out NavMeshHit hit) { hit = new NavMeshHit { position = Pos, hit = false }; return false; }
-        public bool FindClosestEdge(out NavMeshHit hit) => NavMesh.FindClosestEdge(Pos, out hit, areaMask);
         public bool Raycast(Vector3 targetPosition, out NavMeshHit hit) => NavMesh.Raycast(Pos, targetPosition, out hit, areaMask);
 
         void OnEnable() { m_Pos = transform.position; m_Placed = true; }
@@ -187,10 +151,6 @@ namespace UnityEngine.AI
 
     public class NavMeshObstacle : Behaviour
     {
-        public bool carving { get; set; }
-        public bool carveOnlyStationary { get; set; } = true;
-        public float carvingMoveThreshold { get; set; } = 0.1f;
-        public float carvingTimeToStationary { get; set; } = 0.5f;
         public NavMeshObstacleShape shape { get; set; } = NavMeshObstacleShape.Box;
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
@@ -201,16 +161,8 @@ namespace UnityEngine.AI
 
     public class NavMeshSurface : Behaviour
     {
-        public int agentTypeID { get; set; }
-        public CollectObjects collectObjects { get; set; }
         public Vector3 size { get; set; } = new Vector3(10f, 10f, 10f);
         public Vector3 center { get; set; }
         public LayerMask layerMask { get; set; } = -1;
-        public int defaultArea { get; set; }
-        public bool overrideTileSize { get; set; }
-        public bool overrideVoxelSize { get; set; }
-        public void BuildNavMesh() { }
-        public void RemoveData() { }
-        public void AddData() { }
     }
 }

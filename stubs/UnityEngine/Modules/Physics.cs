@@ -6,24 +6,13 @@ namespace UnityEngine
 {
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
         public const int AllLayers = -1;
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-        public static float defaultContactOffset { get; set; } = 0.01f;
-        public static float bounceThreshold { get; set; } = 2f;
         public static float sleepThreshold { get; set; } = 0.005f;
-        public static float defaultMaxDepenetrationVelocity { get; set; } = 10f;
-        public static int defaultSolverIterations { get; set; } = 6;
-        public static int defaultSolverVelocityIterations { get; set; } = 1;
         public static bool queriesHitTriggers { get; set; } = true;
-        public static bool queriesHitBackfaces { get; set; }
-        public static bool autoSimulation { get; set; } = true;
-        public static bool autoSyncTransforms { get; set; }
-        public static bool reuseCollisionCallbacks { get; set; } = true;
 
-        public static void SyncTransforms() { }
         public static void Simulate(float step) => PhysicsWorld.Step(step);
 
         // Layer and trigger filters first (cheap), then the live world shape.
@@ -101,8 +90,6 @@ namespace UnityEngine
             => CastAll(origin, direction, radius, maxDistance, layerMask, queryTriggerInteraction).ToArray();
         public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => SphereCastAll(ray.origin, radius, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
-        public static int SphereCastNonAlloc(Vector3 origin, float radius, Vector3 direction, RaycastHit[] results, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Fill(CastAll(origin, direction, radius, maxDistance, layerMask, queryTriggerInteraction), results);
 
         // Overlaps
         static List<Collider> OverlapShape(PhysShape s, int mask, QueryTriggerInteraction q)
@@ -114,25 +101,13 @@ namespace UnityEngine
         }
         static Quaternion Q(Quaternion q) => q.x == 0f && q.y == 0f && q.z == 0f && q.w == 0f ? Quaternion.identity : q;
 
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => OverlapShape(PhysShape.Sphere(position, radius), layerMask, queryTriggerInteraction).ToArray();
         public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Fill(OverlapShape(PhysShape.Sphere(position, radius), layerMask, queryTriggerInteraction), results);
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => OverlapShape(PhysShape.Box(center, Q(orientation), Collider.Abs(halfExtents)), layerMask, queryTriggerInteraction).ToArray();
-        public static int OverlapBoxNonAlloc(Vector3 center, Vector3 halfExtents, Collider[] results, Quaternion orientation = default, int mask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Fill(OverlapShape(PhysShape.Box(center, Q(orientation), Collider.Abs(halfExtents)), mask, queryTriggerInteraction), results);
-        public static Collider[] OverlapCapsule(Vector3 point0, Vector3 point1, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => OverlapShape(PhysShape.Capsule(point0, point1, radius), layerMask, queryTriggerInteraction).ToArray();
         public static int OverlapCapsuleNonAlloc(Vector3 point0, Vector3 point1, float radius, Collider[] results, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => Fill(OverlapShape(PhysShape.Capsule(point0, point1, radius), layerMask, queryTriggerInteraction), results);
 
         public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
             => OverlapShape(PhysShape.Sphere(position, radius), layerMask, queryTriggerInteraction).Count > 0;
-        public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation = default, int layermask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => OverlapShape(PhysShape.Box(center, Q(orientation), Collider.Abs(halfExtents)), layermask, queryTriggerInteraction).Count > 0;
-        public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => OverlapShape(PhysShape.Capsule(start, end, radius), layerMask, queryTriggerInteraction).Count > 0;
 
         public static Vector3 ClosestPoint(Vector3 point, Collider collider, Vector3 position, Quaternion rotation)
             => PhysMath.ClosestPoint(collider.ShapeAt(position, rotation), point);
@@ -147,7 +122,6 @@ namespace UnityEngine
         // Ignore tables
         public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) => PhysicsWorld.SetIgnore(collider1, collider2, ignore);
         public static bool GetIgnoreCollision(Collider collider1, Collider collider2) => PhysicsWorld.IsIgnored(collider1, collider2);
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) => PhysicsWorld.SetLayerIgnore(layer1, layer2, ignore);
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => PhysicsWorld.LayerIgnored(layer1, layer2);
     }
 }

@@ -58,11 +58,6 @@ namespace UnityEngine
             if (ignore) ignored.Add(Key(a, b)); else ignored.Remove(Key(a, b));
         }
         public static bool IsIgnored(Collider a, Collider b) => a != null && b != null && ignored.Contains(Key(a, b));
-        public static void SetLayerIgnore(int l1, int l2, bool ignore)
-        {
-            if (l1 < 0 || l1 > 31 || l2 < 0 || l2 > 31) return;
-            layerIgnore[l1, l2] = layerIgnore[l2, l1] = ignore;
-        }
         public static bool LayerIgnored(int l1, int l2) => l1 >= 0 && l1 < 32 && l2 >= 0 && l2 < 32 && layerIgnore[l1, l2];
 
         // One step's view of the live colliders: shape, bounds and body.

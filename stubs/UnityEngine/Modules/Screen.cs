@@ -17,12 +17,9 @@ namespace UnityEngine
 
     public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
     public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
-    public enum CursorMode { Auto = 0, ForceSoftware = 1 }
     public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
     public enum ShadowQuality { Disable = 0, HardOnly = 1, All = 2 }
     public enum ShadowResolution { Low = 0, Medium = 1, High = 2, VeryHigh = 3 }
-    public enum ShadowProjection { CloseFit = 0, StableFit = 1 }
-    public enum AnisotropicFiltering { Disable = 0, Enable = 1, ForceEnable = 2 }
 
     public struct Resolution
     {
@@ -46,14 +43,10 @@ namespace UnityEngine
 
         public static int width => current.width;
         public static int height => current.height;
-        public static float dpi => 96f;
         public static Resolution currentResolution => current;
         public static Resolution[] resolutions => (Resolution[])all.Clone();
         public static bool fullScreen { get => mode != FullScreenMode.Windowed; set => mode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
-        public static FullScreenMode fullScreenMode { get => mode; set => mode = value; }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static int sleepTimeout { get; set; }
-        public static Rect safeArea => new Rect(0f, 0f, width, height);
         public static float brightness { get; set; } = 1f;
 
         public static void SetResolution(int width, int height, bool fullscreen) => SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed, current.refreshRate);
@@ -70,7 +63,6 @@ namespace UnityEngine
         internal static void Reset() { visible = true; lockState = CursorLockMode.None; }
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
     }
 
     public static class QualitySettings
@@ -80,24 +72,10 @@ namespace UnityEngine
         public static string[] names => new[] { "Low", "High" };
         public static int GetQualityLevel() => level;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = Mathf.Clamp(index, 0, names.Length - 1);
-        public static void IncreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(level + 1);
-        public static void DecreaseLevel(bool applyExpensiveChanges = false) => SetQualityLevel(level - 1);
         public static int vSyncCount { get; set; } = 1;
         public static int antiAliasing { get; set; }
         public static float shadowDistance { get; set; } = 40f;
         public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
         public static ShadowResolution shadowResolution { get; set; } = ShadowResolution.Medium;
-        public static ShadowProjection shadowProjection { get; set; } = ShadowProjection.StableFit;
-        public static int shadowCascades { get; set; } = 2;
-        public static int pixelLightCount { get; set; } = 4;
-        public static float lodBias { get; set; } = 1f;
-        public static int maximumLODLevel { get; set; }
-        public static int masterTextureLimit { get; set; }
-        public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
-        public static bool softParticles { get; set; } = true;
-        public static bool realtimeReflectionProbes { get; set; } = true;
-        public static bool billboardsFaceCameraPosition { get; set; } = true;
-        public static int asyncUploadTimeSlice { get; set; } = 2;
-        public static int asyncUploadBufferSize { get; set; } = 4;
     }
 }

@@ -8,16 +8,7 @@ namespace UnityEngine
         public RenderMode renderMode;
         public Camera worldCamera;
         public int sortingOrder;
-        public bool overrideSorting;
-        public bool pixelPerfect;
-        public float planeDistance = 100f;
-        public float scaleFactor = 1f;
         public string sortingLayerName = "Default";
-
-        public static void ForceUpdateCanvases()
-        {
-            foreach (var g in Object.FindObjectsOfType<UI.LayoutGroup>()) g.SetLayoutNow();
-        }
     }
 
     public class CanvasGroup : Behaviour
@@ -99,18 +90,9 @@ namespace UnityEngine.UI
 {
     public class CanvasScaler : EventSystems.UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
-        public ScaleMode uiScaleMode;
-        public ScreenMatchMode screenMatchMode;
-        public Vector2 referenceResolution = new Vector2(800f, 600f);
-        public float matchWidthOrHeight;
-        public float scaleFactor = 1f;
-        public float referencePixelsPerUnit = 100f;
     }
 
     public class GraphicRaycaster : EventSystems.UIBehaviour
     {
-        public bool ignoreReversedGraphics = true;
     }
 }

@@ -6,7 +6,6 @@ namespace UnityEngine.EventSystems
     public abstract class UIBehaviour : MonoBehaviour
     {
         public virtual bool IsActive() => isActiveAndEnabled;
-        public bool IsDestroyed() => this == null;
     }
 
     public class EventSystem : UIBehaviour
@@ -20,14 +19,10 @@ namespace UnityEngine.EventSystems
         }
 
         public GameObject firstSelectedGameObject;
-        public bool sendNavigationEvents = true;
-        public int pixelDragThreshold = 10;
         GameObject m_Selected;
         bool m_Selecting;
 
         public GameObject currentSelectedGameObject => m_Selected;
-        public bool alreadySelecting => m_Selecting;
-        public BaseInputModule currentInputModule => GetComponent<BaseInputModule>();
 
         void OnEnable()
         {
@@ -59,9 +54,6 @@ namespace UnityEngine.EventSystems
             }
             finally { m_Selecting = false; }
         }
-
-        public bool IsPointerOverGameObject() => ExecuteEvents.HoveredObject != null;
-        public bool IsPointerOverGameObject(int pointerId) => IsPointerOverGameObject();
     }
 
     public abstract class AbstractEventData
@@ -76,7 +68,6 @@ namespace UnityEngine.EventSystems
     {
         readonly EventSystem m_EventSystem;
         public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-        public BaseInputModule currentInputModule => m_EventSystem != null ? m_EventSystem.currentInputModule : null;
         public GameObject selectedObject
         {
             get => m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null;
@@ -87,31 +78,22 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-        public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public InputButton button;
-        public Vector2 position, delta, pressPosition, scrollDelta;
-        public GameObject pointerEnter, pointerPress, rawPointerPress, pointerDrag, lastPress;
+        public Vector2 position, delta, pressPosition;
+        public GameObject pointerEnter, pointerPress, rawPointerPress, pointerDrag;
         public List<GameObject> hovered = new List<GameObject>();
-        public int pointerId = -1;
         public int clickCount;
         public float clickTime;
-        public bool eligibleForClick, dragging, useDragThreshold = true;
+        public bool eligibleForClick, dragging;
         internal bool inSequence;
-
-        public bool IsPointerMoving() => delta.x != 0f || delta.y != 0f;
-        public bool IsScrolling() => scrollDelta.x != 0f || scrollDelta.y != 0f;
     }
-
-    public enum MoveDirection { Left, Up, Right, Down, None }
 
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 moveVector;
-        public MoveDirection moveDir = MoveDirection.None;
     }
 
     public enum EventTriggerType
@@ -144,17 +126,13 @@ namespace UnityEngine.EventSystems
     {
         protected EventSystem eventSystem => GetComponent<EventSystem>();
         public virtual void Process() { }
-        public virtual bool IsModuleSupported() => true;
-        public virtual bool ShouldActivateModule() => enabled && gameObject.activeInHierarchy;
-        public virtual void ActivateModule() { }
-        public virtual void DeactivateModule() { }
     }
 
     public abstract class PointerInputModule : BaseInputModule { }
 
     public class StandaloneInputModule : PointerInputModule
     {
-        public string horizontalAxis = "Horizontal", verticalAxis = "Vertical", submitButton = "Submit", cancelButton = "Cancel";
-        public float inputActionsPerSecond = 10f, repeatDelay = 0.5f;
+        public string verticalAxis = "Vertical", submitButton = "Submit", cancelButton = "Cancel";
+        public float repeatDelay = 0.5f;
     }
 }

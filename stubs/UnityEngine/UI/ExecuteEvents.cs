@@ -14,40 +14,17 @@ namespace UnityEngine.EventSystems
         static readonly EventFunction<IPointerDownHandler> s_Down = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
         static readonly EventFunction<IPointerUpHandler> s_Up = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
         static readonly EventFunction<IPointerClickHandler> s_Click = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
-        static readonly EventFunction<IInitializePotentialDragHandler> s_InitDrag = (h, d) => h.OnInitializePotentialDrag(ValidateEventData<PointerEventData>(d));
-        static readonly EventFunction<IBeginDragHandler> s_BeginDrag = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
-        static readonly EventFunction<IDragHandler> s_Drag = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
-        static readonly EventFunction<IEndDragHandler> s_EndDrag = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
-        static readonly EventFunction<IDropHandler> s_Drop = (h, d) => h.OnDrop(ValidateEventData<PointerEventData>(d));
-        static readonly EventFunction<IScrollHandler> s_Scroll = (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d));
-        static readonly EventFunction<IUpdateSelectedHandler> s_UpdateSelected = (h, d) => h.OnUpdateSelected(d);
         static readonly EventFunction<ISelectHandler> s_Select = (h, d) => h.OnSelect(d);
         static readonly EventFunction<IDeselectHandler> s_Deselect = (h, d) => h.OnDeselect(d);
-        static readonly EventFunction<IMoveHandler> s_Move = (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));
-        static readonly EventFunction<ISubmitHandler> s_Submit = (h, d) => h.OnSubmit(d);
-        static readonly EventFunction<ICancelHandler> s_Cancel = (h, d) => h.OnCancel(d);
 
         public static EventFunction<IPointerEnterHandler> pointerEnterHandler => s_Enter;
         public static EventFunction<IPointerExitHandler> pointerExitHandler => s_Exit;
-        public static EventFunction<IPointerDownHandler> pointerDownHandler => s_Down;
-        public static EventFunction<IPointerUpHandler> pointerUpHandler => s_Up;
         public static EventFunction<IPointerClickHandler> pointerClickHandler => s_Click;
-        public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag => s_InitDrag;
-        public static EventFunction<IBeginDragHandler> beginDragHandler => s_BeginDrag;
-        public static EventFunction<IDragHandler> dragHandler => s_Drag;
-        public static EventFunction<IEndDragHandler> endDragHandler => s_EndDrag;
-        public static EventFunction<IDropHandler> dropHandler => s_Drop;
-        public static EventFunction<IScrollHandler> scrollHandler => s_Scroll;
-        public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler => s_UpdateSelected;
         public static EventFunction<ISelectHandler> selectHandler => s_Select;
         public static EventFunction<IDeselectHandler> deselectHandler => s_Deselect;
-        public static EventFunction<IMoveHandler> moveHandler => s_Move;
-        public static EventFunction<ISubmitHandler> submitHandler => s_Submit;
-        public static EventFunction<ICancelHandler> cancelHandler => s_Cancel;
 
         // The objects under the pointer, innermost first.
         static List<GameObject> s_Hovered = new List<GameObject>();
-        internal static GameObject HoveredObject => s_Hovered.Count > 0 && s_Hovered[0] != null ? s_Hovered[0] : null;
 
         static bool Live(Component c) => c != null && (c is Behaviour b ? b.isActiveAndEnabled : c.gameObject.activeInHierarchy);
 

@@ -13,7 +13,6 @@ namespace UnityEngine.UI
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public virtual Material material { get => m_Material; set => m_Material = value; }
-        public virtual Material materialForRendering => material;
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas => GetComponentInParent<Canvas>();
 
@@ -22,18 +21,6 @@ namespace UnityEngine.UI
             get { var r = GetComponent<CanvasRenderer>(); return r != null ? r : gameObject.AddComponent<CanvasRenderer>(); }
         }
 
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.SetAlpha(alpha);
-
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-        {
-            var r = canvasRenderer;
-            r.SetColor(useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, r.GetAlpha()));
-        }
-
-        public virtual void SetAllDirty() { }
-        public virtual void SetVerticesDirty() { }
-        public virtual void SetMaterialDirty() { }
-        public virtual void SetLayoutDirty() { }
         public virtual void SetNativeSize() { }
 
         // Own alpha as drawn: color alpha times the renderer's cross-fade alpha.
@@ -52,7 +39,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
     }
 
     public class Image : MaskableGraphic, IHeadlessScreenItem
@@ -65,12 +51,6 @@ namespace UnityEngine.UI
         [SerializeField] Type m_Type;
         [SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] float m_FillAmount = 1f;
-        public int fillOrigin;
-        public bool fillClockwise = true;
-        public bool fillCenter = true;
-        public bool preserveAspect;
-        public bool useSpriteMesh;
-        public float pixelsPerUnitMultiplier = 1f;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; set => m_OverrideSprite = value; }
@@ -91,9 +71,7 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         [SerializeField] Texture m_Texture;
-        [SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
         public Texture texture { get => m_Texture; set => m_Texture = value; }
-        public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
     }
 
     public class Text : MaskableGraphic, IHeadlessScreenItem
@@ -102,8 +80,6 @@ namespace UnityEngine.UI
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
         public int fontSize = 14;
         public TextAnchor alignment;
-        public bool supportRichText = true;
-        public bool resizeTextForBestFit;
         public float lineSpacing = 1f;
 
         public string ScreenLine() => TextLine(this, m_Text);
@@ -111,7 +87,6 @@ namespace UnityEngine.UI
 
     public class Mask : UIBehaviour
     {
-        public bool showMaskGraphic = true;
         public RectTransform rectTransform => transform as RectTransform;
     }
 

@@ -7,30 +7,18 @@ namespace UnityEngine.UI
     public class LayoutElement : UIBehaviour
     {
         public bool ignoreLayout;
-        public float minWidth = -1f, minHeight = -1f, preferredWidth = -1f, preferredHeight = -1f, flexibleWidth = -1f, flexibleHeight = -1f;
-        public int layoutPriority = 1;
+        public float minHeight = -1f, preferredWidth = -1f, preferredHeight = -1f, flexibleWidth = -1f, flexibleHeight = -1f;
     }
 
     public class ContentSizeFitter : UIBehaviour
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit, verticalFit;
-    }
-
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-        {
-            if (layoutRoot == null) return;
-            foreach (var g in layoutRoot.GetComponentsInChildren<LayoutGroup>()) g.SetLayoutNow();
-        }
-        public static void MarkLayoutForRebuild(RectTransform rect) => ForceRebuildLayoutImmediate(rect);
+        public FitMode horizontalFit;
     }
 
     public abstract class LayoutGroup : UIBehaviour
     {
         public RectOffset padding = new RectOffset();
-        public TextAnchor childAlignment;
         protected RectTransform rectTransform => transform as RectTransform;
 
         void LateUpdate() => SetLayoutNow();

@@ -15,7 +15,6 @@ namespace UnityEngine
     // anchoredPosition is the local x/y position (anchors are taken to meet at the parent's pivot).
     public class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
         public enum Edge { Left, Right, Top, Bottom }
 
         Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f);
@@ -33,7 +32,6 @@ namespace UnityEngine
             get { var p = localPosition; return new Vector2(p.x, p.y); }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
-        public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
 
         public Vector2 offsetMin
         {
@@ -52,26 +50,6 @@ namespace UnityEngine
         }
 
         public Rect rect => new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y);
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            m_SizeDelta = axis == Axis.Horizontal ? new Vector2(size, m_SizeDelta.y) : new Vector2(m_SizeDelta.x, size);
-        }
-
-        public void GetLocalCorners(Vector3[] corners)
-        {
-            var r = rect;
-            corners[0] = new Vector3(r.xMin, r.yMin, 0f); corners[1] = new Vector3(r.xMin, r.yMax, 0f);
-            corners[2] = new Vector3(r.xMax, r.yMax, 0f); corners[3] = new Vector3(r.xMax, r.yMin, 0f);
-        }
-
-        public void GetWorldCorners(Vector3[] corners)
-        {
-            GetLocalCorners(corners);
-            for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
-        }
-
-        public void ForceUpdateRectTransforms() { }
     }
 
     public static class RectTransformUtility

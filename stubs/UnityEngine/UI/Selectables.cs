@@ -10,8 +10,7 @@ namespace UnityEngine.UI
     {
         public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
         public Mode mode;
-        public bool wrapAround;
-        public Selectable selectOnUp, selectOnDown, selectOnLeft, selectOnRight;
+        public Selectable selectOnUp, selectOnDown, selectOnLeft;
         public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
     }
 
@@ -26,11 +25,6 @@ namespace UnityEngine.UI
         };
     }
 
-    public struct SpriteState
-    {
-        public Sprite highlightedSprite, pressedSprite, selectedSprite, disabledSprite;
-    }
-
     public class Selectable : UIBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, ISelectHandler, IDeselectHandler
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
@@ -38,15 +32,12 @@ namespace UnityEngine.UI
         [SerializeField] bool m_Interactable = true;
         public Navigation navigation = Navigation.defaultNavigation;
         public ColorBlock colors = ColorBlock.defaultColorBlock;
-        public SpriteState spriteState;
         public Transition transition = Transition.ColorTint;
         public Graphic targetGraphic;
 
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
         public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
-        public bool isPointerInside { get; private set; }
         public bool isPointerDown { get; private set; }
-        public bool hasSelection { get; private set; }
 
         public virtual bool IsInteractable() => m_Interactable && UIState.GroupsAllow(this, false);
 
@@ -56,8 +47,8 @@ namespace UnityEngine.UI
             if (es != null) es.SetSelectedGameObject(gameObject);
         }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) => isPointerInside = true;
-        public virtual void OnPointerExit(PointerEventData eventData) => isPointerInside = false;
+        public virtual void OnPointerEnter(PointerEventData eventData) { }
+        public virtual void OnPointerExit(PointerEventData eventData) { }
         public virtual void OnPointerDown(PointerEventData eventData)
         {
             if (eventData.button != PointerEventData.InputButton.Left) return;
@@ -65,8 +56,8 @@ namespace UnityEngine.UI
             isPointerDown = true;
         }
         public virtual void OnPointerUp(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = false; }
-        public virtual void OnSelect(BaseEventData eventData) => hasSelection = true;
-        public virtual void OnDeselect(BaseEventData eventData) => hasSelection = false;
+        public virtual void OnSelect(BaseEventData eventData) { }
+        public virtual void OnDeselect(BaseEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
@@ -149,15 +140,6 @@ namespace UnityEngine.UI
                     if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
                 }
         }
-
-        public bool AnyTogglesOn() => m_Toggles.Exists(t => t.isOn);
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = allowSwitchOff;
-            allowSwitchOff = true;
-            foreach (var t in m_Toggles.ToArray()) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); }
-            allowSwitchOff = old;
-        }
     }
 
     public class Slider : Selectable, IHeadlessScreenItem
@@ -170,7 +152,7 @@ namespace UnityEngine.UI
         [SerializeField] bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
         public Direction direction;
-        public RectTransform fillRect, handleRect;
+        public RectTransform fillRect;
         public SliderEvent onValueChanged = new SliderEvent();
 
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, false); } }
