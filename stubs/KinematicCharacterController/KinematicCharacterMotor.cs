@@ -47,10 +47,10 @@ namespace KinematicCharacterController
         [System.NonSerialized] public Rigidbody AttachedRigidbodyOverride;
         [System.NonSerialized] public Vector3 BaseVelocity;
 
-        bool initialized, mustUnground, solveMovementCollisions = true, solveGrounding = true, movePositionDirty, moveRotationDirty;
-        float mustUngroundTime, groundHeight;
+        bool initialized, movePositionDirty;
+        float groundHeight;
         Vector3 movePositionTarget, lastWrittenPosition;
-        Quaternion moveRotationTarget, lastWrittenRotation;
+        Quaternion lastWrittenRotation;
         readonly Collider[] overlaps = new Collider[32];
 
         public Transform Transform => transform;
@@ -64,8 +64,6 @@ namespace KinematicCharacterController
         public Vector3 Velocity => BaseVelocity + AttachedRigidbodyVelocity;
         public Rigidbody AttachedRigidbody => AttachedRigidbodyOverride;
         public Vector3 AttachedRigidbodyVelocity => Vector3.zero;
-        public bool MustUnground() => mustUnground || mustUngroundTime > 0f;
-        public float MustUngroundTime => mustUngroundTime;
 
         void Awake() { initialized = false; Init(); }
 
@@ -99,7 +97,6 @@ namespace KinematicCharacterController
         {
             transform.rotation = rotation;
             InitialSimulationRotation = InitialTickRotation = TransientRotation = lastWrittenRotation = rotation;
-            moveRotationDirty = false;
         }
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation, bool bypassInterpolation = true)
         {
@@ -129,14 +126,11 @@ namespace KinematicCharacterController
 
             CharacterController.BeforeCharacterUpdate(dt);
             LastGroundingStatus = Transient(GroundingStatus);
-            if (mustUngroundTime > 0f) mustUngroundTime -= dt; else mustUnground = false;
-            if (solveGrounding) ProbeGround(dt);
-            else GroundingStatus = StableReport(TransientPosition, null);
+            ProbeGround(dt);
             LastMovementIterationFoundAnyGround = GroundingStatus.FoundAnyGround;
             CharacterController.PostGroundingUpdate(dt);
 
             Quaternion rot = TransientRotation;
-            if (moveRotationDirty) { rot = moveRotationTarget; moveRotationDirty = false; }
             CharacterController.UpdateRotation(ref rot, dt);
             TransientRotation = rot;
 
@@ -147,12 +141,12 @@ namespace KinematicCharacterController
             if (HasPlanarConstraint) move = Vector3.ProjectOnPlane(move, PlanarConstraintAxis.normalized);
 
             Vector3 pos = TransientPosition;
-            bool grounded = GroundingStatus.IsStableOnGround && !MustUnground();
+            bool grounded = GroundingStatus.IsStableOnGround;
             Vector3 vertical = grounded ? Vector3.zero : new Vector3(0f, move.y, 0f);
             Vector3 planar = new Vector3(move.x, 0f, move.z);
-            Vector3 done = solveMovementCollisions ? SolvePlanar(pos, planar) : planar;
+            Vector3 done = SolvePlanar(pos, planar);
             pos += done + vertical;
-            if (pos.y <= groundHeight && (!MustUnground() || move.y < 0f)) { pos.y = groundHeight; grounded = true; }
+            if (pos.y <= groundHeight) { pos.y = groundHeight; grounded = true; }
             if (grounded) pos.y = groundHeight;
             TransientPosition = pos;
             if (grounded && !GroundingStatus.IsStableOnGround) GroundingStatus = StableReport(pos, null);
@@ -179,7 +173,6 @@ namespace KinematicCharacterController
         {
             Vector3 pos = TransientPosition;
             var air = new CharacterGroundingReport { GroundNormal = Vector3.up, InnerGroundNormal = Vector3.up, OuterGroundNormal = Vector3.up };
-            if (MustUnground()) { GroundingStatus = air; return; }
             Vector3 origin = pos + Vector3.up * (MaxStepHeight + Skin);
             var hits = Physics.RaycastAll(origin, Vector3.down, MaxStepHeight + Skin + FallProbe, StableGroundLayers, QueryTriggerInteraction.Ignore);
             System.Array.Sort(hits, (x, y) => x.distance.CompareTo(y.distance));
