@@ -16,6 +16,7 @@ public static class BuildList
         new SceneDefinition { Name = "Mansion B", Build = () => MansionScene.Build(1) },
         new SceneDefinition { Name = "Mansion C", Build = () => MansionScene.Build(2) },
         new SceneDefinition { Name = "Mansion D", Build = () => MansionScene.Build(3) },
+        new SceneDefinition { Name = "Mansion E", Build = () => MansionScene.Build(4) },
     };
 }
 

@@ -23,6 +23,7 @@ public static class InitScene
         EngineLoop.SetExecutionOrder(typeof(GameTimer), -600);
         EngineLoop.SetExecutionOrder(typeof(PerksManager), -600);
         EngineLoop.SetExecutionOrder(typeof(UITips), -600);
+        EngineLoop.SetExecutionOrder(typeof(LocalizedText), -550);
         EngineLoop.SetExecutionOrder(typeof(GameMenu), -500);
     }
 

@@ -5,7 +5,7 @@ public static class GeneratorScene
 {
     /// <summary>
     /// The layout scenes RandomScene picks from. It rerolls until the pick differs from the last three runs' picks, so it
-    /// needs more than three: the four layout scenes.
+    /// needs more than three: the five layout scenes.
     /// </summary>
     public static SceneReference[] Layouts() => System.Array.ConvertAll(MansionScene.Layouts, n => new SceneReference { ScenePath = n });
 

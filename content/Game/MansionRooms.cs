@@ -240,7 +240,7 @@ public class Mansion
 
 /// <summary>
 /// The mansion of the layout scenes: the hall (the run's first room, whose West and South walls are left to the extra
-/// rooms), the library, the dining room, the kitchen and the bedroom, joined one of four ways (one per layout scene).
+/// rooms), the library, the dining room, the kitchen and the bedroom, joined one of five ways (one per layout scene).
 /// In every layout these walls stay free for the extra rooms: Hall West and South, Library North, Dining Room East and
 /// South. To add a room, add a builder to Extra (before the layout scene loads): it gets the mansion, makes its room
 /// with mansion.Room(name, ...) and joins it with mansion.Attach(room) (first free wall) or mansion.Join(a, side, b,
@@ -260,7 +260,7 @@ public static class MansionRooms
         var dining = m.Room("Dining Room", 8f, 6f);
         var kitchen = m.Room("Kitchen", 8f, 6f);
         var bedroom = m.Room("Bedroom", 6f, 6f);
-        switch (layout % 4)
+        switch (layout % 5)
         {
             case 0:
                 m.Join(hall, Side.North, library, Side.South);
@@ -280,11 +280,17 @@ public static class MansionRooms
                 m.Join(kitchen, Side.North, dining, Side.West);
                 m.Join(library, Side.West, bedroom, Side.East);
                 break;
-            default:
+            case 3:
                 m.Join(hall, Side.North, bedroom, Side.South);
                 m.Join(bedroom, Side.North, library, Side.South);
                 m.Join(hall, Side.East, dining, Side.West);
                 m.Join(dining, Side.North, kitchen, Side.South);
+                break;
+            default:
+                m.Join(hall, Side.North, library, Side.South);
+                m.Join(hall, Side.East, dining, Side.West);
+                m.Join(dining, Side.North, kitchen, Side.West);
+                m.Join(library, Side.West, bedroom, Side.East);
                 break;
         }
         // A builder that fails (e.g. a wall already taken) is reported and skipped; the rest of the mansion still loads.

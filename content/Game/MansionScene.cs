@@ -1,4 +1,4 @@
-// Content: build indices 5-8 "Mansion", "Mansion B/C/D" - the layout scenes: SceneController, the player and the mansion's rooms.
+// Content: build indices 5-9 "Mansion", "Mansion B/C/D/E" - the layout scenes: SceneController, the player and the mansion's rooms.
 using MireZo;
 using UnityEngine;
 
@@ -11,8 +11,8 @@ public static class MansionScene
         EngineLoop.SetExecutionOrder(typeof(MansionGenerator), -390);
     }
 
-    /// <summary>The layout scenes (build indices 5 to 8), one mansion joined four ways.</summary>
-    public static readonly string[] Layouts = { "Mansion", "Mansion B", "Mansion C", "Mansion D" };
+    /// <summary>The layout scenes (build indices 5 to 9), one mansion joined five ways.</summary>
+    public static readonly string[] Layouts = { "Mansion", "Mansion B", "Mansion C", "Mansion D", "Mansion E" };
 
     public static void Build() => Build(0);
 

@@ -28,6 +28,7 @@ namespace Game.Tests
             GameRun.Run("wait 2\npress Confirm\nwait 3\npress Cancel\nwait 3\nquit", dir);
             var save = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "SaveFile.es3")));
             save["RMSP_Config"]["value"]["GameSettings"]["ShowTips"] = 2;
+            save["RMSP_Game"]["value"]["LastLayout"] = new JsonArray(4, 3, 1);
             return save.ToJsonString();
         });
 

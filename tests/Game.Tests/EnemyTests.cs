@@ -10,7 +10,7 @@ namespace Game.Tests
 {
     public class EnemyTests
     {
-        // A profile that has played before: tips off, and the last three layouts 0, 1 and 3, so the run lays out layout 2
+        // A profile that has played before: tips off, and the last three layouts 4, 3 and 1, so with seed 1 the run lays out layout 2
         // (the hall's east door leads to the kitchen, whose east door opens the enemy wing).
         static readonly Lazy<string> Save = new Lazy<string>(() =>
         {
@@ -18,7 +18,7 @@ namespace Game.Tests
             GameRun.Run("wait 2\npress Confirm\nwait 3\npress Cancel\nwait 3\nquit", dir);
             var save = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "SaveFile.es3")));
             save["RMSP_Config"]["value"]["GameSettings"]["ShowTips"] = 2;
-            save["RMSP_Game"]["value"]["LastLayout"] = new JsonArray(0, 1, 3);
+            save["RMSP_Game"]["value"]["LastLayout"] = new JsonArray(4, 3, 1);
             return save.ToJsonString();
         });
 

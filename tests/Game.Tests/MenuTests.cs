@@ -27,8 +27,9 @@ namespace Game.Tests
             Assert.Contains("MenuGroup/Play/Text: text: \"Jugar\"", s);
             Assert.Equal("SpanishSpain", (string)Config(dir)["GameSettings"]["Language"]);
 
-            var after = GameRun.LastScreen(GameRun.Run("wait 2\nscreen\nquit", dir));
+            var after = GameRun.LastScreen(GameRun.Run(OpenOptions + "screen\nquit", dir));
             Assert.Contains("text: \"Jugar\"", after);
+            Assert.Contains("Slider0/Text: text: \"Volumen\"", after);
             Assert.Contains("text: \"Partidas realizadas: 0\"", after);
         }
 

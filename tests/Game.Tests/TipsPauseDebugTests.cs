@@ -135,9 +135,10 @@ namespace Game.Tests
         [Fact]
         public void J30_HeldNumberPicksTheLayoutOnlyWithDebug()
         {
-            const string keys = ToReady + "keydown Alpha4\n" + SkipIntros + "keyup Alpha4\n" + CloseTips + "where\nquit";
-            Assert.Contains("Door North (0.00, 0.00, 5.00): open -> Bedroom", GameRun.Run(keys, null, "-debug"));
-            Assert.Contains("Door North (0.00, 0.00, 5.00): open -> Library", GameRun.Run(keys));
+            static string Keys(int n) => ToReady + $"keydown Alpha{n}\n" + SkipIntros + $"keyup Alpha{n}\n" + CloseTips + "where\nquit";
+            Assert.Contains("Door North (0.00, 0.00, 5.00): open -> Bedroom", GameRun.Run(Keys(4), null, "-debug"));
+            Assert.Contains("Door East (5.00, 0.00, 0.00): open -> Dining Room", GameRun.Run(Keys(5), null, "-debug"));
+            Assert.Contains("Door North (0.00, 0.00, 5.00): open -> Library", GameRun.Run(Keys(4)));
         }
     }
 }
