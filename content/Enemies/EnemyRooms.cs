@@ -109,8 +109,9 @@ public static class EnemyRooms
     }
 
     /// <summary>
-    /// The armor's hall: entering it brings the boss (EnemyManagement.CreateBoss) and its name; its death sends the boss
-    /// and the player to the two end points (ExtraObjects) and, after the cutscene, room event 0 leaves a reward.
+    /// The armor's hall: entering it brings the boss (EnemyManagement.CreateBoss) and its name and locks the door behind;
+    /// its death sends the boss and the player to the two end points (ExtraObjects) and, after the cutscene, room event 0
+    /// leaves a reward and unlocks the door.
     /// </summary>
     static void BossRoom(Mansion m, RoomController from)
     {
@@ -125,10 +126,12 @@ public static class EnemyRooms
         var reward = In(room, door, "Boss Reward", 6.2f, 1.5f).gameObject.AddComponent<RandomExtraItem>();
         (reward.HandgunAmmo, reward.ShotgunAmmo, reward.Medkit, reward.Bandage) = (ItemAssets.PistolAmmo, ItemAssets.Shells, ItemAssets.Medkit, ItemAssets.Bandage);
         room.ExtraEvents = new List<UnityEvent> { Kit.Event(reward.SpawnExtraItem) };
+        room.ExtraEvents[0].AddListener(() => door.GetComponent<DoorEntity>().Unlock());
         Trigger(room, 12f, 12f, () =>
         {
             room.EnemyManagement.CreateBoss(EnemyAssets.ArmorBoss);
             room.ToggleBossName("Boss_ArmorName");
+            door.GetComponent<DoorEntity>().Lock();
         });
     }
 }

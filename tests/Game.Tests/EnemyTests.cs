@@ -105,6 +105,18 @@ namespace Game.Tests
             var items = Regex.Matches(after, @"items:\n((  .*\n)*)enemies:").Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal("", items.First());
             Assert.NotEqual("", items.Last());
+            Assert.Contains(": open -> Guard Room", o.Substring(o.LastIndexOf("> where", StringComparison.Ordinal)));
+        }
+
+        [Fact]
+        public void J21_TheArmorHallsDoorStaysLockedWhileTheBossLives()
+        {
+            var o = Run(ToEastCorridor + Ahead + Ahead + Ahead + Go("Move Vertical", -1, 0.4f) + "wait 0.3\npress Interact\nwait 2\nscreen\nwhere\n");
+            var last = o.Substring(o.LastIndexOf("> screen", StringComparison.Ordinal));
+            Assert.Contains("Interaction Message/Text: text: \"It is locked.\"", last);
+            Assert.Contains(" in Armor Hall", last);
+            Assert.Contains(": locked -> Guard Room", last);
+            Assert.Matches(@"Armor Boss\(Clone\) \(.*\) health 120", last);
         }
     }
 }
