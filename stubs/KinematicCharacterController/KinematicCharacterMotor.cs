@@ -125,6 +125,7 @@ namespace KinematicCharacterController
             InitialSimulationRotation = InitialTickRotation = TransientRotation;
 
             CharacterController.BeforeCharacterUpdate(dt);
+            Decollide();
             LastGroundingStatus = Transient(GroundingStatus);
             ProbeGround(dt);
             LastMovementIterationFoundAnyGround = GroundingStatus.FoundAnyGround;
@@ -222,6 +223,25 @@ namespace KinematicCharacterController
                 if (!already) return c;
             }
             return null;
+        }
+
+        // Moves the character out of the colliders it already overlaps, along the ground, by their penetration.
+        void Decollide()
+        {
+            for (int it = 0; it < MaxDecollisionIterations; it++)
+            {
+                Vector3 pos = TransientPosition;
+                int n = Overlaps(pos, overlaps);
+                for (int i = 0; i < n; i++)
+                {
+                    var c = overlaps[i];
+                    if (!Blocking(c) || !Physics.ComputePenetration(Capsule, pos, TransientRotation, c, c.transform.position, c.transform.rotation, out Vector3 dir, out float dist)) continue;
+                    Vector3 push = dir * (dist + CollisionOffset);
+                    pos += new Vector3(push.x, 0f, push.z);
+                }
+                if (pos == TransientPosition) return;
+                TransientPosition = pos;
+            }
         }
 
         // Moves along the ground; a wall stops the move or lets it slide along the wall.

@@ -69,6 +69,16 @@ namespace Game.Tests
             Assert.True(GameRun.LastScreen(o).Contains("view heart beating on the floor"), parts[1]);
         }
 
+        [Fact]
+        public void J19_AGhoulMetWalkingInStandsOffAtItsCapsuleAndBothSidesHitsLand()
+        {
+            var o = Run(ToEastCorridor + Left + "hold \"Move Vertical\" 1\nwait 1.5\n" + Attacks(8));
+            // The capsules (0.4 m and 0.3 m) keep the ghoul 0.7 m off the player, not inside it.
+            Assert.All(Regex.Matches(o, @"view enemy Ghoul, ([\d.]+) m away"), m => Assert.True(float.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) >= 0.6f, m.Value));
+            Assert.True(int.Parse(Regex.Matches(o, @"Ghoul\(Clone\) .* health (\d+)").Last().Groups[1].Value) < 100, o);
+            Assert.True(Healths(o).Last() < 100, o);
+        }
+
         [Theory]
         [InlineData("Twins", "back face forward", "front face forward")]
         [InlineData("Combuster", ": Charge", "burst open")]
