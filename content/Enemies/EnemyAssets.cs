@@ -71,6 +71,7 @@ public static class EnemyAssets
         io.LookAt = false;
         io.IndicatorYOffset = 0.3f;
         io.OnInteract = Kit.Event(h.OnInteract);
+        io.OnInteract.AddListener(() => io.Active = false);
         io.InteractionIcon = Sprites.Blank("Stomp Icon");
         h.Interaction = io;
         Kit.Blanks(h);
