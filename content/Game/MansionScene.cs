@@ -50,7 +50,9 @@ public static class MansionScene
         Kit.Normalize(scene);
         var start = mansion.Hall.Root.transform.Find("Player Start");
         var player = PlayerPrefab.Build(start.position, start.rotation);
-        scene.OnRunStart.AddListener(player.HallIntro);
+        // Skipping the Lazarus intro ends its dialog and goes on to the hall intro.
+        scene.OnIntroSkip.AddListener(player.LazarusIntroGO.GetComponent<LazarusIntro>().EndDialogue);
+        scene.OnIntroSkip.AddListener(player.HallIntro);
         RunKit.Fill(scene, 2, "InitRoom", "Player", "CurrentRoom", "CurrentDoor", "PreviousRoom", "PreviousDoor", "CurrentMainEnemy",
             "LastDoorOpened", "alphaRandomLayouts", "EnemyHeartGO", "EnemyHeartFearGO", "InfiniteWeaponPickup", "LastFearEvent");
         Kit.NormalizeAll(go);

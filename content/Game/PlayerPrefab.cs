@@ -114,6 +114,7 @@ public static class PlayerPrefab
         CombatPlayer.Configure(p, p.StatusCanvas.transform);
         p.PlayerInventory = InventoryUI.Build(p);
         p.IntroCinematic = IntroCinematic(p, go.transform);
+        p.LazarusIntroGO = LazarusIntro(p, go.transform);
 
         foreach (var extra in Extras) extra(p);
         RunKit.Fill(p, 2, "CharacterModel", "LastHeart", "FirstEnemy", "CombusterData");
@@ -251,6 +252,21 @@ public static class PlayerPrefab
     static IEnumerable<Transform> Children(Transform t)
     {
         for (int i = 0; i < t.childCount; i++) yield return t.GetChild(i);
+    }
+
+    /// <summary>
+    /// The Lazarus intro of a full start: an animation whose event, 1 s in, starts the first of its five dialogs; the
+    /// last dialog goes on to the hall intro. Quick start hides it (RunIntro).
+    /// </summary>
+    static GameObject LazarusIntro(PlayerBehaviour p, Transform player)
+    {
+        var intro = Kit.Go("Lazarus Intro", player).AddComponent<LazarusIntro>();
+        intro.OnLastDialogEnds = new UnityEngine.Events.UnityEvent();
+        intro.OnLastDialogEnds.AddListener(p.HallIntro);
+        var c = new RuntimeAnimatorController { name = "Lazarus Intro" };
+        c.AddState("Lazarus Intro", 1f, false, 0, new AnimationEvent { time = 1f, functionName = "ShowFirstDialogue" }).isDefault = true;
+        intro.gameObject.AddComponent<Animator>().runtimeAnimatorController = c;
+        return intro.gameObject;
     }
 
     /// <summary>

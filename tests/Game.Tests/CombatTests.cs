@@ -11,9 +11,9 @@ namespace Game.Tests
 {
     public class CombatTests
     {
-        // Play, the character, Ready, the intro skipped; the run starts in the hall (tips are off in the options).
+        // Play, the character, Ready, the intro played, Lazarus' dialogs skipped (Cancel twice); the run starts in the hall (tips are off in the options).
         const string Start = "wait 2\npress Confirm\nwait 3\npress Confirm\nwait 1\npress \"Move Back\"\nwait 0.3\npress \"Move Back\"\nwait 0.3\n" +
-                             "press \"Move Back\"\nwait 0.3\npress Confirm\nwait 5\npress Confirm\nwait 33\n";
+                             "press \"Move Back\"\nwait 0.3\npress Confirm\nwait 5\npress Confirm\nwait 20\npress Cancel\nwait 0.2\npress Cancel\nwait 19\n";
         const string Go = "press Interact\nwait 3\n";
         const string Take = "press Interact\nwait 0.5\npress Confirm\nwait 1\n";
         static string Walk(string axis, int dir, float metres) => $"hold \"Move {axis}\" {dir}\nwait {(metres / 1.45f).ToString("0.00", CultureInfo.InvariantCulture)}\nrelease \"Move {axis}\"\nwait 0.3\n";

@@ -24,7 +24,7 @@ namespace Game.Tests
 
         const string Start = "wait 2\npress Confirm\nwait 3\npress Confirm\nwait 1\n" +
                              "press \"Move Vertical\" -1\npress \"Move Vertical\" -1\npress \"Move Vertical\" -1\nwait 0.5\npress Confirm\nwait 6\n" +
-                             "press Cancel\nwait 0.2\npress Cancel\nwait 5\npress Cancel\nwait 0.2\npress Cancel\nwait 2\n";
+                             "press Cancel\nwait 0.2\npress Cancel\nwait 5\npress Cancel\nwait 0.2\npress Cancel\nwait 2\npress Cancel\nwait 0.2\npress Cancel\nwait 2\n";
 
         static string Go(string axis, float value, float seconds) =>
             $"hold \"{axis}\" {value}\nwait {seconds.ToString(System.Globalization.CultureInfo.InvariantCulture)}\nrelease \"{axis}\"\n";

@@ -20,7 +20,7 @@ namespace Game.Tests
         // Main menu Play, the character, Ready; the intros skipped, the hall's tips closed.
         const string StartRun = "wait 2\npress Confirm\nwait 3\npress Confirm\nwait 1\n" +
             "press \"Move Vertical\" -1\npress \"Move Vertical\" -1\npress \"Move Vertical\" -1\nwait 0.5\npress Confirm\nwait 6\n" +
-            "press Cancel\nwait 0.2\npress Cancel\nwait 5\npress Cancel\nwait 0.2\npress Cancel\nwait 2\n" + CloseTips;
+            "press Cancel\nwait 0.2\npress Cancel\nwait 5\npress Cancel\nwait 0.2\npress Cancel\nwait 2\npress Cancel\nwait 0.2\npress Cancel\nwait 2\n" + CloseTips;
 
         // Hall north to the library, west to the bedroom, west again to the servants' hall.
         static readonly string ToServantsHall =

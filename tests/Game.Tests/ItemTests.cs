@@ -6,13 +6,13 @@ namespace Game.Tests
 {
     public class ItemTests
     {
-        // Tips set to "Never" in the options (saved), then a run started and its intro played out: the player stands in
+        // Tips set to "Never" in the options (saved), then a run started, Lazarus' dialogs skipped and the rest of its intro played out: the player stands in
         // the hall facing the table of items (handgun, tree key, gunpowder x2, coins, pouch, music box, pills, duct tape,
         // shells, medkit; nearest first), the mirror to the west, the display case to the east.
         const string Start = "wait 2\npress \"Move Vertical\" -1\npress Confirm\nwait 1\npress \"Move Vertical\" -1\npress \"Move Vertical\" -1\n" +
                              "press \"Move Horizontal\" 1\npress \"Move Horizontal\" 1\npress Cancel\nwait 0.5\npress Confirm\nwait 1\n" +
                              "press \"Move Vertical\" 1\npress Confirm\nwait 3\npress Confirm\nwait 1\n" +
-                             "press \"Move Vertical\" -1\npress \"Move Vertical\" -1\npress \"Move Vertical\" -1\nwait 0.5\npress Confirm\nwait 45\n";
+                             "press \"Move Vertical\" -1\npress \"Move Vertical\" -1\npress \"Move Vertical\" -1\nwait 0.5\npress Confirm\nwait 26\npress Cancel\nwait 0.2\npress Cancel\nwait 25\n";
         const string Take = "press Interact\nwait 0.5\npress Confirm\nwait 1\n";
         const string Coins = "press Interact\nwait 1\n";
         const string Read = "press Confirm\nwait 0.3\npress Confirm\nwait 1\n";

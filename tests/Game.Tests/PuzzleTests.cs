@@ -41,10 +41,10 @@ namespace Game.Tests
             }
         }
 
-        // Tips off and the run started: options (Tips: Never, saved), Play, the character, Ready, the intro and the getting up skipped.
+        // Tips off and the run started: options (Tips: Never, saved), Play, the character, Ready, the intro and Lazarus' dialogs skipped, the getting up played out.
         const string ToMansion = "wait 2\npress \"Move Vertical\" -1\npress Confirm\nwait 1\npress \"Move Vertical\" -1\nwait 0.2\npress \"Move Vertical\" -1\nwait 0.2\n" +
             "press \"Move Horizontal\" -1\nwait 0.2\npress Cancel\nwait 0.5\npress Confirm\nwait 1\npress \"Move Vertical\" 1\npress Confirm\nwait 3\npress Confirm\nwait 1\n" +
-            "press \"Move Vertical\" 1\nwait 0.5\npress Confirm\nwait 6\npress Cancel\nwait 0.3\npress Cancel\nwait 18";
+            "press \"Move Vertical\" 1\nwait 0.5\npress Confirm\nwait 6\npress Cancel\nwait 0.3\npress Cancel\nwait 5\npress Cancel\nwait 0.2\npress Cancel\nwait 18";
         static string Walk(string axis, float value, float seconds) => $"hold \"{axis}\" {value}\nwait {seconds}\nrelease \"{axis}\"\nwait 0.3\n";
         static readonly System.Globalization.CultureInfo Inv = System.Globalization.CultureInfo.InvariantCulture;
 

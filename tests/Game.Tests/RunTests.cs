@@ -7,11 +7,11 @@ namespace Game.Tests
 {
     public class RunTests
     {
-        // Main menu Play, the character, Ready; the intro scene skipped (Cancel twice), the hall intro skipped, tips closed.
+        // Main menu Play, the character, Ready; the intro scene skipped (Cancel twice), Lazarus' dialogs skipped, the hall intro skipped, tips closed.
         const string ToReady = "wait 2\npress Confirm\nwait 3\npress Confirm\nwait 1\n" +
                                "press \"Move Vertical\" -1\npress \"Move Vertical\" -1\npress \"Move Vertical\" -1\nwait 0.5\npress Confirm\nwait 6\n";
         const string CloseTips = "press Confirm\nwait 1.5\npress Confirm\nwait 1.5\npress Confirm\nwait 1.5\npress Confirm\nwait 1.5\npress Confirm\nwait 1.5\n";
-        const string StartRun = ToReady + "press Cancel\nwait 0.2\npress Cancel\nwait 5\npress Cancel\nwait 0.2\npress Cancel\nwait 2\n" + CloseTips;
+        const string StartRun = ToReady + "press Cancel\nwait 0.2\npress Cancel\nwait 5\npress Cancel\nwait 0.2\npress Cancel\nwait 2\npress Cancel\nwait 0.2\npress Cancel\nwait 2\n" + CloseTips;
 
         static string[] Wheres(string o)
         {
@@ -60,8 +60,11 @@ namespace Game.Tests
         [Fact]
         public void J6_AnUnskippedIntroEndsWithTheKnifeEquippedAndTheTimerRunning()
         {
-            var o = GameRun.Run(ToReady + "wait 40\n" + CloseTips + "where\nwait 2\nwhere\nhold \"Move Vertical\" 1\nwait 1\nrelease \"Move Vertical\"\nwhere\nquit");
+            var o = GameRun.Run(ToReady + "wait 40\nscreen\nwait 28\n" + CloseTips + "where\nwait 2\nwhere\nhold \"Move Vertical\" 1\nwait 1\nrelease \"Move Vertical\"\nwhere\nquit");
             var w = Wheres(o);
+            var lazarus = o.Split("> screen")[1];
+            Assert.Contains("Interaction Message/Text: text: \"Get up. The mansion is already awake.\"", lazarus);
+            Assert.DoesNotContain("Cinematic Top", lazarus);
             Assert.Contains(" in Hall", w[0]);
             Assert.NotEqual(Regex.Match(w[0], @"run time (\S+)").Value, Regex.Match(w[1], @"run time (\S+)").Value);
             Assert.True(Pos(w[2]).Z > Pos(w[1]).Z + 0.5f, w[2]);

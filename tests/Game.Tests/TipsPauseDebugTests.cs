@@ -8,10 +8,10 @@ namespace Game.Tests
     // J28 tips, J29 pause, exit and ending, J30 debug mode.
     public class TipsPauseDebugTests
     {
-        // Main menu Play, the character, Ready; the intro skipped (Cancel twice), then the hall intro skipped.
+        // Main menu Play, the character, Ready; the intro skipped (Cancel twice), then Lazarus' dialogs, then the hall intro.
         const string ToReady = "wait 2\npress Confirm\nwait 3\npress Confirm\nwait 1\n" +
                                "press \"Move Vertical\" -1\npress \"Move Vertical\" -1\npress \"Move Vertical\" -1\nwait 0.5\npress Confirm\nwait 6\n";
-        const string SkipIntros = "press Cancel\nwait 0.2\npress Cancel\nwait 5\npress Cancel\nwait 0.2\npress Cancel\nwait 2\n";
+        const string SkipIntros = "press Cancel\nwait 0.2\npress Cancel\nwait 5\npress Cancel\nwait 0.2\npress Cancel\nwait 2\npress Cancel\nwait 0.2\npress Cancel\nwait 2\n";
         const string CloseTips = "press Confirm\nwait 1.5\npress Confirm\nwait 1.5\npress Confirm\nwait 1.5\npress Confirm\nwait 1.5\npress Confirm\nwait 1.5\n";
         const string StartRun = ToReady + SkipIntros + CloseTips;
         const string PickUp = "press Interact\nwait 1\npress Confirm\nwait 2\n";
