@@ -170,6 +170,7 @@ public static class PuzzlePrefabs
         inputs.OnStartPuzzleInteraction.AddListener(safe.OnStartInteraction);
         inputs.OnStopPuzzleInteraction.AddListener(safe.OnStopInteraction);
         Hide(reward, At("Shelf", io.transform, new Vector3(0f, 0.4f, 0.1f)).transform, safe.Cinematic.OnEnd);
+        safe.Cinematic.OnEnd.AddListener(() => io.Active = false);
         PuzzleView.Add(io.transform, () => Mathf.Abs(Mathf.DeltaAngle(door.transform.localEulerAngles.y, 0f)) > 45f ? "the door is open" : "the door is shut; a dial with twelve marks and a handle");
         return safe;
     }
