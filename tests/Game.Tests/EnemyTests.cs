@@ -79,6 +79,18 @@ namespace Game.Tests
             Assert.True(Healths(o).Last() < 100, o);
         }
 
+        [Fact]
+        public void J22_AHeartIsStompedOnce()
+        {
+            var o = Run(ToEastCorridor + Left + Watch(4) + Attacks(12) + "wait 1\n" + Go("Move Vertical", -1, 0.4f) + Go("Move Vertical", 1, 0.15f) +
+                        "wait 0.5\nscreen\nwhere\npress Interact\nwait 2.5\nwhere\nscreen\npress Interact\nwait 2.5\nwhere\n");
+            var fears = Regex.Matches(o.Substring(o.LastIndexOf("> release Aim", StringComparison.Ordinal)), @"fear (\d+),").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+            Assert.Contains("Interact Prompt/Icon: image Stomp Icon", o.Split("> screen")[^2]);
+            Assert.Equal(Math.Max(0, fears[0] - 8), fears[1]);
+            Assert.Equal(fears[1], fears[2]);
+            Assert.DoesNotContain("Stomp Icon", GameRun.LastScreen(o));
+        }
+
         [Theory]
         [InlineData("Twins", "back face forward", "front face forward")]
         [InlineData("Combuster", ": Charge", "burst open")]

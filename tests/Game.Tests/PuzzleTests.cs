@@ -252,6 +252,9 @@ namespace Game.Tests
                 for (int i = 0; i < steps; i++) keys.Append(left ? "press \"Move Horizontal\" -1\nwait 0.25\n" : "press \"Move Horizontal\" 1\nwait 0.25\n");
             var w = g.Do(keys + "press Confirm\nwait 4\nscreen\nwhere");
             Assert.Contains("Pills", Items(w));
+            // Taken, then the safe looked into again: it stays open and gives nothing more.
+            var again = g.Do("press Interact\nwait 1\npress Confirm\nwait 1\n" + "press Interact\nwait 1\npress Cancel\nwait 4\nwhere");
+            Assert.DoesNotContain("Pills", Items(again));
         }
 
         [Fact]
