@@ -61,7 +61,7 @@ public static class Where
                 sb.Append("  ").Append(mb.name).Append(" [").Append(mb.GetType().Name).Append("] ").Append(V(mb.transform.position)).Append('\n');
         sb.Append("items:\n");
         foreach (var it in Object.FindObjectsOfType<PickableObject>())
-            if (it.Active && it.Room == room && it.ItemData != null)
+            if (it.Active && (it.Room != null ? it.Room : it.GetComponentInParent<RoomController>()) == room && !it.Contained && it.ItemData != null)
             {
                 sb.Append("  ").Append(it.ItemData.name);
                 if (it.Quantity > 0) sb.Append(" x").Append(it.Quantity);

@@ -51,8 +51,9 @@ public class Mansion
         Solid("Wall West", room.Root.transform, new Vector3(-width / 2 - 0.1f, 1.5f, 0), new Vector3(0.2f, 3f, depth + 0.4f));
         room.Data.name = name;
         size[room] = new Vector2(width, depth);
+        // The middle spot may also take one of the run's weapons.
         for (int i = 0; i < itemSpots; i++)
-            ItemSpot(room, new Vector3((i - (itemSpots - 1) / 2f) * width / (itemSpots + 1), 0.8f, -depth / 4));
+            ItemSpot(room, new Vector3((i - (itemSpots - 1) / 2f) * width / (itemSpots + 1), 0.8f, -depth / 4)).CanSpawnWeapons = i == itemSpots / 2;
         Rooms.Add(room);
         return room;
     }

@@ -236,6 +236,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J6_ARolledWeaponLiesInARoomExploredAfterFiveOthers()
+        {
+            using var g = new Play();
+            // Card room, study, gallery, storage room and dining room explored (layout 4), then the kitchen.
+            string w = "";
+            foreach (var side in "SEWWNNWEEN")
+                w = Through(g, "Door " + side switch { 'S' => "South", 'E' => "East", 'W' => "West", _ => "North" }, side == 'E' ? -1f : side == 'W' ? 1f : 0f, side == 'N' ? -1f : side == 'S' ? 1f : 0f);
+            Assert.Matches(@"in Kitchen\n(.*\n)*items:\n(.*\n)*  (Pipe|Bat|Handgun) \(", w.Split("> where").Last());
+        }
+
+        [Fact]
         public void J26_TheSafeOpensWithTheCodeOfItsNote()
         {
             using var g = new Play();
