@@ -233,7 +233,7 @@ public static class EnemyPrefabs
         ai.IdleState = r.Idle; ai.WanderState = r.Wander; ai.ChaseState = r.Chase; ai.FlinchState = r.Flinch;
         ai.StunState = r.Stun; ai.DeathState = r.Death; ai.NormalAttackState = normal; ai.ReverseAttackState = reverse;
         ai.TauntState = Simple(r, "Taunt", "Taunt");
-        r.Anim("Flinch", 0.4f, 1);
+        r.Anim("Flinch", 0.4f, 1, Empty(0.38f, 1));
         r.Anim("Attack", 1.1f, 0, Dodge(0.05f, 0.45f, 1), Play(0.2f, 1), Play(0.3f, 2), Play(0.5f, 0), Next(1.08f));
         r.Anim("Reverse Attack", 1.4f, 0, Play(0.05f, 5), Dodge(0.3f, 0.45f, 2, true), Play(0.35f, 6), Play(0.45f, 1), Play(0.55f, 2), Play(0.75f, 0), Next(1.38f));
         r.Anim("Taunt", 1.6f, 0, Play(0.8f, 3), Next(1.58f));
@@ -282,7 +282,7 @@ public static class EnemyPrefabs
             parts.Add(new CombusterAI.BodyPart { rb = rb, mesh = mesh, trf = p.transform, col = col, forceTrf = p.transform, shadow = s });
         }
         ai.bodyParts = parts.ToArray();
-        r.Anim("Flinch", 0.4f, 1);
+        r.Anim("Flinch", 0.4f, 1, Empty(0.38f, 1));
         // The charge glows for a second; its end is the explosion.
         r.Anim("Charge", 1f, 0, Play(0.98f, 0));
         Finish(r);
@@ -308,7 +308,7 @@ public static class EnemyPrefabs
         ai.StunState = r.Stun; ai.DeathState = r.Death; ai.MeleeAttackState = melee;
         ai.RangeAttackState = Simple(r, "Range Attack", "Throw Spikes");
         ai.Projectile = KardoSpikes(r, ai);
-        r.Anim("Flinch", 0.4f, 1);
+        r.Anim("Flinch", 0.4f, 1, Empty(0.38f, 1));
         r.Anim("Throw Spikes", 1.3f, 0, Play(0.35f, 5), Play(0.55f, 6), Next(1.28f));
         r.Anim("Melee Attack", 1.6f, 0, Dodge(0.05f, 0.45f, 1), Play(0.3f, 2), Play(0.45f, 7), Play(0.5f, 0), Play(0.7f, 9), Play(1.3f, 4), Play(1.4f, 8), Next(1.58f));
         Finish(r);
@@ -354,7 +354,7 @@ public static class EnemyPrefabs
         ai.StunState = r.Stun; ai.DeathState = r.Death; ai.DashState = dash;
         ai.TauntState = Simple(r, "Taunt", "Taunt");
         ai.GrabState = Simple(r, "Grab", "Grab");
-        r.Anim("Flinch", 0.4f, 1);
+        r.Anim("Flinch", 0.4f, 1, Empty(0.38f, 1));
         // The dash is announced as dodgeable (id +1000); the grab only lands while it is still live.
         r.Anim("Dash", 1.2f, 0, Dodge(0.05f, 0.6f, 1000), Play(0.15f, 7), Play(0.2f, 2), Play(0.25f, 3), Play(0.5f, 0), Play(0.7f, 6), Next(1.18f));
         r.Anim("Grab", 1.8f, 0, Play(0.5f, 8), Play(0.55f, 4), Play(1.7f, 5));
@@ -437,7 +437,7 @@ public static class EnemyPrefabs
         r.Anim("Double Attack", 1.8f, 0, Dodge(0.05f, 0.5f, 2), Play(0.25f, 1), Play(0.35f, 2), Play(0.6f, 0),
             Dodge(0.75f, 0.4f, 3), Play(0.85f, 1), Play(0.95f, 2), Play(1.2f, 0), Next(1.78f));
         r.Anim("Stab", 1.4f, 0, Dodge(0.05f, 0.55f, 4, true), Play(0.4f, 8), Play(0.45f, 1), Play(0.5f, 2), Play(0.65f, 0), Next(1.38f));
-        r.Anim("Energy Slash", 1.6f, 0, Play(0.1f, 4), Play(0.7f, 1), Play(0.8f, 3), Play(0.85f, 5), Next(1.58f));
+        r.Anim("Energy Slash", 1.6f, 0, Play(0.1f, 4), Play(0.7f, 1), Play(0.75f, 0), Play(0.8f, 3), Play(0.85f, 5), Next(1.58f));
         r.Anim("Charge Sword", 1.5f, 0, Play(0.2f, 4), Next(1.48f));
         // Guard up (6) and down (7); a hit taken behind the guard is answered with a stab.
         r.Anim("Block", 2.2f, 1, Play(0.1f, 6), Ev(1.1f, "CounterAttack"), Play(2.0f, 7), Empty(2.18f, 1));

@@ -74,6 +74,7 @@ public static class ItemRooms
         diary.AddToFiles = true;
         diary.FileData = A.Diary;
         diary.OnStopInspection.AddListener(() => diary.gameObject.SetActive(false));
+        PuzzleRooms.Tracked(m, diary);
 
         // The vault behind the tree-key lock (off the storage room's south wall when it is free): a shotgun, and a medkit that is not there.
         var vault = m.Room("Vault", 6f, 6f, 0);

@@ -39,6 +39,23 @@ public static class PuzzleRooms
         room.OnPuzzleSolve.AddListener(() => MasterManager.Scene.SetPuzzleProgress());
     }
 
+    /// <summary>
+    /// A puzzle piece the generator places (DemoItem) on a spawn point of its own where it stands (none of the run's
+    /// random items go there); the point's tracker counts it in its room's puzzle pieces left, which the map shows
+    /// until the piece is read.
+    /// </summary>
+    public static void Tracked(Mansion m, Component piece)
+    {
+        var sp = Kit.Add<ItemSpawnPoint>(piece.name + " Spawn Point", piece.transform.parent);
+        sp.transform.localPosition = piece.transform.localPosition;
+        sp.transform.localRotation = piece.transform.localRotation;
+        sp.CanSpawnItems = false;
+        sp.OnPuzzleSpawned = Kit.Event(Kit.Add<PuzzleComponentTracker>("Tracker", sp.transform).AddTracker);
+        var item = Kit.Add<DemoItem>(piece.name + " > " + piece.GetComponentInParent<RoomController>().name, m.Generator.transform);
+        item.Item = piece.gameObject;
+        item.Point = sp.gameObject;
+    }
+
     /// <summary>A room-local point on the line in from a door: `ahead` metres in from the door, `side` metres to its right.</summary>
     static Vector3 In(RoomController room, Side door, float ahead, float side = 0f)
     {
@@ -74,6 +91,7 @@ public static class PuzzleRooms
         m.Join(m.Hall, Side.South, cards, Side.North);
         var sheet = ItemAssets.Place(PuzzleItems.SheetMusic, cards.Root.transform, Vector3.zero).gameObject;
         var stand = PuzzlePrefabs.CardsStand(cards.Root.transform, In(cards, Side.North, 2f), In(cards, Side.North, 3.6f), Facing(cards, Side.North), PuzzleItems.CardsPhoto, sheet);
+        Tracked(m, cards.Root.transform.Find("Cards"));
         Progress(cards);
 
         // The piano (played with the sheet music): the performance moves the armor from the door to the trap room.
@@ -108,6 +126,7 @@ public static class PuzzleRooms
         var note = PuzzlePrefabs.Interactable("Safe Note", study.Root.transform, In(study, Side.West, 1.9f), Facing(study, Side.West), false);
         note.AddToFiles = true;
         note.FileData = ItemAssets.SafeNote;
+        Tracked(m, note);
         Progress(study);
 
         // The gallery: twelve numbered paintings round the room like a clock face, the clock that tells which two by the door.
@@ -120,6 +139,7 @@ public static class PuzzleRooms
         var clock = g.transform.Find("Gallery Clock");
         clock.localPosition = In(gallery, Side.North, 2f);
         clock.localEulerAngles = new Vector3(0f, Facing(gallery, Side.North), 0f);
+        Tracked(m, clock);
         PuzzlePrefabs.Statue(gallery.Root.transform, new Vector3(4f, 0f, 4f), 225f);
         Progress(gallery);
 

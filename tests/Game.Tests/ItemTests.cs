@@ -140,6 +140,7 @@ namespace Game.Tests
             Assert.Contains("RoomContents/Item(Clone)/Icon: image Lockpick Icon", s[0]);
             Assert.Contains("RoomName: text: \"Hall\"", s[1]);
             Assert.Contains("RoomContents/Item(Clone)/Icon: image Music Box Icon", s[1]);
+            Assert.Contains("RoomContents/PuzzlePiece(Clone)/Support: image MapPuzzlePiece", s[1]);
         }
 
         [Fact]
