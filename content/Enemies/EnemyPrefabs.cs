@@ -87,6 +87,7 @@ public static class EnemyPrefabs
         r.Stun.StunImpulseCurve = Pulse;
         r.Death = root.AddComponent<EnemyDeathState>();
         Kit.Set(b, "layeredEmptyState", root.AddComponent<EnemyEmptyState>());
+        b.EmptyStateAnimationLayer[1] = 1; // the upper-body layer's empty state (the end of a flinch) plays on that layer
 
         var ai = Kit.Go("AI Collision", root.transform);
         ai.layer = EnemyLayer;

@@ -91,6 +91,15 @@ namespace Game.Tests
             Assert.DoesNotContain("Stomp Icon", GameRun.LastScreen(o));
         }
 
+        [Fact]
+        public void J20_AFlinchEndsWithItsClip()
+        {
+            var o = Run(ToEastCorridor + Right + Watch(3) + "hold Aim\nwait 0.3\npress Attack\n" + string.Concat(Enumerable.Repeat("wait 0.25\nscreen\n", 8)));
+            var views = Regex.Matches(o.Substring(o.LastIndexOf("> press Attack", StringComparison.Ordinal)), @"view enemy Twins, .*").Select(m => m.Value).ToArray();
+            Assert.Contains(views, v => v.Contains("+ Flinch"));
+            Assert.DoesNotContain("+ Flinch", views.Last());
+        }
+
         [Theory]
         [InlineData("Twins", "back face forward", "front face forward")]
         [InlineData("Combuster", ": Charge", "burst open")]
