@@ -263,7 +263,7 @@ public static class PuzzlePrefabs
         c.minuteHand = Kit.Go("Minute Hand", face).transform;
         c.secondhand = Kit.Go("Second Hand", face).transform;
         c.clockSfxChime = Snd("Clock Chime"); c.clockTick = Snd("Clock Tick"); c.clockTack = Snd("Clock Tack");
-        PuzzleView.Add(go.transform, () => "a tall clock showing " + (int)PuzzleView.Dial(c.hourHand, 12f) + ":" + ((int)PuzzleView.Dial(c.minuteHand, 60f)).ToString("00"), 3f);
+        PuzzleView.Add(go.transform, () => "a tall clock showing " + (int)PuzzleView.Dial(c.hourHand, 12f) + ":" + ((int)PuzzleView.Dial(c.minuteHand, 60f)).ToString("00"), 5f);
         return c;
     }
 
@@ -285,7 +285,7 @@ public static class PuzzlePrefabs
         var a = go.AddComponent<ArmorSecretPath>();
         a.ArmorTrf = At("Armor", go.transform, Vector3.zero).transform;
         a.FinalPos = At("Armor Aside", go.transform, aside).transform;
-        PuzzleView.Add(a.ArmorTrf, () => Vector3.Distance(a.ArmorTrf.position, a.FinalPos.position) < 0.05f ? "a suit of armor, moved aside from a passage" : "a suit of armor against the wall", 3f);
+        PuzzleView.Add(a.ArmorTrf, () => Vector3.Distance(a.ArmorTrf.position, a.FinalPos.position) < 0.05f ? "a suit of armor, moved aside from a passage" : "a suit of armor against the wall", 5f);
         return a;
     }
 

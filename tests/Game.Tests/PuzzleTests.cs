@@ -316,6 +316,8 @@ namespace Game.Tests
             Assert.Contains("Do you want to play the piano?", s);
             w = g.Do("press Confirm\nwait 35\nwhere");
             Assert.Contains("open -> Trap Room", w);
+            GoTo(g, "Door East", -1f, -0.6f, 0f, -1f);
+            Assert.Contains("view Armor: a suit of armor, moved aside from a passage", g.Do("screen"));
         }
     }
 }
