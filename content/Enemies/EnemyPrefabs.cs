@@ -8,7 +8,7 @@ using UnityEngine.AI;
 
 public static class EnemyPrefabs
 {
-    const int EnemyLayer = 12, HitboxLayer = 23;
+    const int EnemyLayer = 12, HitboxLayer = 23, AICollisionLayer = 27;
 
     // One enemy under construction: its root, behaviour, animator data and the common states.
     public class Rig
@@ -65,7 +65,7 @@ public static class EnemyPrefabs
         motor.Capsule = capsule;
         motor.CapsuleRadius = 0.4f; motor.CapsuleHeight = 1.8f; motor.CapsuleYOffset = 0.9f;
         capsule.radius = 0.4f; capsule.height = 1.8f; capsule.center = new Vector3(0, 0.9f, 0);
-        motor.CollidableLayers = (1 << 0) | (1 << 8) | (1 << 9) | (1 << EnemyLayer) | (1 << 27);
+        motor.CollidableLayers = (1 << 0) | (1 << 8) | (1 << 9) | (1 << EnemyLayer) | (1 << AICollisionLayer);
         b.CharacterMotor = motor;
 
         var pf = Kit.Go("Pathfinding", root.transform);
@@ -90,7 +90,7 @@ public static class EnemyPrefabs
         b.EmptyStateAnimationLayer[1] = 1; // the upper-body layer's empty state (the end of a flinch) plays on that layer
 
         var ai = Kit.Go("AI Collision", root.transform);
-        ai.layer = EnemyLayer;
+        ai.layer = AICollisionLayer; // only the enemies' motors collide with it, so a grab that holds the player on it does not push the player
         var aic = ai.AddComponent<CapsuleCollider>();
         aic.radius = 0.35f; aic.height = 1.7f; aic.center = new Vector3(0, 0.9f, 0);
         Kit.Set(b, "aiCollision", aic);

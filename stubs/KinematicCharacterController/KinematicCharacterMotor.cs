@@ -225,7 +225,15 @@ namespace KinematicCharacterController
             return null;
         }
 
-        // Moves the character out of the colliders it already overlaps, along the ground, by their penetration.
+        // No collider that the character does not already overlap lies on the way; the way is checked at steps of the capsule's radius.
+        bool PathClear(Vector3 from, Vector3 to)
+        {
+            int steps = Mathf.CeilToInt(Vector3.Distance(from, to) / CapsuleRadius);
+            for (int i = 1; i <= steps; i++) if (FirstNewBlocker(from, Vector3.Lerp(from, to, (float)i / steps)) != null) return false;
+            return true;
+        }
+
+        // Moves the character out of the colliders it already overlaps, along the ground, by their penetration, unless a wall is on the way.
         void Decollide()
         {
             for (int it = 0; it < MaxDecollisionIterations; it++)
@@ -239,7 +247,7 @@ namespace KinematicCharacterController
                     Vector3 push = dir * (dist + CollisionOffset);
                     pos += new Vector3(push.x, 0f, push.z);
                 }
-                if (pos == TransientPosition) return;
+                if (pos == TransientPosition || !PathClear(TransientPosition, pos)) return;
                 TransientPosition = pos;
             }
         }

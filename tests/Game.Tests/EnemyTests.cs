@@ -115,6 +115,11 @@ namespace Game.Tests
             Assert.True(a >= 0 && b >= 0, kind + ": " + first + " then " + then + "\n" + o.Substring(Math.Max(0, o.Length - 3000)));
             Assert.True(Healths(o).Last() < 100, o);
             if (kind == "Combuster") Assert.Contains(60, Healths(o));
+            // The grab holds the player where it caught them, inside the nest (x 776-784, z -4-4), and bites each time.
+            if (kind == "Remover") Assert.Contains(70, Healths(o));
+            if (kind == "Remover") Assert.All(Regex.Matches(o, @"player \(([\d.]+), [\d.-]+, (-?[\d.]+)\) .* in Remover Nest"), m => Assert.True(
+                Math.Abs(double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) - 780) < 4 &&
+                Math.Abs(double.Parse(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture)) < 4, m.Value));
         }
 
         [Fact]
