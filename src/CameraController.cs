@@ -176,6 +176,7 @@ public class CameraController : MonoBehaviour{
 					CameraComponent.fieldOfView = lastFollowFOV;
 					CameraFollow(false);
 					if(prevFirstPerson){
+						prevFirstPerson = false;
 						SetFirstPerson(true);
 					}
 				}
@@ -187,7 +188,7 @@ public class CameraController : MonoBehaviour{
 						// back to it.
 						prevFirstPerson = true;
 					}
-					SetFirstPerson(false);
+					SetFirstPerson(false, true);
 					// The field of view is saved before any fixed shot changes it and restored
 					// when following resumes.
 					lastFollowFOV = CameraComponent.fieldOfView;
@@ -257,6 +258,10 @@ public class CameraController : MonoBehaviour{
 	}
 
 	void SetLowResGame(){
+		if(filesScreenshotCameraRT != null){
+			filesScreenshotCameraRT.Release();
+			Destroy(filesScreenshotCameraRT);
+		}
 		filesScreenshotCameraRT = new RenderTexture(2358, 1326, 24, RenderTextureFormat.ARGB32);
 		filesScreenshotCameraRT.filterMode = FilterMode.Point;
 		MasterManager.Scene.Player.FilesCamera.targetTexture = filesScreenshotCameraRT;

@@ -284,6 +284,7 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth, format) { }
         public RenderTexture(RenderTexture other) : this(other.width, other.height, other.depth, other.format) { }
         public bool Create() { return true; }
+        public void Release() { }
     }
 
     public class Sprite : Object
