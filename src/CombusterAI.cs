@@ -132,6 +132,7 @@ public class CombusterAI : MonoBehaviour
         Behaviour.OnEnemyReset += () => playerOnSight = false;
         Behaviour.OnEnemyReset += ResetChargingState;
         Behaviour.OnEnemyReset += () => Behaviour.IgnoreHits = false;
+        Behaviour.OnEnemyReset += () => Behaviour.IgnoreTackle = false;
         Behaviour.OnEnemyReset += () => DOTween.Kill(glowTweenID);
 
         Behaviour.OnFearEnhanced += SetFearStyle;
