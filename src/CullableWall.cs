@@ -483,11 +483,10 @@ public class CullableWall : MonoBehaviour
         meshF.mesh = mesh;
         //Colocar el Objeto en el lugar respectivo
         newObject.transform.parent = transform;
-        // Vertices are in world coordinates but the quad sits at local zero under this transform,
-        // so it lines up only when the wall's transform is at the origin with no rotation or
-        // scale.
-        newObject.transform.localPosition = Vector3.zero;
-        newObject.transform.localRotation = Quaternion.identity;
+        // Vertices are in world coordinates, so the quad keeps a world pose at zero with no
+        // rotation while parented under this transform.
+        newObject.transform.position = Vector3.zero;
+        newObject.transform.rotation = Quaternion.identity;
         
         useFOW = true;
         blackFowMesh = meshR;
