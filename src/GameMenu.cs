@@ -289,6 +289,7 @@ public class GameMenu : MonoBehaviour
 
         if (_toggle)
         {
+            requestFilesUpdate = true;
             UpdateFilesList();
             // -1 forces SelectFile to treat entry 0 as a new choice, so its first page always
             // loads.
@@ -355,6 +356,9 @@ public class GameMenu : MonoBehaviour
     /// </summary>
     public void ChangeTipPage(bool _next, bool _resetPage = false)
     {
+        if (itemIndex < 0 || itemIndex >= MasterManager.Tips.Manager.Tips.Count)
+            return;
+
         var tipsRef = MasterManager.Tips.Manager.Tips[itemIndex];
         if (_next)
         {
@@ -428,7 +432,7 @@ public class GameMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs only after InitializeFiles asked for it. Entries past the tip count are hidden, and the
+    /// Runs only when an update was requested. Entries past the tip count are hidden, and the
     /// first one reads "UI_Empty" when there are no tips at all.
     /// </summary>
     void UpdateFilesList()
@@ -2077,8 +2081,8 @@ public class GameMenu : MonoBehaviour
         if (!UsingMenu)
             return;
 
-        // Up and down wrap around the tip list. Right and left turn pages without wrapping, and
-        // Confirm turns forward with wrapping. All of these need more than one tip.
+        // Up and down wrap around the tip list and need more than one tip. Right and left turn
+        // pages without wrapping, and Confirm turns forward with wrapping; these need one tip.
         if (showingFiles && menuLayerIndex == 2)
         {
             if (MasterManager.InputManager.CursorDown)
@@ -2115,17 +2119,17 @@ public class GameMenu : MonoBehaviour
             }
             if (MasterManager.InputManager.CursorRight)
             {
-                if (MasterManager.Tips.Manager.Tips.Count > 1)
+                if (MasterManager.Tips.Manager.Tips.Count > 0)
                     ChangeTipPage(true);
             }
             if (MasterManager.InputManager.ConfirmButton)
             {
-                if (MasterManager.Tips.Manager.Tips.Count > 1)
+                if (MasterManager.Tips.Manager.Tips.Count > 0)
                     ChangeTipPage(true, true);
             }
             if (MasterManager.InputManager.CursorLeft)
             {
-                if (MasterManager.Tips.Manager.Tips.Count > 1)
+                if (MasterManager.Tips.Manager.Tips.Count > 0)
                     ChangeTipPage(false);
             }
 
