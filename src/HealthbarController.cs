@@ -251,9 +251,13 @@ public class HealthbarController : MonoBehaviour
 		{
 			MathTools.ExponentialLerp(ref lerpedFillBackValue, Value, 15f, true);
 		}
-		// Reads edgeAnimMat, which is only created in Awake when the starting speed is non-zero.
+		// Reads edgeAnimMat, creating it here when Awake did not because the starting speed was zero.
 		if (prevEdgeMovementSpeed != edgeMovementSpeed)
 		{
+			if (edgeAnimMat == null)
+			{
+				edgeAnimMat = new Material(edgeMat);
+			}
 			edgeAnimMat.SetFloat("_speedX", edgeMovementSpeed.x);
 			edgeAnimMat.SetFloat("_speedY", edgeMovementSpeed.y);
 			prevEdgeMovementSpeed = edgeMovementSpeed;
