@@ -839,7 +839,7 @@ public class InputManager : MonoBehaviour
 
         if (UsingJoystick)
         {
-            supportsVibration = _player.controllers.Joysticks[_controller.id].supportsVibration;
+            supportsVibration = ((Joystick)_controller).supportsVibration;
         }
         else
         {
@@ -879,7 +879,7 @@ public class InputManager : MonoBehaviour
                 // cannot hover or click UI.
                 EventSystem.enabled = false;
             }
-            if (desiredCursorState && !UsingJoystick && !Cursor.visible)
+            if (desiredCursorState && !UsingJoystick && !Cursor.visible && !LockCursor)
             {
                 Cursor.visible = true;
                 Cursor.lockState = CursorLockMode.None;
