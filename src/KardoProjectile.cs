@@ -60,9 +60,8 @@ public class KardoProjectile : MonoBehaviour
 
         activated = true;
 
-        // The speed is multiplied on every throw, so the animation keeps getting faster with each
-        // activation.
-        Anim[animName].speed *= 1.1f;
+        // The speed is set on every throw, so the animation plays at the same rate each activation.
+        Anim[animName].speed = 1.1f;
         Anim.Play();
 
         Lgt.enabled = MasterManager.Scene.LightsOff;
