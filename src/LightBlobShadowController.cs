@@ -31,9 +31,9 @@ public class LightBlobShadowController : MonoBehaviour
     {
         if (!isProjector)
         {
-            // Writes the backing field directly, so the shadow renderer itself is not toggled
+            // Goes through the property, so the shadow renderer itself is toggled
             // here.
-            shadowEnabled = light.enabled && light.shadows == LightShadows.None;
+            ShadowEnabled = light.enabled && light.shadows == LightShadows.None;
             return;
         }
 
