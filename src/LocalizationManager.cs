@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 /// <summary>
@@ -173,14 +174,16 @@ public class LocalizationManager : MonoBehaviour
                     // Each word is looked up with angle brackets and quotes stripped, so a word
                     // inside <...> that is itself a key gets replaced by its translation.
                     string newWord = array[i].Replace("<", "").Replace(">", "").Replace("\"", "");
+                    string token = array[i];
+                    bool marked = token.Contains("<") || token.Contains(">") || newWord.StartsWith("$");
 
-                    if (newWord.Trim() != "")
+                    if (newWord.Trim() != "" && marked)
                     {
                         if (LocalizationStrings.ContainsKey(newWord.ToLower()))
-                            str = str.Replace(newWord, LocalizationStrings[newWord.ToLower()]);
+                            str = ReplaceToken(str, token, token.Replace(newWord, LocalizationStrings[newWord.ToLower()]));
 
                         if (NonLocalizedStrings.ContainsKey(newWord.ToLower()))
-                            str = str.Replace(newWord, NonLocalizedStrings[newWord.ToLower()]);
+                            str = ReplaceToken(str, token, token.Replace(newWord, NonLocalizedStrings[newWord.ToLower()]));
                     }
                 }
                 char prevSymbol = '<';
@@ -207,6 +210,11 @@ public class LocalizationManager : MonoBehaviour
 
         // Unknown keys show up visibly rather than as blank text.
         return "ERROR: " + _key;
+    }
+
+    static string ReplaceToken(string _text, string _token, string _value)
+    {
+        return Regex.Replace(_text, @"(?<![\w$])" + Regex.Escape(_token) + @"(?!\w)", m => _value);
     }
 
 }

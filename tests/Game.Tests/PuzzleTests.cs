@@ -310,7 +310,7 @@ namespace Game.Tests
             g.Do(Take);
             var w = Through(g, "Door South", 0f, 1f);
             Assert.Contains("locked by a puzzle -> Trap Room", w);
-            g.Do("press Interact\nwait 1.5\n" + Close);
+            Assert.Contains("The music stand is empty.", g.Do("press Interact\nwait 1.5\nscreen\n" + Close));
             Use(g, "Sheet music", false);
             var s = g.Do(Close + "press Interact\nwait 1.5\nscreen");
             Assert.Contains("Do you want to play the piano?", s);
