@@ -88,6 +88,7 @@ public class LocalizedText : MonoBehaviour
             MasterManager.LocalizationManager.OnLanguageChange += RefreshText;
             actionAdded = true;
         }
+        RefreshText();
     }
 
     void OnDestroy()
