@@ -133,7 +133,7 @@ namespace MireZo
 						// snaps onto the surface the move reached.
 						Gravity ();
 			  
-						transform.position += GetDirectionTangentToSurface (velocity, surfaceNormal) * Time.deltaTime;
+						transform.position += (GetDirectionTangentToSurface (velocity, surfaceNormal) * new Vector3 (velocity.x, 0f, velocity.z).magnitude + Vector3.up * velocity.y) * Time.deltaTime;
 
 						GroundChecking ();
 				}
