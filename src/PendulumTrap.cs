@@ -68,6 +68,7 @@ public class PendulumTrap : TrapEntity
 		if (Disabled) return;
 		if (Active)
 		{
+			DOTween.Kill(this, false);
 			Active = false;
 			ActivateTrap();
 		}
