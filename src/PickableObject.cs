@@ -526,6 +526,13 @@ public class PickableObject : ObjectInstance, IInteractable
 
     void OnDestroy()
     {
+        if (!quit && roomEventAdded)
+        {
+            MasterManager.Scene.OnRoomChange -= CheckRoom;
+
+            roomEventAdded = false;
+        }
+
         // During application quit the controllers may already be gone, so the cull lists are not
         // touched.
         if (!quit && UsingParentController)
