@@ -728,8 +728,8 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
 
         MasterManager.SaveGameManager.CurrentData.GameStats.Tries++;
         float _time = MasterManager.GameTimer.GetTime();
-        // An unset best time of 0 or less is always replaced.
-        if (_time < MasterManager.SaveGameManager.CurrentData.GameStats.BestTime || MasterManager.SaveGameManager.CurrentData.GameStats.BestTime <= 0f) { MasterManager.SaveGameManager.CurrentData.GameStats.BestTime = _time; }
+        // Best time counts only completed runs; on those, an unset best time of 0 or less is always replaced.
+        if (GOSProgressPercentage >= 100.0f && (_time < MasterManager.SaveGameManager.CurrentData.GameStats.BestTime || MasterManager.SaveGameManager.CurrentData.GameStats.BestTime <= 0f)) { MasterManager.SaveGameManager.CurrentData.GameStats.BestTime = _time; }
         // Runs completed rises only at 100% progress.
         if (GOSProgressPercentage >= 100.0f) { MasterManager.SaveGameManager.CurrentData.GameStats.RunsCompleted++; }
 

@@ -147,6 +147,7 @@ namespace Game.Tests
             var game = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "SaveFile.es3")));
             Assert.Equal(120, (int)game["RMSP_Game"]["value"]["Coins"]);
             Assert.Equal(1, (int)game["RMSP_Stats"]["value"]["Tries"]);
+            Assert.Equal(0, (double)game["RMSP_Stats"]["value"]["BestTime"]);
         }
 
         [Fact]

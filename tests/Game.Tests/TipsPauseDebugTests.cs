@@ -104,6 +104,7 @@ namespace Game.Tests
             Assert.Contains("GOS Exit/Text: text: \"Exit to menu\"", s[5]);
             var stats = Save(dir)["RMSP_Stats"]["value"];
             Assert.Equal(1, (int)stats["RunsCompleted"]);
+            Assert.True((double)stats["BestTime"] > 0);
             Assert.Equal(2600, (int)Save(dir)["RMSP_Game"]["value"]["Coins"]);
         }
 
