@@ -37,6 +37,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         // the same screen space.
         CoinsCG.DOKill();
         CoinsAlpha = 0;
+        CoinsCG.alpha = CoinsAlpha;
         brokenWeaponAlpha = 1f;
         BrokenWeaponImg.sprite = currentWpn.ItemData.ItemIcon;
         BrokenWeaponCG.alpha = brokenWeaponAlpha;
@@ -56,6 +57,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         BrokenWeaponCG.DOKill();
         CoinsCG.DOKill();
         brokenWeaponAlpha = 0;
+        BrokenWeaponCG.alpha = brokenWeaponAlpha;
         // Starts at 0.99 rather than 1 so the 0.2 s tween to 1 has a change to play, and it calls
         // CoinsTip when done. The second tween waits 2 s before fading out.
         CoinsAlpha = 0.99f;
