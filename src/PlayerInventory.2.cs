@@ -275,6 +275,9 @@ public partial class PlayerInventory : MonoBehaviour
         FilesPreviewPhotoMaskImgBig.enabled = FilesPreviewPhotoMask.enabled;
 
 
+        bool stopInventory = StopInventory;
+        StopInventory = false;
+
         if (CurrentPreviewFile.Pages[currentFilePageIndex].UsePrefab)
         {
             ShowCurrentFilePrefab(currentFilePageIndex);
@@ -283,6 +286,7 @@ public partial class PlayerInventory : MonoBehaviour
         else
             HideLastFilePrefab();
 
+        StopInventory = stopInventory;
     }
 
     /// <summary>
