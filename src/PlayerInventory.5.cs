@@ -303,7 +303,7 @@ public partial class PlayerInventory : MonoBehaviour
 			this.ShowNotification(this.NotificationIcons[2], MasterManager.LocalizationManager.GetString("UI_InventoryExpanded", false, false));
 		}
 		// Coins are credited after the prompt closes, using the pickable's quantity.
-		if (isCoin)
+		if (isCoin && _yes)
 		{
 			MasterManager.Scene.Player.AddCoins(this.pickableObject.Quantity);
 		}
