@@ -660,7 +660,7 @@ public partial class PlayerInventory : MonoBehaviour {
 	public void ToogleSubMenu(PointerEventData _data, int _index) {
 		if (StopInventory)
 			return;
-		if (examining || movingItem)
+		if (examining)
 			return;
 
 		// Only left clicks act; in combine or move mode a click picks the target slot instead of
