@@ -154,6 +154,10 @@ public partial class PlayerInventory : MonoBehaviour
         {
             Debug.Log("ESTO NO DEBERIA PASAR, NO PUEDES TENER EL INVENTARIO FULL Y COMBINAR UN OBJETO");
             Debug.Break();
+            if (movingItemIsConsumable)
+                movingInstanceConsumable.Quantity++;
+            if (combinedItemIsConsumable)
+                selectedInstanceConsumable.Quantity++;
             return;
         }
 
@@ -219,7 +223,7 @@ public partial class PlayerInventory : MonoBehaviour
 
 
         //Añadir el contendido de un contenedor si un container esta involucrado.
-        if (resultInstance.ItemData.InspectModel.IsAContainer)
+        if (resultInstance != null && resultInstance.ItemData.InspectModel.IsAContainer)
         {
             // The moving item's contents take priority over the selected item's when both hold
             // something.
