@@ -95,15 +95,15 @@ public class PuzzleCardsRandomizer : MonoBehaviour
     /// </summary>
     Material[] GetCardTexture(int _glyphIndex, int _order)
     {
-        if (_glyphIndex == 0)
-            return new Material[] { cardBack, windCards[_order] };
-        else if (_glyphIndex == 1)
-            return new Material[] { cardBack, leafCards[_order] };
-        else if (_glyphIndex == 2)
-            return new Material[] { cardBack, waterCards[_order] };
-        else if (_glyphIndex == 3)
-            return new Material[] { cardBack, fireCards[_order] };
+        if (_order == 0)
+            return new Material[] { cardBack, windCards[_glyphIndex] };
+        else if (_order == 1)
+            return new Material[] { cardBack, leafCards[_glyphIndex] };
+        else if (_order == 2)
+            return new Material[] { cardBack, waterCards[_glyphIndex] };
+        else if (_order == 3)
+            return new Material[] { cardBack, fireCards[_glyphIndex] };
 
-        return new Material[] { cardBack, windCards[_order] };
+        return new Material[] { cardBack, windCards[_glyphIndex] };
     }
 }

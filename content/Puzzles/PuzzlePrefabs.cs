@@ -100,8 +100,8 @@ public static class PuzzlePrefabs
         cards.FileData = cardsFile;
         var rnd = cards.gameObject.AddComponent<PuzzleCardsRandomizer>();
         rnd.cardBack = Mat("Card Back");
-        Material[] Set(string symbol) => Enumerable.Range(1, 4).Select(k => Mat("Card " + k + ": " + symbol)).ToArray();
-        rnd.windCards = Set("Wind"); rnd.leafCards = Set("Leaf"); rnd.waterCards = Set("Water"); rnd.fireCards = Set("Fire");
+        Material[] Set(int card) => PuzzleView.Symbols.Select(symbol => Mat("Card " + card + ": " + symbol)).ToArray();
+        rnd.windCards = Set(1); rnd.leafCards = Set(2); rnd.waterCards = Set(3); rnd.fireCards = Set(4);
         rnd.Cards = Enumerable.Range(0, 4).Select(i => Rend("Card Slot " + (i + 1), cards.transform, new Vector3(-0.3f + 0.2f * i, 0.8f, 0f), rnd.cardBack)).ToArray();
         Kit.Normalize(rnd);
         cards.OnInteract.AddListener(rnd.SetInspect);
