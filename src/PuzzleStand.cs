@@ -259,7 +259,7 @@ public class PuzzleStand : MonoBehaviour, IInspectable, IInteractable, IPuzzle
 
     void CheckResult()
     {
-        if (!wheelSet[3]) return;
+        if (!wheelSet[3] || solved) return;
 
         bool hasCards = MasterManager.Scene.Player.Files.Contains(cardsFile);
         
