@@ -211,6 +211,7 @@ public class RemoverAI : MonoBehaviour {
     void OnDeath () {
         if (grabbingPlayer) {
             ExitGrab();
+            DG.Tweening.DOTween.Kill(thisTransform, false);
             // Dying mid-grab releases the player from the grab animation.
             MasterManager.Scene.Player.PlayScriptedAnimation("Empty", 0, 0.2f);
         }
