@@ -120,15 +120,16 @@ public class RewardMissingOne : MonoBehaviour
             //Get random healing item
             List<ItemObject> possibleItems = new List<ItemObject>();
             if (!MasterManager.Scene.PillsByMissingOne) possibleItems.Add(Pills);
-            // Adds every medkit currently in the inventory to the run counter on each call, so the
-            // count can grow past the number actually held.
+            // Counts the medkits currently in the inventory; they are added to the run counter
+            // only for this check.
+            int heldMedkits = 0;
             for (int i = 0; i < MasterManager.Scene.Player.Inventory.Count; i++)
             {
-                if (MasterManager.Scene.Player.Inventory[i].ItemData == Medkit) MasterManager.Scene.PlayerMedkitsGrabbed++;
+                if (MasterManager.Scene.Player.Inventory[i].ItemData == Medkit) heldMedkits++;
             }
-            // If pills were already given and no medkit is allowed, the list is empty and
-            // Random.Range(0, 0) returns 0, so indexing throws.
-            if (!MasterManager.Scene.MedkitByMissingOne && MasterManager.Scene.PlayerMedkitsGrabbed < 2) possibleItems.Add(Medkit);
+            // If pills were already given and no medkit is allowed, a bandage is given instead.
+            if (!MasterManager.Scene.MedkitByMissingOne && MasterManager.Scene.PlayerMedkitsGrabbed + heldMedkits < 2) possibleItems.Add(Medkit);
+            if (possibleItems.Count == 0) possibleItems.Add(Bandage);
             int id = UnityEngine.Random.Range(0, possibleItems.Count);
             itemData = possibleItems[id];
             quantity = 1;
@@ -138,7 +139,7 @@ public class RewardMissingOne : MonoBehaviour
     }
     /// <summary>
     /// Picks suffix 1 to 3 for the given key, skipping keys already used this run. If all three are
-    /// used the loop never ends. The chosen key replaces the field, so it must run once per
+    /// used, any of them may be reused. The chosen key replaces the field, so it must run once per
     /// instance.
     /// </summary>
     private void GetRandomDialog(int _dialogID)
@@ -148,12 +149,13 @@ public class RewardMissingOne : MonoBehaviour
             //Rescued
             string dialogKey = DialogRescuedKey;
             int randomDialog = -1;
+            bool allUsed = AllDialogsUsed(DialogRescuedKey);
             do
             {
                 randomDialog = UnityEngine.Random.Range(0, 3);
                 dialogKey = DialogRescuedKey + (randomDialog + 1).ToString();
             }
-            while ((randomDialog < 3 && MasterManager.Scene.MissingOnesDialogsUsed.Contains(dialogKey)) || randomDialog == -1);
+            while ((randomDialog < 3 && !allUsed && MasterManager.Scene.MissingOnesDialogsUsed.Contains(dialogKey)) || randomDialog == -1);
 
             MasterManager.Scene.MissingOnesDialogsUsed.Add(dialogKey);
             DialogRescuedKey = dialogKey;
@@ -163,12 +165,13 @@ public class RewardMissingOne : MonoBehaviour
             //Before giving Item
             string dialogKey = DialogBeforeGivingItemKey;
             int randomDialog = -1;
+            bool allUsed = AllDialogsUsed(DialogBeforeGivingItemKey);
             do
             {
                 randomDialog = UnityEngine.Random.Range(0, 3);
                 dialogKey = DialogBeforeGivingItemKey + (randomDialog + 1).ToString();
             }
-            while ((randomDialog < 3 && MasterManager.Scene.MissingOnesDialogsUsed.Contains(dialogKey)) || randomDialog == -1);
+            while ((randomDialog < 3 && !allUsed && MasterManager.Scene.MissingOnesDialogsUsed.Contains(dialogKey)) || randomDialog == -1);
 
             MasterManager.Scene.MissingOnesDialogsUsed.Add(dialogKey);
             DialogBeforeGivingItemKey = dialogKey;
@@ -178,16 +181,25 @@ public class RewardMissingOne : MonoBehaviour
             //After giving Item
             string dialogKey = DialogAfterGivingItemKey;
             int randomDialog = -1;
+            bool allUsed = AllDialogsUsed(DialogAfterGivingItemKey);
             do
             {
                 randomDialog = UnityEngine.Random.Range(0, 3);
                 dialogKey = DialogAfterGivingItemKey + (randomDialog + 1).ToString();
             }
-            while ((randomDialog < 3 && MasterManager.Scene.MissingOnesDialogsUsed.Contains(dialogKey)) || randomDialog == -1);
+            while ((randomDialog < 3 && !allUsed && MasterManager.Scene.MissingOnesDialogsUsed.Contains(dialogKey)) || randomDialog == -1);
 
             MasterManager.Scene.MissingOnesDialogsUsed.Add(dialogKey);
             DialogAfterGivingItemKey = dialogKey;
         }
+    }
+    private bool AllDialogsUsed(string _baseKey)
+    {
+        for (int i = 1; i <= 3; i++)
+        {
+            if (!MasterManager.Scene.MissingOnesDialogsUsed.Contains(_baseKey + i.ToString())) return false;
+        }
+        return true;
     }
     private void OnSpawn()
     {
@@ -203,6 +215,7 @@ public class RewardMissingOne : MonoBehaviour
             Behaviour.InstanceData.rewardQuantity = quantity;
             Behaviour.InstanceData.rewardSelected = true;
         }
+        quantity = Behaviour.InstanceData.rewardQuantity;
         // Spawned 10 units below the survivor so it stays out of sight until handed over.
         Item = GameObject.Instantiate(Behaviour.InstanceData.rewardData.Prefab, transform.position + (Vector3.up * -10), transform.rotation).GetComponent<PickableObject>();
         Item.Room = Behaviour.Room;
