@@ -431,10 +431,12 @@ public class RoomController : MonoBehaviour {
 					continue;
 				}
 
-				// This can return null when no wall matches the direction. The Add on the next
-				// line then needs a match.
+				// This can return null when no wall matches the direction. The entity is then
+				// left out of every wall's list.
 				ent.cullableWall = GetNearestCullableWallForPoint(ent.transform, ent.LocalOffset, ent.GlobalOffset, ent.OverrideForward, ent.Forward);
-				ent.cullableWall.CullableEntities.Add(ent);
+				if (ent.cullableWall != null) {
+					ent.cullableWall.CullableEntities.Add(ent);
+				}
 			}
 		}
 	}
