@@ -428,7 +428,7 @@ public class ScareEventSystem : MonoBehaviour
 
         // Yoyo loops sweep back and forth; with 2 loops the arrow returns to -37 as the timer hits
         // 0.
-        ArrowRect.DOLocalRotate(Vector3.forward * -323, arrowRotationDuration).SetId(ArrowRect).SetEase(Ease.Linear).SetUpdate(true)
+        DOTween.To(() => -37f, x => ArrowRect.localEulerAngles = Vector3.forward * x, -323f, arrowRotationDuration).SetId(ArrowRect).SetEase(Ease.Linear).SetUpdate(true)
             .SetLoops(_loops, LoopType.Yoyo);
     }
 
