@@ -838,10 +838,13 @@ public class SceneController : MonoBehaviour
         }
 
 
-        // Passes repeat until every item has been placed. Each pass places at most one item per
-        // room, and the coroutine waits a frame between passes.
+        // Passes repeat until every item has been placed, or until a pass that skips no corridor
+        // places nothing. Each pass places at most one item per room, and the coroutine waits a
+        // frame between passes.
+        var lastPassSpawned = true;
         while (MasterManager.Scene.SpawnableItems.Count > 0)
         {
+            var passSpawned = false;
             _shuffledRooms.Shuffle();
             // Loop rooms
             for (var k = 0; k < _shuffledRooms.Count; k++)
@@ -850,7 +853,7 @@ public class SceneController : MonoBehaviour
 
                 if (!room.SpawnItems || !room.Spawned) continue;
                 // Corridors are skipped in 25% of passes, which thins out their loot.
-                if (room.Data.IsCorridor() && MathTools.RandomChance(0.25f)) continue;
+                if (lastPassSpawned && room.Data.IsCorridor() && MathTools.RandomChance(0.25f)) continue;
 
                 room.ItemSpawnPoints.Shuffle();
 
@@ -939,16 +942,21 @@ public class SceneController : MonoBehaviour
                     }
 
                     if (itemSpawned)
+                    {
+                        passSpawned = true;
                         break;
+                    }
                 }
             }
 
             Debug.Log("Finish STATE");
+            if (!passSpawned && !lastPassSpawned) break;
+            lastPassSpawned = passSpawned;
             yield return null; // Wait next frame to opt against a freeze.
         }
 
         Debug.Log("Finish Item Spawn");
-        // The intro starts only after every item has been placed.
+        // The intro starts only after item placement has ended.
         MasterManager.Scene.Player.RunIntro();
     }
 
