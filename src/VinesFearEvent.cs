@@ -18,6 +18,9 @@ public class VinesFearEvent : MonoBehaviour
 
     public void SpawnVines(Transform _point, bool _double)
     {
+        if (active == false && isDouble != _double && DOTween.Kill(isDouble ? DoubleVines : SingleVines) > 0)
+            (isDouble ? DoubleVines : SingleVines).gameObject.SetActive(false);
+
         active = true;
 
         if (Main)
