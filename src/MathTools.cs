@@ -9,12 +9,12 @@ public static class MathTools
 	/// </summary>
 	public static Vector3 ClampMagnitude(Vector3 v, float min, float max)
 	{
-		double num = (double)v.sqrMagnitude;
-		if (num > (double)max * (double)max)
+		double sqrMagnitude = v.sqrMagnitude;
+		if (sqrMagnitude > (double)max * (double)max)
 		{
 			return v.normalized * max;
 		}
-		if (num < (double)min * (double)min)
+		if (sqrMagnitude < (double)min * (double)min)
 		{
 			return v.normalized * min;
 		}
@@ -38,8 +38,8 @@ public static class MathTools
 	/// </summary>
 	public static bool RandomChance(float _chance)
 	{
-		float num = (float)UnityEngine.Random.Range(0, 101) / 100f;
-		return _chance > 0f && num <= Mathf.Clamp01(_chance);
+		float roll = UnityEngine.Random.Range(0, 101) / 100f;
+		return _chance > 0f && roll <= Mathf.Clamp01(_chance);
 	}
 
 	/// <summary>
@@ -128,8 +128,8 @@ public static class MathTools
 	/// </summary>
 	public static bool InfiniteCameraCanSeePoint(Camera camera, Vector3 point, float radius = 0f)
 	{
-		Vector3 vector = camera.WorldToViewportPoint(point);
-		return vector.x + radius > 0f && vector.x - radius < 1f && vector.y + radius > 0f && vector.y - radius < 1f;
+		Vector3 viewportPoint = camera.WorldToViewportPoint(point);
+		return viewportPoint.x + radius > 0f && viewportPoint.x - radius < 1f && viewportPoint.y + radius > 0f && viewportPoint.y - radius < 1f;
 	}
 
 	/// <summary>
@@ -195,53 +195,47 @@ public static class MathTools
 	public static void ExponentialLerp(ref float _float, float _to, float _speed, bool _isIndependentUpdate = false)
 	{
 		float t = 1f - Mathf.Pow(1f - _speed * _speed / (_speed * 60f), (_isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime) * 60f);
-		float num = Mathf.Lerp(_float, _to, t);
-		_float = (!float.IsNaN(num) ? num : _float);
+		float lerped = Mathf.Lerp(_float, _to, t);
+		_float = (!float.IsNaN(lerped) ? lerped : _float);
 	}
 
 	public static void ExponentialLerp(ref Vector3 _vector3, Vector3 _to, float _speed, bool _isIndependentUpdate = false)
 	{
 		float t = 1f - Mathf.Pow(1f - _speed * _speed / (_speed * 60f), (_isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime) * 60f);
-		Vector3 vector = Vector3.Lerp(_vector3, _to, t);
-		_vector3 = vector;
+		_vector3 = Vector3.Lerp(_vector3, _to, t);
 	}
 
-	public static void ExponentialLerp(ref Vector2 _vector3, Vector2 _to, float _speed, bool _isIndependentUpdate = false)
+	public static void ExponentialLerp(ref Vector2 _vector2, Vector2 _to, float _speed, bool _isIndependentUpdate = false)
 	{
 		float t = 1f - Mathf.Pow(1f - _speed * _speed / (_speed * 60f), (_isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime) * 60f);
-		Vector2 vector = Vector2.Lerp(_vector3, _to, t);
-		_vector3 = vector;
+		_vector2 = Vector2.Lerp(_vector2, _to, t);
 	}
 
 	public static void ExponentialLerp(ref Quaternion _quaternion, Quaternion _to, float _speed, bool _isIndependentUpdate = false)
 	{
 		float t = 1f - Mathf.Pow(1f - _speed * _speed / (_speed * 60f), (_isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime) * 60f);
-		Quaternion quaternion = Quaternion.Lerp(_quaternion, _to, t);
-		_quaternion = quaternion;
+		_quaternion = Quaternion.Lerp(_quaternion, _to, t);
 	}
 
 	public static void ExponentialSlerp(ref Vector3 _vector3, Vector3 _to, float _speed, bool _isIndependentUpdate = false)
 	{
 		float t = 1f - Mathf.Pow(1f - _speed * _speed / (_speed * 60f), (_isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime) * 60f);
-		Vector3 vector = Vector3.Slerp(_vector3, _to, t);
-		_vector3 = vector;
+		_vector3 = Vector3.Slerp(_vector3, _to, t);
 	}
 
 	/// <summary>
 	/// Goes through Vector3.Slerp with z at 0, and the z of the result is dropped.
 	/// </summary>
-	public static void ExponentialSlerp(ref Vector2 _vector3, Vector2 _to, float _speed, bool _isIndependentUpdate = false)
+	public static void ExponentialSlerp(ref Vector2 _vector2, Vector2 _to, float _speed, bool _isIndependentUpdate = false)
 	{
 		float t = 1f - Mathf.Pow(1f - _speed * _speed / (_speed * 60f), (_isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime) * 60f);
-		Vector2 vector = Vector3.Slerp(_vector3, _to, t);
-		_vector3 = vector;
+		_vector2 = Vector3.Slerp(_vector2, _to, t);
 	}
 
 	public static void ExponentialSlerp(ref Quaternion _quaternion, Quaternion _to, float _speed, bool _isIndependentUpdate = false)
 	{
 		float t = 1f - Mathf.Pow(1f - _speed * _speed / (_speed * 60f), (_isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime) * 60f);
-		Quaternion quaternion = Quaternion.Slerp(_quaternion, _to, t);
-		_quaternion = quaternion;
+		_quaternion = Quaternion.Slerp(_quaternion, _to, t);
 	}
 
 	public static Color ExponentialLerp(Color _color, Color _to, float _speed, bool _isIndependentUpdate = false)
@@ -253,12 +247,12 @@ public static class MathTools
 	public static float ExponentialLerp(float _float, float _to, float _speed, bool _isIndependentUpdate = false)
 	{
 		float t = 1f - Mathf.Pow(1f - _speed * _speed / (_speed * 60f), (_isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime) * 60f);
-		float num = Mathf.Lerp(_float, _to, t);
-		if (float.IsNaN(num))
+		float lerped = Mathf.Lerp(_float, _to, t);
+		if (float.IsNaN(lerped))
 		{
 			return _float;
 		}
-		return num;
+		return lerped;
 	}
 
 	/// <summary>
@@ -267,12 +261,12 @@ public static class MathTools
 	public static float ExponentialLerpAngle(float _float, float _to, float _speed, bool _isIndependentUpdate = false)
 	{
 		float t = 1f - Mathf.Pow(1f - _speed * _speed / (_speed * 60f), (_isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime) * 60f);
-		float num = Mathf.LerpAngle(_float, _to, t);
-		if (float.IsNaN(num))
+		float lerped = Mathf.LerpAngle(_float, _to, t);
+		if (float.IsNaN(lerped))
 		{
 			return _float;
 		}
-		return num;
+		return lerped;
 	}
 
 	public static Vector3 ExponentialLerp(Vector3 _vector3, Vector3 _to, float _speed, bool _isIndependentUpdate = false)
@@ -281,10 +275,10 @@ public static class MathTools
 		return Vector3.Lerp(_vector3, _to, t);
 	}
 
-	public static Vector2 ExponentialLerp(Vector2 _vector3, Vector2 _to, float _speed, bool _isIndependentUpdate = false)
+	public static Vector2 ExponentialLerp(Vector2 _vector2, Vector2 _to, float _speed, bool _isIndependentUpdate = false)
 	{
 		float t = 1f - Mathf.Pow(1f - _speed * _speed / (_speed * 60f), (_isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime) * 60f);
-		return Vector2.Lerp(_vector3, _to, t);
+		return Vector2.Lerp(_vector2, _to, t);
 	}
 
 	public static Quaternion ExponentialLerp(Quaternion _quaternion, Quaternion _to, float _speed, bool _isIndependentUpdate = false)
@@ -299,10 +293,10 @@ public static class MathTools
 		return Vector3.Slerp(_vector3, _to, t);
 	}
 
-	public static Vector2 ExponentialSlerp(Vector2 _vector3, Vector2 _to, float _speed, bool _isIndependentUpdate = false)
+	public static Vector2 ExponentialSlerp(Vector2 _vector2, Vector2 _to, float _speed, bool _isIndependentUpdate = false)
 	{
 		float t = 1f - Mathf.Pow(1f - _speed * _speed / (_speed * 60f), (_isIndependentUpdate ? Time.unscaledDeltaTime : Time.deltaTime) * 60f);
-		return Vector3.Slerp(_vector3, _to, t);
+		return Vector3.Slerp(_vector2, _to, t);
 	}
 
 	public static Quaternion ExponentialSlerp(Quaternion _quaternion, Quaternion _to, float _speed, bool _isIndependentUpdate = false)
