@@ -303,14 +303,14 @@ public class CharacterSelectMenu : MonoBehaviour
     /// </summary>
     private void RotatingPlayer()
     {
-        float num = 200f;
+        float rotationSpeed = 200f;
         if (MasterManager.InputManager.CameraRotateRightButton)
         {
-            CharacterTrf.rotation *= Quaternion.Euler(-Vector3.up * num * Time.unscaledDeltaTime);
+            CharacterTrf.rotation *= Quaternion.Euler(-Vector3.up * rotationSpeed * Time.unscaledDeltaTime);
         }
         if (MasterManager.InputManager.CameraRotateLeftButton)
         {
-            CharacterTrf.rotation *= Quaternion.Euler(Vector3.up * num * Time.unscaledDeltaTime);
+            CharacterTrf.rotation *= Quaternion.Euler(Vector3.up * rotationSpeed * Time.unscaledDeltaTime);
         }
         if (Input.GetMouseButton(0))
         {
@@ -320,7 +320,7 @@ public class CharacterSelectMenu : MonoBehaviour
         {
             MathTools.ExponentialLerp(ref smoothModelMouseAxis, Vector2.zero, 10f, true);
         }
-        CharacterTrf.rotation *= Quaternion.Euler(new Vector3(0f, smoothModelMouseAxis.x, 0f) * num * 8f * Time.unscaledDeltaTime);
+        CharacterTrf.rotation *= Quaternion.Euler(new Vector3(0f, smoothModelMouseAxis.x, 0f) * rotationSpeed * 8f * Time.unscaledDeltaTime);
     }
 
     public void PlayTabSelectorSnd(int _index)
@@ -367,24 +367,24 @@ public class CharacterSelectMenu : MonoBehaviour
                 {
                     // Equip navigation cycles through 0 to 3: the three perk slots followed by the
                     // Ready entry.
-                    int num = Equip.index;
-                    num++;
-                    if (num > 3)
+                    int nextIndex = Equip.index;
+                    nextIndex++;
+                    if (nextIndex > 3)
                     {
-                        num = 0;
+                        nextIndex = 0;
                     }
-                    SelectEquipItem(num);
+                    SelectEquipItem(nextIndex);
                     return;
                 }
                 if (MasterManager.InputManager.CursorUp)
                 {
-                    int num2 = Equip.index;
-                    num2--;
-                    if (num2 < 0)
+                    int previousIndex = Equip.index;
+                    previousIndex--;
+                    if (previousIndex < 0)
                     {
-                        num2 = 3;
+                        previousIndex = 3;
                     }
-                    SelectEquipItem(num2);
+                    SelectEquipItem(previousIndex);
                     return;
                 }
                 if (MasterManager.InputManager.ConfirmButton)
@@ -396,10 +396,10 @@ public class CharacterSelectMenu : MonoBehaviour
                 // perk that resolves in the database.
                 if (Equip.index < 3 && MasterManager.InputManager.UnequipPerkButton)
                 {
-                    bool num3 = MasterManager.Database.GetPerkObjectFromID(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerk1) != null;
-                    bool flag = MasterManager.Database.GetPerkObjectFromID(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerk2) != null;
-                    bool flag2 = MasterManager.Database.GetPerkObjectFromID(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerk3) != null;
-                    if ((Equip.index == 0 && num3) || (Equip.index == 1 && flag) || (Equip.index == 2 && flag2))
+                    bool perk1Equipped = MasterManager.Database.GetPerkObjectFromID(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerk1) != null;
+                    bool perk2Equipped = MasterManager.Database.GetPerkObjectFromID(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerk2) != null;
+                    bool perk3Equipped = MasterManager.Database.GetPerkObjectFromID(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerk3) != null;
+                    if ((Equip.index == 0 && perk1Equipped) || (Equip.index == 1 && perk2Equipped) || (Equip.index == 2 && perk3Equipped))
                     {
                         MasterManager.Perks.EquipPerk(null, Equip.index + 1);
                         UpdateEquipPerkPreviews();
@@ -447,46 +447,46 @@ public class CharacterSelectMenu : MonoBehaviour
                 // by 2, and the index is clamped, not wrapped, to the visible items.
                 if (MasterManager.InputManager.CursorRight)
                 {
-                    int num4 = Shop.index;
-                    num4++;
-                    if (num4 >= Shop.currentAvailableItems.Count)
+                    int nextIndex = Shop.index;
+                    nextIndex++;
+                    if (nextIndex >= Shop.currentAvailableItems.Count)
                     {
-                        num4 = Shop.currentAvailableItems.Count - 1;
+                        nextIndex = Shop.currentAvailableItems.Count - 1;
                     }
-                    SelectShopItem(num4);
+                    SelectShopItem(nextIndex);
                     return;
                 }
                 if (MasterManager.InputManager.CursorLeft)
                 {
-                    int num5 = Shop.index;
-                    num5--;
-                    if (num5 < 0)
+                    int previousIndex = Shop.index;
+                    previousIndex--;
+                    if (previousIndex < 0)
                     {
-                        num5 = 0;
+                        previousIndex = 0;
                     }
-                    SelectShopItem(num5);
+                    SelectShopItem(previousIndex);
                     return;
                 }
                 if (MasterManager.InputManager.CursorDown)
                 {
-                    int num6 = Shop.index;
-                    num6 += 2;
-                    if (num6 >= Shop.currentAvailableItems.Count)
+                    int nextRowIndex = Shop.index;
+                    nextRowIndex += 2;
+                    if (nextRowIndex >= Shop.currentAvailableItems.Count)
                     {
-                        num6 = Shop.currentAvailableItems.Count - 1;
+                        nextRowIndex = Shop.currentAvailableItems.Count - 1;
                     }
-                    SelectShopItem(num6);
+                    SelectShopItem(nextRowIndex);
                     return;
                 }
                 if (MasterManager.InputManager.CursorUp)
                 {
-                    int num7 = Shop.index;
-                    num7 -= 2;
-                    if (num7 < 0)
+                    int previousRowIndex = Shop.index;
+                    previousRowIndex -= 2;
+                    if (previousRowIndex < 0)
                     {
-                        num7 = 0;
+                        previousRowIndex = 0;
                     }
-                    SelectShopItem(num7);
+                    SelectShopItem(previousRowIndex);
                     return;
                 }
                 if (MasterManager.InputManager.CancelButton)
@@ -682,17 +682,17 @@ public class CharacterSelectMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// Builds one hidden shop entry per database perk, cloned next to the template. With num at 0,
+    /// Builds one hidden shop entry per database perk, cloned next to the template. With minimumCost at 0,
     /// every perk whose summed costs are non-negative is moved to the front as the loop advances.
     /// For example, A, B, C becomes C, B, A.
     /// </summary>
     private void PopulatePerkShopItems()
     {
         List<PerkObject> list = MasterManager.Database.Perks.ToList();
-        int num = 0;
+        int minimumCost = 0;
         for (int i = 0; i < list.Count; i++)
         {
-            if (list[i].Level1Cost + list[i].Level2Cost + list[i].Level3Cost >= num)
+            if (list[i].Level1Cost + list[i].Level2Cost + list[i].Level3Cost >= minimumCost)
             {
                 PerkObject item = list[i];
                 list.RemoveAt(i);
@@ -918,10 +918,10 @@ public class CharacterSelectMenu : MonoBehaviour
             }
             else
             {
-                // flag is true when the chosen perk sits in none of the three slots. If it is
+                // notEquipped is true when the chosen perk sits in none of the three slots. If it is
                 // already equipped, confirming it unequips the slot that holds it instead. When
                 // the same name appears in several slots, the highest-numbered slot wins.
-                bool flag = MasterManager.Database.GetPerkObjectFromID(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerk1) != perkObject && MasterManager.Database.GetPerkObjectFromID(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerk2) != perkObject && MasterManager.Database.GetPerkObjectFromID(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerk3) != perkObject;
+                bool notEquipped = MasterManager.Database.GetPerkObjectFromID(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerk1) != perkObject && MasterManager.Database.GetPerkObjectFromID(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerk2) != perkObject && MasterManager.Database.GetPerkObjectFromID(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerk3) != perkObject;
                 int index = 0;
                 if (MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerk1 == perkObject.name)
                 {
@@ -935,7 +935,7 @@ public class CharacterSelectMenu : MonoBehaviour
                 {
                     index = 2;
                 }
-                if (!flag)
+                if (!notEquipped)
                 {
                     MasterManager.Menu.PlayUISound(UnequipSnd);
                     IgnoreInputs = true;
@@ -995,16 +995,16 @@ public class CharacterSelectMenu : MonoBehaviour
             if (Shop.tab != 0)
             {
                 PerkObject perkObject = Shop.currentAvailableItems[_index].PerkObject;
-                int num = MasterManager.Perks.GetPerkValue(perkObject) + 1;
-                if (num == 1)
+                int nextLevel = MasterManager.Perks.GetPerkValue(perkObject) + 1;
+                if (nextLevel == 1)
                 {
                     MasterManager.SaveGameManager.CurrentData.GameData.Coins -= perkObject.Level1Cost;
                 }
-                if (num == 2)
+                if (nextLevel == 2)
                 {
                     MasterManager.SaveGameManager.CurrentData.GameData.Coins -= perkObject.Level2Cost;
                 }
-                if (num == 3)
+                if (nextLevel == 3)
                 {
                     MasterManager.SaveGameManager.CurrentData.GameData.Coins -= perkObject.Level3Cost;
                 }
