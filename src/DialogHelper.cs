@@ -18,7 +18,7 @@ public class DialogHelper : MonoBehaviour
 		PlayerBehaviour player = MasterManager.Scene.Player;
 		// Adds to the player's close callback without removing it here, so each ShowDialog call
 		// adds another PlayEvent.
-		player.OnDialogClose = (UnityAction)Delegate.Combine(player.OnDialogClose, new UnityAction(PlayEvent));
+		player.OnDialogClose += PlayEvent;
 	}
 
 	private void PlayEvent()

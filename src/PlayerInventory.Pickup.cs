@@ -253,10 +253,10 @@ public partial class PlayerInventory : MonoBehaviour
 			if (isFakePickup)
 			{
 				this.DissolveInspectModel();
-				this.OnPickupClose = (UnityEngine.Events.UnityAction)Delegate.Combine(this.OnPickupClose, new UnityEngine.Events.UnityAction(delegate ()
+				this.OnPickupClose += delegate ()
 				{
 					MasterManager.Tips.ShowTip("FakeItem", false, null);
-				}));
+				};
 				return;
 			}
 		}
@@ -277,15 +277,15 @@ public partial class PlayerInventory : MonoBehaviour
 			// The melee tip is queued only once the inventory tip has already been seen.
 			if (weaponObject && weaponObject.MeleeWeapon && weaponObject.Durability > 0 && MasterManager.Tips.TipsShown.Contains("inventory"))
 			{
-				this.OnPickupClose = (UnityEngine.Events.UnityAction)Delegate.Combine(this.OnPickupClose, new UnityEngine.Events.UnityAction(delegate ()
+				this.OnPickupClose += delegate ()
 				{
 					MasterManager.Tips.ShowTip("Melee", false, null);
-				}));
+				};
 			}
-			this.OnPickupClose = (UnityEngine.Events.UnityAction)Delegate.Combine(this.OnPickupClose, new UnityEngine.Events.UnityAction(delegate ()
+			this.OnPickupClose += delegate ()
 			{
 				MasterManager.Tips.ShowTip("Inventory", false, null);
-			}));
+			};
 		}
 		// During an exchange the pickup prompt stays open while the inventory is used.
 		if (!this.exchangingItem)
