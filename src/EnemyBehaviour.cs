@@ -1305,7 +1305,7 @@ public class EnemyBehaviour : MonoBehaviour, ICharacterController, ITargetable
                 if (_weapon.Quantity > 0 || !_weapon.WeaponData.MeleeWeapon || _weapon.Quantity == -1)
                 {
                     _weaponDamage *= HitMultiplier;
-                    if (((int)_weapon.WeaponData.WeaponType) == ((int)WeaponObject.RangedWeaponTypes.Pistol))
+                    if (_weapon.WeaponData.WeaponType == ((int)WeaponObject.RangedWeaponTypes.Pistol))
                     {
                         _weaponDamage *= MasterManager.Perks.GetEquippedPerkValue(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerksValues.EnhancedHandgunAmmo);
                     }

@@ -561,12 +561,12 @@ public class InputManager : MonoBehaviour
                 if (!((_axis > 0 && _mouseResults[i].axisContribution == Pole.Positive) || (_axis < 0 && _mouseResults[i].axisContribution == Pole.Negative) || _axis == 0 || (_mouseResults[i].elementType == ControllerElementType.Axis && _mouseResults[i].axisRange == AxisRange.Full))) continue;
                 // An entry whose axis matches exactly is preferred. The next predicate falls back
                 // to a sign-free entry for the same mouse element.
-                Predicate<GlyphSpriteData> mouseGlyph = x => (x.glyphType == GlyphType.Mouse) && (int)x.mouseButton == (int)_mouseResults[i].elementIdentifierId && x.axis == _axis;
+                Predicate<GlyphSpriteData> mouseGlyph = x => (x.glyphType == GlyphType.Mouse) && (int)x.mouseButton == _mouseResults[i].elementIdentifierId && x.axis == _axis;
                 if (GlyphSprites.Exists(mouseGlyph))
                 {
                     return GlyphSprites.Find(mouseGlyph).glyphSprite;
                 }
-                mouseGlyph = x => (x.glyphType == GlyphType.Mouse) && (int)x.mouseButton == (int)_mouseResults[i].elementIdentifierId && x.axis == 0;
+                mouseGlyph = x => (x.glyphType == GlyphType.Mouse) && (int)x.mouseButton == _mouseResults[i].elementIdentifierId && x.axis == 0;
                 if (GlyphSprites.Exists(mouseGlyph))
                 {
                     return GlyphSprites.Find(mouseGlyph).glyphSprite;

@@ -735,7 +735,7 @@ public partial class PlayerBehaviour : MonoBehaviour, KinematicCharacterControll
             PlayerInventory.HealthSnd.PlayIgnoringPause();
 
             // Health is clamped to 0..100. For example, 80 + 50 gives 100.
-            Health += (int)lastConsumableObjectData.Value;
+            Health += lastConsumableObjectData.Value;
             Health = Mathf.Clamp(Health, 0, 100);
 
             GameCamera.DoHealingFX();
@@ -748,7 +748,7 @@ public partial class PlayerBehaviour : MonoBehaviour, KinematicCharacterControll
 
             fearDecreasedTimer = 0;     //For extra relax when the player uses pills
             // Fear goes down by the item value.
-            SetFear(-(int)lastConsumableObjectData.Value, true, true, true);
+            SetFear(-lastConsumableObjectData.Value, true, true, true);
 
             GameCamera.DoHealingFX();
             FadeInStatus();
@@ -759,7 +759,7 @@ public partial class PlayerBehaviour : MonoBehaviour, KinematicCharacterControll
             PlayerInventory.CombineSnd.PlayIgnoringPause();
 
             // Adds a full durability, then clamps. The result is always full durability.
-            EquippedWeapon.Quantity += (int)EquippedWeapon.WeaponData.Durability;
+            EquippedWeapon.Quantity += EquippedWeapon.WeaponData.Durability;
             EquippedWeapon.Quantity = Mathf.Clamp(EquippedWeapon.Quantity, 0, EquippedWeapon.WeaponData.Durability);
 
             GameCamera.DoHealingFX();

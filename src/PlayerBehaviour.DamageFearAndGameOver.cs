@@ -371,12 +371,12 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         if (_fear == 0) { return; }
 
         FearLevel _prevLevel = Fear;
-        int _prev = (int)fear;
+        int _prev = fear;
 
         if (_additive)
         {
             // Fear always stays within 0 to 100. For example, 95 + 15 gives 100.
-            fear = Mathf.Clamp((int)fear + _fear, 0, 100);
+            fear = Mathf.Clamp(fear + _fear, 0, 100);
         }
         else
         {
@@ -455,7 +455,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
 
             // The highlight bar is filled to fear/100 (fear 40 gives 0.4), shown fully opaque and
             // then faded. SetUpdate(true) keeps it fading while timescale is zero.
-            float _goalValue = (float)((float)fear / 100.0f);
+            float _goalValue = fear / 100.0f;
             FearHighlight.fillAmount = _goalValue;
             _goalColor = FearHighlight.color;
             _goalColor.a = 1f;
@@ -563,7 +563,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
                 float _regen = MasterManager.Perks.GetEquippedPerkValue(MasterManager.SaveGameManager.CurrentData.GameData.EquippedPerksValues.ThickSkin, 0, true);
                 float _realReduction = 1f - _regen;
 
-                float _realDmg = (float)_damage;
+                float _realDmg = _damage;
                 _realDmg *= _realReduction;
 
                 if (MasterManager.Scene.CurrentRoom.EnemyManagement.EnemyInstances.Count == 3)
@@ -705,13 +705,13 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
 
         // Progress is PuzzlesProgress out of 21, kept within 1 to 100 percent. For example, 7
         // puzzles gives 33.
-        GOSProgressPercentage = ((float)MasterManager.Scene.PuzzlesProgress / 21.0f);
+        GOSProgressPercentage = MasterManager.Scene.PuzzlesProgress / 21.0f;
         GOSProgressPercentage *= 100;
         GOSProgressPercentage = Mathf.Clamp(Mathf.RoundToInt(GOSProgressPercentage), 1, 100);
 
         // 20 coins per percent. Only the highest key counts: Phoenix ×1.3, Hourglass ×1.25, Tree
         // ×1.2. For example, 33% with Phoenix gives 660 × 1.3 = 858.
-        float _earnedCoins = (float)GOSProgressPercentage * 20.0f;
+        float _earnedCoins = GOSProgressPercentage * 20.0f;
 
         if (MasterManager.Scene.PhoenixKeyObtained) { _earnedCoins *= 1.3f; }
         else if (MasterManager.Scene.HourglassKeyObtained) { _earnedCoins *= 1.25f; }
@@ -744,7 +744,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         DOTween.To(() => GOSProgressPercentageAnim, x => GOSProgressPercentageAnim = x, 100, 4.0f).SetId(this).SetEase(Ease.Linear).SetUpdate(true).OnUpdate(UpdateGOSProgress).OnComplete(CheckGOS100Percentage);
 
         GOSCollectedCoinsAnim = 0;
-        int _coinGoal = Mathf.RoundToInt((float)2600.0f);
+        int _coinGoal = Mathf.RoundToInt(2600.0f);
         GOSCurrentCoinsGroup.DOFade(1.0f, 0.25f).SetUpdate(true);
         Sequence _s = DOTween.Sequence();
         _s.Append(DOTween.To(() => GOSCollectedCoinsAnim, x => GOSCollectedCoinsAnim = x, _coinGoal, 4.0f).SetId(this).SetEase(Ease.Linear).OnUpdate(UpdateGOSCoins));

@@ -20,7 +20,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController {
 
         // The animated percentage is capped at the real total, so the counter never overshoots
         // while its tween runs past it.
-        float _clampedInicial = Mathf.Clamp((float)GOSProgressPercentageAnim, 0, GOSProgressPercentage);
+        float _clampedInicial = Mathf.Clamp(GOSProgressPercentageAnim, 0, GOSProgressPercentage);
 
         GOSProgressTxt.text = _clampedInicial.ToString() + "%";
 

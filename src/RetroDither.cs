@@ -18,7 +18,7 @@ public class RetroDither : MonoBehaviour
 	private void OnRenderImage(RenderTexture source, RenderTexture destination)
 	{
 		// Pushed every frame, edit mode included.
-		this.material.SetFloat("_Colors", (float)this.colors);
+		this.material.SetFloat("_Colors", this.colors);
 		this.material.SetTexture("_DitherPattern", this.ditherPattern);
 		Graphics.Blit(source, destination, this.material);
 	}
