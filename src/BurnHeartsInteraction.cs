@@ -21,7 +21,7 @@ public class BurnHeartsInteraction : MonoBehaviour {
 
 		if (heartCount > 0) {
 			// Each heart lowers fear by 15, for example 3 hearts give -45.
-			MasterManager.Scene.Player.SetFear(-15 * heartCount, _additive: true, _playGlitchSequence: true, _playFearAnim: true);
+			MasterManager.Scene.Player.SetFear(-MasterManager.HEART_FEAR_DECREASE_AMOUNT * heartCount, _additive: true, _playGlitchSequence: true, _playFearAnim: true);
 			OnBurn?.Invoke();
 		}
 	}

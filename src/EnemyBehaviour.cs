@@ -211,7 +211,7 @@ public class EnemyBehaviour : MonoBehaviour, ICharacterController, ITargetable
             {
                 if (!Boss)
                 {
-                    MasterManager.Scene.Player.SetFear(13, true, false);
+                    MasterManager.Scene.Player.SetFear(MasterManager.ENEMY_FEAR_INCREASE_AMOUNT, true, false);
                 }
                 else
                 {

@@ -59,7 +59,7 @@ public class HeartItem : MonoBehaviour
         // timer.
         MasterManager.Scene.CurrentRoom.EntitiesToClean.Add(gameObject);
         MasterManager.Scene.CurrentRoom.EnemyManagement.RemoveHeartInstance(InstanceData);
-        MasterManager.Scene.Player.SetFear(FearEnhanced ? -16 : -8, true, true);
+        MasterManager.Scene.Player.SetFear(FearEnhanced ? -MasterManager.ENEMY_FEAR_DECREASE_ENHANCED_AMOUNT : -MasterManager.ENEMY_FEAR_DECREASE_AMOUNT, true, true);
         MasterManager.Scene.CurrentRoom.SpawnedHearts.Remove(this);
         destroyed = true;
     }
@@ -105,7 +105,7 @@ public class HeartItem : MonoBehaviour
     {
         timerPaused = true;
         // The heart lasts 4.5 seconds of unpaused time before it starts to dissolve.
-        timer = 4.5f;
+        timer = MasterManager.ENEMY_HEART_TIME_ON_FLOOR;
         // False runs the reverse fade from 1 to 0 over 1 second, so the heart fades in on spawn.
         ToggleDissolve(false);
     }

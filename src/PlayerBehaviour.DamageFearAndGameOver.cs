@@ -86,7 +86,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
                     GameCamera.DoCriticalFX();
 
                     DodgeMeterSnd.PlayIgnoringPause(Vector3.zero);
-                    SetFear(-15);
+                    SetFear(-MasterManager.DODGE_FEAR_DECREASE_AMOUNT);
                 }
             }
         }
@@ -460,7 +460,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
             _goalColor = FearHighlight.color;
             _goalColor.a = 1f;
             FearHighlight.color = _goalColor;
-            FearHighlight.DOFade(0.0f, AIMING_WALKING_SPEED_MULTIPLIER).SetId(FearHighlight).SetUpdate(true);
+            FearHighlight.DOFade(0.0f, 0.35f).SetId(FearHighlight).SetUpdate(true);
         }
 
         FadeInStatus(true);
@@ -549,7 +549,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
 
             // A zero direction is pushed backwards. The knockback distance scales with the length
             // of the direction passed in.
-            StartFlinchForce(SmallHit, _direction != Vector3.zero ? _direction.normalized : -Vector3.forward, _direction.magnitude * dodgeableAttackDistance);
+            StartFlinchForce(SmallHit, _direction != Vector3.zero ? _direction.normalized : -Vector3.forward, _direction.magnitude * 2.5f);
         }
 
         if (!isDead)
@@ -711,11 +711,11 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
 
         // 20 coins per percent. Only the highest key counts: Phoenix ×1.3, Hourglass ×1.25, Tree
         // ×1.2. For example, 33% with Phoenix gives 660 × 1.3 = 858.
-        float _earnedCoins = GOSProgressPercentage * 20.0f;
+        float _earnedCoins = GOSProgressPercentage * MasterManager.COINS_PER_PERCENTAGE;
 
-        if (MasterManager.Scene.PhoenixKeyObtained) { _earnedCoins *= 1.3f; }
-        else if (MasterManager.Scene.HourglassKeyObtained) { _earnedCoins *= 1.25f; }
-        else if (MasterManager.Scene.TreeKeyObtained) { _earnedCoins *= 1.20f; }
+        if (MasterManager.Scene.PhoenixKeyObtained) { _earnedCoins *= MasterManager.COINS_MULTIPLIER_PHOENIX_KEY; }
+        else if (MasterManager.Scene.HourglassKeyObtained) { _earnedCoins *= MasterManager.COINS_MULTIPLIER_HOURGLASS_KEY; }
+        else if (MasterManager.Scene.TreeKeyObtained) { _earnedCoins *= MasterManager.COINS_MULTIPLIER_TREE_KEY; }
 
         GOSCollectedCoins = Mathf.RoundToInt(_earnedCoins);
 

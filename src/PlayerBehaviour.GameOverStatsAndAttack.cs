@@ -437,9 +437,9 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController {
                 _enemyFlatPosition.y = 0;
 
                 // A nearby enemy is added to the spread only if it lies ahead of the player by
-                // more than AIMING_WALKING_SPEED_MULTIPLIER in heading value. It must also be
+                // more than 0.35 in heading value. It must also be
                 // within 2.8 units of the main target and able to take hits.
-                bool _playerMoved = MathTools.HeadingValue(_flatPosition, _enemyFlatPosition, thisTransform.forward) > AIMING_WALKING_SPEED_MULTIPLIER;
+                bool _playerMoved = MathTools.HeadingValue(_flatPosition, _enemyFlatPosition, thisTransform.forward) > 0.35f;
 
                 if (((MathTools.Distance(CurrentTarget.TargetPoint().position, _lastTarget.TargetPoint().position) < 2.8f) && _playerMoved && _lastTarget.IsAnEnemy() && _lastTarget.EnemyBehaviour().active && !_lastTarget.EnemyBehaviour().IgnoreHits && !_lastTarget.EnemyBehaviour().IsDead)) {
 

@@ -466,7 +466,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController {
                 !walking && !holdAimingAfterShoot && !aiming && moving ? lastDirectionChangeSpeed : lastDirectionChangeSpeed);
 
             MathTools.ExponentialLerp(ref smoothMovementSpeed, 
-                !walking && !holdAimingAfterShoot && !aiming && !HoldAimingAfterLastEnemy ? multipliedMovementSpeed * 0.5f * runAcceleration :  multipliedMovementSpeed * (!aimingTarget && !holdAimingAfterShoot && !HoldAimingAfterLastEnemy ? 0.5f : AIMING_WALKING_SPEED_MULTIPLIER) * runAcceleration,
+                !walking && !holdAimingAfterShoot && !aiming && !HoldAimingAfterLastEnemy ? multipliedMovementSpeed * WALK_SPEED_MULTIPLIER * runAcceleration :  multipliedMovementSpeed * (!aimingTarget && !holdAimingAfterShoot && !HoldAimingAfterLastEnemy ? WALK_SPEED_MULTIPLIER : AIMING_WALKING_SPEED_MULTIPLIER) * runAcceleration,
                 runAccelerationTime);
 
             // Acceleration eases to 1 while moving and to 0 otherwise, with separate rates for
@@ -558,9 +558,9 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController {
     }
     
     public void FadeInStatus(bool _inmediatly = false) {
-        // The status timer is set from dodgeableAttackDistance. Any positive value keeps the
+        // The status timer is set to 2.5 seconds. Any positive value keeps the
         // status panel fading in.
-        statusShowTimer = dodgeableAttackDistance;
+        statusShowTimer = 2.5f;
 
         if (_inmediatly) {
             StatusCanvasGroup.alpha = 1f;

@@ -31,7 +31,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
 
         WeaponBreakSound.Play(thisTransform.position);
 
-        MasterManager.InputManager.Vibrate(MasterManager.InputManager.MID_LEVEL_VIBRATION.x, MasterManager.InputManager.MID_LEVEL_VIBRATION.y, AIMING_WALKING_SPEED_MULTIPLIER, AIMING_WALKING_SPEED_MULTIPLIER, true);
+        MasterManager.InputManager.Vibrate(MasterManager.InputManager.MID_LEVEL_VIBRATION.x, MasterManager.InputManager.MID_LEVEL_VIBRATION.y, 0.35f, 0.35f, true);
 
         // The coins popup is cut off so it never overlaps the broken-weapon popup, which shares
         // the same screen space.
@@ -43,7 +43,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         BrokenWeaponCG.alpha = brokenWeaponAlpha;
         // Fades the broken-weapon icon out after 2 s. SetUpdate(false) makes it follow scaled
         // time, so it holds while the game is paused.
-        DOTween.To(() => brokenWeaponAlpha, x => brokenWeaponAlpha = x, 0f, AIMING_WALKING_SPEED_MULTIPLIER).SetDelay(2f).SetEase(Ease.OutCirc).SetUpdate(false).OnUpdate(() => { BrokenWeaponCG.alpha = brokenWeaponAlpha; }).SetId(BrokenWeaponCG);
+        DOTween.To(() => brokenWeaponAlpha, x => brokenWeaponAlpha = x, 0f, 0.35f).SetDelay(2f).SetEase(Ease.OutCirc).SetUpdate(false).OnUpdate(() => { BrokenWeaponCG.alpha = brokenWeaponAlpha; }).SetId(BrokenWeaponCG);
     }
 
     public void AddCoins(int _quantity = 10)
@@ -64,7 +64,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         CoinsQuantityText.text = "+" + _quantity;
         CoinsCG.alpha = CoinsAlpha;
         DOTween.To(() => CoinsAlpha, x => CoinsAlpha = x, 1f, 0.2f).SetEase(Ease.OutCirc).SetUpdate(false).OnUpdate(() => { CoinsCG.alpha = CoinsAlpha; }).SetId(CoinsCG).OnComplete(CoinsTip);
-        DOTween.To(() => CoinsAlpha, x => CoinsAlpha = x, 0f, AIMING_WALKING_SPEED_MULTIPLIER).SetDelay(2f).SetEase(Ease.OutCirc).SetUpdate(false).OnUpdate(() => { CoinsCG.alpha = CoinsAlpha; }).SetId(CoinsCG);
+        DOTween.To(() => CoinsAlpha, x => CoinsAlpha = x, 0f, 0.35f).SetDelay(2f).SetEase(Ease.OutCirc).SetUpdate(false).OnUpdate(() => { CoinsCG.alpha = CoinsAlpha; }).SetId(CoinsCG);
     }
 
     void CoinsTip()
@@ -88,7 +88,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         // The icon is taken from lastConsumableInstance before RemoveItemFromInventory drops it.
         BrokenWeaponImg.sprite = lastConsumableInstance.ItemData.ItemIcon;
         BrokenWeaponCG.alpha = brokenWeaponAlpha;
-        DOTween.To(() => brokenWeaponAlpha, x => brokenWeaponAlpha = x, 0f, AIMING_WALKING_SPEED_MULTIPLIER).SetDelay(2f).SetEase(Ease.OutCirc).SetUpdate(false).OnUpdate(() => { BrokenWeaponCG.alpha = brokenWeaponAlpha; });
+        DOTween.To(() => brokenWeaponAlpha, x => brokenWeaponAlpha = x, 0f, 0.35f).SetDelay(2f).SetEase(Ease.OutCirc).SetUpdate(false).OnUpdate(() => { BrokenWeaponCG.alpha = brokenWeaponAlpha; });
         MasterManager.Scene.Player.PlayerInventory.RemoveItemFromInventory(lastConsumableInstance, false);
 
         MultiAudioManager.PlayDelayedAudioObject(PlayerInventory.ErrorSnd, 0.2f, Vector3.zero);
@@ -580,7 +580,7 @@ public partial class PlayerBehaviour : MonoBehaviour, ICharacterController
         doorEntity.HideDoor();
 
         doorOpeningDelay = 0;
-        DOTween.To(() => doorOpeningDelay, x => doorOpeningDelay = x, 1f, AIMING_WALKING_SPEED_MULTIPLIER).SetEase(Ease.OutCirc).SetUpdate(true).OnComplete(() => GotoRoomEnd(doorEntity));
+        DOTween.To(() => doorOpeningDelay, x => doorOpeningDelay = x, 1f, 0.35f).SetEase(Ease.OutCirc).SetUpdate(true).OnComplete(() => GotoRoomEnd(doorEntity));
 
         SearchInteractables();
 

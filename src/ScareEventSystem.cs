@@ -113,7 +113,7 @@ public class ScareEventSystem : MonoBehaviour
     /// </summary>
     public void InitEvent(ScareEvent _scareEvent, int _loops = 2)
     {
-        MasterManager.Scene.Player.SetFear(25, true, true, true);
+        MasterManager.Scene.Player.SetFear(MasterManager.SCARE_EVENT_FEAR_INCREASE_AMOUNT, true, true, true);
 
         MasterManager.Scene.Player.ShowStatus = false;
         // Cooldown is set up front so another scare event cannot start while this one runs.
