@@ -178,8 +178,7 @@ public partial class PlayerInventory : MonoBehaviour
 		bool inventoryExpanded = false;
 		bool isCoin = this.pickableObject.ItemData.ContainsSpecialTag("Coin");
 		bool isFile = this.pickableObject.ItemData.ContainsSpecialTag("File");
-		bool isFakePickup = false;
-		isFakePickup = this.fakePickup;
+		bool isFakePickup = this.fakePickup;
 		// Coins and files never need a free slot, so they are always takeable even with a full
 		// inventory.
 		if (isCoin || isFile)
