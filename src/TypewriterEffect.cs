@@ -54,11 +54,10 @@ public class TypewriterEffect : MonoBehaviour
             StopCoroutine(textRevealCoroutine);
         }
 
-        textRevealCoroutine = StartCoroutine(RevealTextCoroutine());
-        // The callback is assigned after the coroutine starts. This works only because the
-        // coroutine's first step, at zero visible characters, ends the reveal and invokes the
-        // callback only when the text is empty.
+        // The callback is assigned before the coroutine starts, because with empty text its first
+        // step, at zero visible characters, ends the reveal and invokes the callback at once.
         OnAnimationEnd = _OnAnimationEnd;
+        textRevealCoroutine = StartCoroutine(RevealTextCoroutine());
     }
 
     /// <summary>
