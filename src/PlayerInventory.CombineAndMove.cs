@@ -196,8 +196,9 @@ public partial class PlayerInventory : MonoBehaviour
         {
             //El jugador no tenia espacio para el nuevo item, así que se colocó adelante y se recogerá más tarde.
             bool found = false;
-            // Retries random directions until a downward ray hits layer 9. The loop only exits on
-            // a hit.
+            int tries = 0;
+            // Retries random directions until a downward ray hits layer 9; after 100 misses the
+            // item lands at the player's feet.
             while (!found)
             {
                 RaycastHit hit;
@@ -206,9 +207,9 @@ public partial class PlayerInventory : MonoBehaviour
                 // item lands roughly in front or to the side.
                 Vector3 dir = Quaternion.AngleAxis(Random.Range(-120f, 120f), Vector3.up) * forward;
                 // Starts the ray 0.1 to 0.4 units from the player and reaches down 3 units.
-                if (Physics.Raycast(MasterManager.Scene.Player.ThisTransform.position + dir * Random.Range(0.1f, 0.4f), Vector3.down, out hit, 3f, 1 << 9))
+                if (Physics.Raycast(MasterManager.Scene.Player.ThisTransform.position + dir * Random.Range(0.1f, 0.4f), Vector3.down, out hit, 3f, 1 << 9) || ++tries >= 100)
                 {
-                    var item = Instantiate(combination.Prefab.gameObject, hit.point,
+                    var item = Instantiate(combination.Prefab.gameObject, hit.collider != null ? hit.point : MasterManager.Scene.Player.ThisTransform.position,
                         Quaternion.Euler(new Vector3(0, Random.Range(-360, 360), 0))).GetComponent<PickableObject>();
                     item.ItemData = combination;
                     // Uses combineResultItemQuantity as it stands after the add call, which

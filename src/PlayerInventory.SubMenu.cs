@@ -328,8 +328,10 @@ public partial class PlayerInventory
                     for (int f = 0; f < (isWeapon || (isAmmo && ammo.Ammo) ? 1 : Mathf.Clamp(selectedInventorySlot.ItemInstance.Quantity, 1, 100)); f++)
                     {
                         bool spawned = false;
+                        int tries = 0;
                         // Keeps retrying with a new random offset until the downward ray hits
-                        // layer 9 within 3 units below the player.
+                        // layer 9 within 3 units below the player; after 100 misses the pickup
+                        // lands at the player's feet.
                         while (!spawned)
                         {
                             Vector3 dir = MasterManager.Scene.Player.ThisTransform.forward;
@@ -337,9 +339,9 @@ public partial class PlayerInventory
                             // units from the player, so drops spread around the front and sides.
                             Vector3 random_dir = Quaternion.AngleAxis(UnityEngine.Random.Range(-120f, 120f), Vector3.up) * dir;
                             RaycastHit hit;
-                            if (Physics.Raycast(MasterManager.Scene.Player.ThisTransform.position + random_dir * UnityEngine.Random.Range(0.1f, 0.4f), Vector3.down, out hit, 3, 1 << 9))
+                            if (Physics.Raycast(MasterManager.Scene.Player.ThisTransform.position + random_dir * UnityEngine.Random.Range(0.1f, 0.4f), Vector3.down, out hit, 3, 1 << 9) || ++tries >= 100)
                             {
-                                var pk = UnityEngine.Object.Instantiate(selectedInventorySlot.ItemInstance.ItemData.Prefab.gameObject, hit.point, Quaternion.Euler(new Vector3(0, (UnityEngine.Random.Range(-360, 360)), 0))).GetComponent<PickableObject>();
+                                var pk = UnityEngine.Object.Instantiate(selectedInventorySlot.ItemInstance.ItemData.Prefab.gameObject, hit.collider != null ? hit.point : MasterManager.Scene.Player.ThisTransform.position, Quaternion.Euler(new Vector3(0, (UnityEngine.Random.Range(-360, 360)), 0))).GetComponent<PickableObject>();
                                 pk.ItemData = selectedInventorySlot.ItemInstance.ItemData;
                                 if (isWeapon || (isAmmo && ammo.Ammo))
                                 {
@@ -401,14 +403,16 @@ public partial class PlayerInventory
     {
         bool spawned = false;
         bool wpnDesequip = false;
+        int tries = 0;
+        // After 100 misses of the ground the pickup lands at the player's feet.
         while (!spawned)
         {
             Vector3 dir = MasterManager.Scene.Player.ThisTransform.forward;
             Vector3 random_dir = Quaternion.AngleAxis(UnityEngine.Random.Range(-120f, 120f), Vector3.up) * dir;
             RaycastHit hit;
-            if (Physics.Raycast(MasterManager.Scene.Player.ThisTransform.position + random_dir * UnityEngine.Random.Range(0.1f, 0.4f), Vector3.down, out hit, 3, 1 << 9))
+            if (Physics.Raycast(MasterManager.Scene.Player.ThisTransform.position + random_dir * UnityEngine.Random.Range(0.1f, 0.4f), Vector3.down, out hit, 3, 1 << 9) || ++tries >= 100)
             {
-                var pk = UnityEngine.Object.Instantiate(_itemInstance.ItemData.Prefab.gameObject, hit.point, Quaternion.Euler(new Vector3(0, UnityEngine.Random.Range(-360, 360), 0))).GetComponent<PickableObject>();
+                var pk = UnityEngine.Object.Instantiate(_itemInstance.ItemData.Prefab.gameObject, hit.collider != null ? hit.point : MasterManager.Scene.Player.ThisTransform.position, Quaternion.Euler(new Vector3(0, UnityEngine.Random.Range(-360, 360), 0))).GetComponent<PickableObject>();
                 pk.ItemData = _itemInstance.ItemData;
                 pk.Quantity = _itemInstance.Quantity;
                 pk.Room = MasterManager.Scene.CurrentRoom;
