@@ -16,6 +16,7 @@ public class MissingOneManagement : MonoBehaviour
         public ItemObject rewardData;
         public int rewardQuantity;
         public bool rewardSelected;
+        public string[] rewardDialogKeys;
     }
 
     [HideInInspector] public RoomController Room;

@@ -214,8 +214,12 @@ public class RewardMissingOne : MonoBehaviour
             Behaviour.InstanceData.rewardData = itemData;
             Behaviour.InstanceData.rewardQuantity = quantity;
             Behaviour.InstanceData.rewardSelected = true;
+            Behaviour.InstanceData.rewardDialogKeys = new[] { DialogRescuedKey, DialogBeforeGivingItemKey, DialogAfterGivingItemKey };
         }
         quantity = Behaviour.InstanceData.rewardQuantity;
+        DialogRescuedKey = Behaviour.InstanceData.rewardDialogKeys[0];
+        DialogBeforeGivingItemKey = Behaviour.InstanceData.rewardDialogKeys[1];
+        DialogAfterGivingItemKey = Behaviour.InstanceData.rewardDialogKeys[2];
         // Spawned 10 units below the survivor so it stays out of sight until handed over.
         Item = GameObject.Instantiate(Behaviour.InstanceData.rewardData.Prefab, transform.position + (Vector3.up * -10), transform.rotation).GetComponent<PickableObject>();
         Item.Room = Behaviour.Room;
